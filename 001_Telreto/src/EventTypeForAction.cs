@@ -1,0 +1,54 @@
+/// <summary>
+/// NOTHING is 0 and so is the default event.
+/// </summary>
+public enum EventTypeForAction
+{
+    NOTHING,
+    BORNING,
+    ALWAYS,
+    ATTACKING,
+    ATTACKED,
+    JUMPING,
+    DOUBLEJUMPING,
+    LANDING,
+    OTHER_ENTERING,
+    OTHER_STAYING,
+    OTHER_EXITING,    
+    BERSERK_START,
+    DYING_ATTACKED,
+    DYING_BARRIER,
+    DYING_WALL,
+    DYING_FALL,
+    DYING_ANYWAY,
+    IDLE,
+    RUNNING,
+    FLOATING,
+    /// <summary>
+    /// BERSERK_END is 20 and BERSERK_START is 11. Start and end pairs are not adjacent values.
+    /// </summary>
+    BERSERK_END,
+    MAGNET_START,
+    MAGNET_END,
+    ATTACKED_CRITICAL,
+    RESURRECT,
+    NEED_BUOYANCY,
+    WILL_BE_DESPAWNED,
+    TIME_OVER,
+    EAT_TIME_ITEM,
+    EAT_RESURRECT_ITEM,
+    ATTACK_RAISE_START,
+    ATTACK_RAISE_END,
+    COOL_TIME_DECREASE_START,
+    COOL_TIME_DECREASE_END,
+    SHIELD_START,
+    SHIELD_END,
+    SHIELD_BREAK,
+    RUBY_PLUS_START,
+    RUBY_PLUS_END,
+    LIGHTNING,
+    CHANGED_POSITION,
+    EXPLOSION,
+    JUMP_BY_ITEM,
+    BLITZ_ACCELERATION_START,
+    BLITZ_ACCELERATION_END
+}

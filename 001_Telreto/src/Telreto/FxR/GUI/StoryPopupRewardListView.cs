@@ -1,0 +1,16 @@
+using UnityEngine;
+using Telreto.FxR;
+
+namespace Telreto.FxR.GUI
+{
+	/// <summary>
+	/// Adds nothing beyond ViewBase.
+	/// </summary>
+	public class StoryPopupRewardListView : ViewBase
+	{
+		public override void Init()
+		{
+			base.Init();
+		}
+	}
+}
