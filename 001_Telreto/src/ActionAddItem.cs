@@ -38,7 +38,7 @@ public class ActionAddItem : ActionBase {
                     HeroController.Instance.HeroEffect.ProcessBerserk();
                     // The effect is still applied outside the running phase; only the HUD differs,
                     // showing the ignored notice instead.
-                    if(PhaseController.Instance.CurrentGamePhase != GamePhase.RUNNING) {
+                    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY) {
                         VisualizationController.Instance.ShowIgnoredHUD();
                     } else {
                         VisualizationController.Instance.ShowBerserkerHUD();
@@ -51,7 +51,7 @@ public class ActionAddItem : ActionBase {
             case ItemToAdd.MAGNET:
                 if(!HeroController.Instance.HeroEffect.IsBerserk) {
                     HeroController.Instance.HeroEffect.ProcessMagnet();
-                    if(PhaseController.Instance.CurrentGamePhase != GamePhase.RUNNING) {
+                    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY) {
                         VisualizationController.Instance.ShowIgnoredHUD();
                     } else {
                         VisualizationController.Instance.ShowMagnetHUD();
@@ -65,7 +65,7 @@ public class ActionAddItem : ActionBase {
                 if(!HeroController.Instance.HeroEffect.IsBerserk) {
                     // Because && binds tighter than ||, this reads as (not running and not
                     // teleporting) or all heroes alive; either case shows the ignored HUD.
-                    if(PhaseController.Instance.CurrentGamePhase != GamePhase.RUNNING && PhaseController.Instance.CurrentGamePhase != GamePhase.TELEPORT || HeroController.Instance.ActiveHeroCount == HeroController.Instance.CurrentMaxHeroesCount) {
+                    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY && PhaseController.Instance.CurrentGamePhase != GamePhase.TELEPORT || HeroController.Instance.ActiveHeroCount == HeroController.Instance.CurrentMaxHeroesCount) {
                         // 달리기 중이 아니면 무시
                         // 용자가 다 살아있으면 무시
                         VisualizationController.Instance.ShowIgnoredHUD();
@@ -83,7 +83,7 @@ public class ActionAddItem : ActionBase {
             case ItemToAdd.ATTACK_RAISE:
                 if(!HeroController.Instance.HeroEffect.IsBerserk) {
                     HeroController.Instance.HeroEffect.ProcessAttackRaise();
-                    if(PhaseController.Instance.CurrentGamePhase != GamePhase.RUNNING) {
+                    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY) {
                         VisualizationController.Instance.ShowIgnoredHUD();
                     } else {
                         VisualizationController.Instance.ShowAttackRaiseHUD();
@@ -96,7 +96,7 @@ public class ActionAddItem : ActionBase {
             case ItemToAdd.COOLTIME_DECREASE:
                 if(!HeroController.Instance.HeroEffect.IsBerserk) {
                     HeroController.Instance.HeroEffect.ProcessCooltimeDecrease();
-                    if(PhaseController.Instance.CurrentGamePhase != GamePhase.RUNNING) {
+                    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY) {
                         VisualizationController.Instance.ShowIgnoredHUD();
                     } else {
                         VisualizationController.Instance.ShowCooltimeDecreaseHUD();
@@ -109,7 +109,7 @@ public class ActionAddItem : ActionBase {
             case ItemToAdd.INVISIBLE:
                 if(!HeroController.Instance.HeroEffect.IsBerserk) {
                     HeroController.Instance.HeroEffect.ProcessInvisible();
-                    if(PhaseController.Instance.CurrentGamePhase != GamePhase.RUNNING) {
+                    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY) {
                         VisualizationController.Instance.ShowIgnoredHUD();
                     } else {
                         VisualizationController.Instance.ShowInvisibleHUD();
@@ -122,7 +122,7 @@ public class ActionAddItem : ActionBase {
             case ItemToAdd.TIME:
                 if(!HeroController.Instance.HeroEffect.IsBerserk) {
                     HeroController.Instance.HeroEffect.ProcessTime();
-                    if(PhaseController.Instance.CurrentGamePhase != GamePhase.RUNNING) {
+                    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY) {
                         VisualizationController.Instance.ShowIgnoredHUD();
                     } else {
                         VisualizationController.Instance.ShowTimeHUD();
@@ -136,7 +136,7 @@ public class ActionAddItem : ActionBase {
                 if(!HeroController.Instance.HeroEffect.IsBerserk) {
                     // Unlike the other power-ups, lightning is not applied at all when not running
                     // or already active, so it never stacks.
-                    if(PhaseController.Instance.CurrentGamePhase != GamePhase.RUNNING || HeroController.Instance.HeroEffect.IsLightning) {
+                    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY || HeroController.Instance.HeroEffect.IsLightning) {
                         // 달리기 중이 아니거나 이미 번개면 무시
                         VisualizationController.Instance.ShowIgnoredHUD();
                     } else {
@@ -151,7 +151,7 @@ public class ActionAddItem : ActionBase {
             case ItemToAdd.CHANGED_POSITION:
                 if(!HeroController.Instance.HeroEffect.IsBerserk) {
                     HeroController.Instance.HeroEffect.ProcessChangedPosition();
-                    if(PhaseController.Instance.CurrentGamePhase != GamePhase.RUNNING) {
+                    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY) {
                         VisualizationController.Instance.ShowIgnoredHUD();
                     } else {
                         VisualizationController.Instance.ShowChangedPositionHUD();

@@ -14,7 +14,7 @@ public class ActionAddQuestCount : ActionBase {
 
         // In story mode counts are taken only during the running phase; outside story mode they
         // always count.
-        if(!ModelManager.Instance.SettingStorage.StoryModeActive || PhaseController.Instance.CurrentGamePhase == GamePhase.RUNNING) {
+        if(!ModelManager.Instance.SettingStorage.StoryModeActive || PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY) {
 
             // Each case adds the amount to its own ScoreModel counter and captures the new total.
             switch(questToAdd) {

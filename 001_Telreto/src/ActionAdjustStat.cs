@@ -39,16 +39,3 @@ public class ActionAdjustStat : ActionBase {
         base.ProcessApplying();
     }
 }
-
-/// <summary>
-/// Type Adjust Stat.
-/// </summary>
-public enum AdjustStatType {
-    NONE = 0,
-    TIME,
-    GOLDS,
-    COMBO,
-    STOP_COMBO,
-    SCORE,
-    SCORE_HP,
-}

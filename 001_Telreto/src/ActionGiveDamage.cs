@@ -316,7 +316,7 @@ public class ActionGiveDamage : ActionBase
 			{
 				// -1 damage is passed as the instant-kill signal, also used during teleport.
 				targetActor.OnAttacked(-1f, true, strongerAgainstList, killBonusList, knockBackSize);
-				if( PhaseController.Instance.CurrentGamePhase != GamePhase.READY )
+				if( PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY )
 				{
 					VisualizationController.Instance.ShowIgnoredHUD();
 				}

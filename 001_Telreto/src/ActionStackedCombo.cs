@@ -134,7 +134,7 @@ public class ActionStackedCombo : ActionBase
 					HeroController.Instance.HeroEffect.ProcessBerserk();
 
 					// プレイ中の場合のみ狂乱モードHUDを表示
-					if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAYING)
+					if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY)
 					{
 						// 狂乱モードHUDを表示
 						VisualizationController.Instance.ShowBerserkerHUD();
@@ -159,7 +159,7 @@ public class ActionStackedCombo : ActionBase
 					// マグネット発動メソッドを実行
 					HeroController.Instance.HeroEffect.ProcessMagnet();
 
-					if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAYING)
+					if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY)
 					{
 						// マグネットHUDを表示
 						VisualizationController.Instance.ShowMagnetHUD();
@@ -184,7 +184,7 @@ public class ActionStackedCombo : ActionBase
 				{
 					// The resurrect HUD only shows when a hero slot is empty, but the resurrection
 					// itself is processed in either case.
-					if((PhaseController.Instance.CurrentGamePhase == GamePhase.TELEPORT || PhaseController.Instance.CurrentGamePhase == GamePhase.PLAYING) && (HeroController.Instance.ActiveHeroCount != HeroController.Instance.CurrentMaxHeroesCount))
+					if((PhaseController.Instance.CurrentGamePhase == GamePhase.TELEPORT || PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY) && (HeroController.Instance.ActiveHeroCount != HeroController.Instance.CurrentMaxHeroesCount))
 					{
 						// リザレクトHUDを表示
 						VisualizationController.Instance.ShowResurrectHUD();
@@ -210,7 +210,7 @@ public class ActionStackedCombo : ActionBase
 				{
 					// 攻撃力アップEffectを発動
 					HeroController.Instance.HeroEffect.ProcessAttackRaise();
-					if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAYING)
+					if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY)
 					{
 						// 攻撃力アップHUDを表示
 						VisualizationController.Instance.ShowAttackRaiseHUD();
@@ -235,7 +235,7 @@ public class ActionStackedCombo : ActionBase
 				{
 					// クールタイムディクリースアクション発動
 					HeroController.Instance.HeroEffect.ProcessCooltimeDecrease();
-					if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAYING)
+					if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY)
 					{
 						// クールタイムディクリースHUDを表示
 						VisualizationController.Instance.ShowCooltimeDecreaseHUD();
@@ -260,7 +260,7 @@ public class ActionStackedCombo : ActionBase
 				{
 					// 無敵発動
 					HeroController.Instance.HeroEffect.ProcessInvisible();
-					if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAYING)
+					if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY)
 					{
 						// 無敵HUDを表示
 						VisualizationController.Instance.ShowInvisibleHUD();
@@ -285,7 +285,7 @@ public class ActionStackedCombo : ActionBase
 				{
 					// タイム増加発動
 					HeroController.Instance.HeroEffect.ProcessTime();
-					if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAYING)
+					if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY)
 					{
 						// タイム増加HUD
 						VisualizationController.Instance.ShowTimeHUD();
@@ -310,7 +310,7 @@ public class ActionStackedCombo : ActionBase
 				{
 					// Lightning does not restart while already active, and outside PLAYING it is
 					// not triggered at all, only the ignored HUD.
-					if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAYING && !HeroController.Instance.HeroEffect.IsLightning)
+					if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY && !HeroController.Instance.HeroEffect.IsLightning)
 					{
 						// ライトニング発動とHUDを表示
 						HeroController.Instance.HeroEffect.ProcessLightning();
@@ -336,7 +336,7 @@ public class ActionStackedCombo : ActionBase
 				{
 					// ポジション入れ替え
 					HeroController.Instance.HeroEffect.ProcessChangedPosition();
-					if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAYING)
+					if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY)
 					{
 						// ポジション入れ替えHUDを表示
 						VisualizationController.Instance.ShowChangedPositionHUD();

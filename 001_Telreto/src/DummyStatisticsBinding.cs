@@ -1,3 +1,4 @@
+using Telreto;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -16,7 +16,7 @@ public static class ErrorHandleUtil
     {
         if (errorCode > 0)
         {
-            PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.NetworkFailed");
+            PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.NetworkFailed", null);
             return true;
         }
 

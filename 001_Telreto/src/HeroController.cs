@@ -1,5 +1,4 @@
 using UnityEngine;
-using ZenriBex.ExtendedEnumerable;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -637,7 +636,7 @@ public class HeroController : MonoBehaviour
 		if(heroEffect.EvadeChance > 0 && rand < heroEffect.EvadeChance)
 		{
 			heroEffect.ShieldBreak();
-			if(PhaseController.Instance.CurrentGamePhase != GamePhase.BATTLE){
+			if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY){
 				VisualizationController.Instance.ShowIgnoredHUD();
 			}else{
 				VisualizationController.Instance.ShowEvadeHUD();
@@ -656,7 +655,7 @@ public class HeroController : MonoBehaviour
 				{
 					if(heroEffect.IsSelfExplosion)
 					{
-						if(PhaseController.Instance.CurrentGamePhase != GamePhase.BATTLE ||
+						if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY ||
 						   Instance.HeroEffect.IsExplosion)
 						{
 							VisualizationController.Instance.ShowIgnoredHUD();
@@ -1140,7 +1139,7 @@ public class HeroController : MonoBehaviour
 	{
 		// Teleport needs the battle phase and enough money to cover the cost on top of what was
 		// spent this run. A cost of int.MaxValue means teleport is unavailable.
-		if(PhaseController.Instance.CurrentGamePhase == GamePhase.BATTLE &&
+		if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY &&
 			ModelManager.Instance.UserDataStorage.Money >=
 			ScoreController.Instance.MoneyForTeleport + ScoreController.Instance.ScoreModel.MoneyUse &&
 			ScoreController.Instance.MoneyForTeleport != int.MaxValue)

@@ -551,7 +551,7 @@ public class HeroEffect : MonoBehaviour
     /// </summary>
     private void IgnoredScore()
     {
-        if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME)
+        if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
         {
             ScoreController.Instance.AddScore(100, true);
         }
@@ -659,7 +659,7 @@ public class HeroEffect : MonoBehaviour
     {
         Init();
         IgnoredScore();
-        if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME)
+        if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
         {
             return;
         }
@@ -719,7 +719,7 @@ public class HeroEffect : MonoBehaviour
     public void ProcessBlitzAcceleration()
     {
         Init();
-        if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME)
+        if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
         {
             return;
         }
@@ -743,7 +743,7 @@ public class HeroEffect : MonoBehaviour
         Init();
         IgnoredScore();
         // While the store magnet is on, the pickup magnet is ignored. Its timer is never started.
-        if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME
+        if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY
             || isStoreMagnet == true)
         {
             return;
@@ -812,7 +812,7 @@ public class HeroEffect : MonoBehaviour
     public void ProcessResurrection(bool isBoosterResurrection)
     {
         Init();
-        if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME
+        if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY
             && PhaseController.Instance.CurrentGamePhase != GamePhase.TELEPORT)
         {
             return;
@@ -912,7 +912,7 @@ public class HeroEffect : MonoBehaviour
     public void ApplyHeroGlobalSettings(ObjectActor actorPossesingWeapons)
     {
         Init();
-        if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME
+        if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY
             && PhaseController.Instance.CurrentGamePhase != GamePhase.TELEPORT)
         {
             return;
@@ -1160,7 +1160,7 @@ public class HeroEffect : MonoBehaviour
         Init();
         IgnoredScore();
 
-        if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME)
+        if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
         {
             return;
         }
@@ -1195,7 +1195,7 @@ public class HeroEffect : MonoBehaviour
         Init();
         IgnoredScore();
 
-        if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME)
+        if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
         {
             return;
         }
@@ -1229,7 +1229,7 @@ public class HeroEffect : MonoBehaviour
     {
         Init();
         IgnoredScore();
-        if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME)
+        if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
         {
             return;
         }
@@ -1269,7 +1269,7 @@ public class HeroEffect : MonoBehaviour
     public void ProcessTime()
     {
         Init();
-        if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME)
+        if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
         {
             return;
         }
@@ -1282,7 +1282,7 @@ public class HeroEffect : MonoBehaviour
     public void ProcessStoreMagnet()
     {
         Init();
-        if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME)
+        if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
         {
             return;
         }
@@ -1309,7 +1309,7 @@ public class HeroEffect : MonoBehaviour
     public void ProcessShield()
     {
         Init();
-        if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME)
+        if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
         {
             return;
         }
@@ -1340,7 +1340,7 @@ public class HeroEffect : MonoBehaviour
     public void ProcessRubyPlus()
     {
         Init();
-        if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME)
+        if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
         {
             return;
         }
@@ -1358,7 +1358,7 @@ public class HeroEffect : MonoBehaviour
     public void ProcessLightning()
     {
         Init();
-        if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME)
+        if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
         {
             return;
         }
@@ -1391,7 +1391,7 @@ public class HeroEffect : MonoBehaviour
     public void ProcessExplosion()
     {
         Init();
-        if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME)
+        if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
         {
             return;
         }
@@ -1423,7 +1423,7 @@ public class HeroEffect : MonoBehaviour
     public void ProcessChangedPosition()
     {
         Init();
-        if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME)
+        if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
         {
             return;
         }

@@ -84,7 +84,7 @@ public class InputController : MonoBehaviour
 	void Update () 
 	{
 		// 入力を受け付けるのは、テレポートとプレイ中
-		if(PhaseController.Instance.CurrentGamePhase == GamePhase.TELEPORT || PhaseController.Instance.CurrentGamePhase == GamePhase.PLAYING)	
+		if(PhaseController.Instance.CurrentGamePhase == GamePhase.TELEPORT || PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY)	
 		{
 			this.CheckKeyboardInput();
 			
@@ -100,7 +100,7 @@ public class InputController : MonoBehaviour
 		yield return new WaitForSeconds(0.5f);
 
 		// 画面右側で押し続けているタッチを認識
-		if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAYING)
+		if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY)
 		{
 			foreach (Touch touch in Input.touches)
 			{
@@ -250,7 +250,7 @@ public class InputController : MonoBehaviour
 		if(ModelManager.Instance.SettingStorage.StoryModeActive && ModelManager.Instance.StoryStorage.IsActiveRestrictionType(IngameRestrictionType.Attack)) return;
 
 		if(PhaseController.Instance.CurrentGamePhase == GamePhase.TELEPORT || 
-			PhaseController.Instance.CurrentGamePhase == GamePhase.PLAYING)
+			PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY)
 		{
 			// 攻撃が可能な場合
 			if(this.PossibleInput == IngameInputCondition.ALL || this.PossibleInput == IngameInputCondition.ATTACK)
@@ -272,7 +272,7 @@ public class InputController : MonoBehaviour
 		if(ModelManager.Instance.SettingStorage.StoryModeActive && ModelManager.Instance.StoryStorage.IsActiveRestrictionType(IngameRestrictionType.Jump)) return;
 
 		if(PhaseController.Instance.CurrentGamePhase == GamePhase.TELEPORT || 
-			PhaseController.Instance.CurrentGamePhase == GamePhase.PLAYING)
+			PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY)
 		{
 			// ジャンプが可能な場合
 			if(this.PossibleInput == IngameInputCondition.ALL || this.PossibleInput == IngameInputCondition.JUMP)
@@ -293,7 +293,7 @@ public class InputController : MonoBehaviour
 		if(ModelManager.Instance.SettingStorage.StoryModeActive && ModelManager.Instance.StoryStorage.IsActiveRestrictionType(IngameRestrictionType.Jump)) return;
 
 		if(PhaseController.Instance.CurrentGamePhase == GamePhase.TELEPORT || 
-			PhaseController.Instance.CurrentGamePhase == GamePhase.PLAYING)
+			PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY)
 		{
 			// ジャンプが可能な場合
 			if(this.PossibleInput == IngameInputCondition.ALL || this.PossibleInput == IngameInputCondition.JUMP)
@@ -308,7 +308,7 @@ public class InputController : MonoBehaviour
 	private void CallBerserk()
 	{
 		// プレイ中で全入力が可能な場合のみ狂乱可
-		if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAYING &&  this.PossibleInput == IngameInputCondition.ALL)
+		if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY &&  this.PossibleInput == IngameInputCondition.ALL)
 		{
 			TutorialController.Instance.IsOutConditionInputMet = true;
 

@@ -140,7 +140,7 @@ public class ObjectBillboard : MonoBehaviour
             Vector3 comp = directionToLookAt - (Vector3.Dot(directionToLookAt, transform.up) * transform.up);
             transform.LookAt(transform.position + comp, transform.up);
         }
-        else if (axisMode == BillboardAxis.XYZ)
+        else if (axisMode == BillboardAxis.SCREEN_ALIGHNED)
         {
             // Using the camera's up keeps the billboard's roll matched to the camera.
             transform.LookAt(transform.position + directionToLookAt, cameraToConsider.transform.rotation * Vector3.up);

@@ -262,12 +262,12 @@ public class ObjectBoneSystem : MonoBehaviour
 				}
 			}
 			
-			Texture loadedTexture = ResourceManager.Instance.LoadSkinResource(skinName);
+			Texture loadedTexture = ResourceManager.Instance.LoadSkinResource(skinName, false);
 			if (loadedTexture != null)
 			{
 				// The original atlas falls back to a default texture, so a skin that has loaded
 				// always has a texture to swap with.
-				Texture originalTexture = ResourceManager.Instance.LoadSkinResource(originalAtlasName, useDefaultInstead:true);
+				Texture originalTexture = ResourceManager.Instance.LoadSkinResource(originalAtlasName, loadFromLocal:true);
 				boneRenderer.AddReplaceTexture(originalTexture, loadedTexture);
 			}
 		}

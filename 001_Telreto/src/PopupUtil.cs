@@ -4,8 +4,6 @@ using UnityEngine;
 using Telreto.FxR;
 using Telreto.FxR.Api;
 using Telreto.FxR.GUI;
-using Telreto.FxR.Api.Response;
-using Telreto.FxR.Json.SendJson;
 
 /// <summary>
 /// Opens popups by prefab path with localized text. Every text-key overload reads

@@ -247,7 +247,7 @@ public class ScoreController : MonoBehaviour {
 		}
 		
 		string json = ResourceManager.Instance.LoadDataTextResource(storage, ModelManager.Instance.SettingStorage.IsUsingOverrideTileData);
-		Hashtable table = Telreto.MiniJSON.jsonDecode(json) as Hashtable;
+		Hashtable table = MiniJSON.jsonDecode(json) as Hashtable;
 		
 		foreach(DictionaryEntry pair in table) {
 			string key = pair.Key as string;
@@ -272,7 +272,7 @@ public class ScoreController : MonoBehaviour {
 	private void LoadTeleportPriceData() {
 		
 		string json = ResourceManager.Instance.LoadDataTextResource("Teleport.json", false);
-		Hashtable table = Telreto.MiniJSON.jsonDecode(json) as Hashtable;
+		Hashtable table = MiniJSON.jsonDecode(json) as Hashtable;
 		
 		ArrayList array = table["Price"] as ArrayList;
 		foreach(var item in array) {
@@ -327,7 +327,7 @@ public class ScoreController : MonoBehaviour {
 		if(ModelManager.Instance.SettingStorage.hellModeActive || ModelManager.Instance.SettingStorage.BlitzModeActive || !this.IsStageCleared || ModelManager.Instance.SettingStorage.StoryModeActive) {
 			this.AddDistance(TileController.Instance.TileResultSpeed*Time.deltaTime / 2.0f);
 			this.AddTime(Time.deltaTime);
-			if(PhaseController.Instance.CurrentGamePhase == GamePhase.IN_GAME)
+			if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY)
 				stagePlayTime += Time.deltaTime;
 		}
 		else {
@@ -356,7 +356,7 @@ public class ScoreController : MonoBehaviour {
 		this.Init();
 		
 		// Combos count only in game or during the final berserk.
-		if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME && PhaseController.Instance.IsInFinalBerserk == false) return;
+		if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY && PhaseController.Instance.IsInFinalBerserk == false) return;
 		
 		this.scoreModel.Combo ++;
 		this.scoreModel.MaxCombo = Mathf.Max(this.scoreModel.Combo, this.scoreModel.MaxCombo);
@@ -392,7 +392,7 @@ public class ScoreController : MonoBehaviour {
 	public void AddGold(int amount) {
 		this.Init();
 		
-		if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME &&
+		if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY &&
 			PhaseController.Instance.CurrentGamePhase != GamePhase.TELEPORT && 
 			PhaseController.Instance.IsInFinalBerserk == false) return;
 		
@@ -409,7 +409,7 @@ public class ScoreController : MonoBehaviour {
 	public void AddDistance(float amount) {
 		this.Init();
 		
-		if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME && PhaseController.Instance.IsInFinalBerserk == false) return;
+		if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY && PhaseController.Instance.IsInFinalBerserk == false) return;
 		
 		this.scoreModel.Distance += amount;
 		
@@ -419,7 +419,7 @@ public class ScoreController : MonoBehaviour {
 	public void AddTime(float deltaTime) {
 		this.Init();
 		
-		if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME) return;
+		if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY) return;
 		
 		// During the final berserk, negative deltas (time refunds) are ignored.
 		if(PhaseController.Instance.IsInFinalBerserk && deltaTime < 0) return;
@@ -427,7 +427,7 @@ public class ScoreController : MonoBehaviour {
 		if (ModelManager.Instance.SettingStorage.hellModeActive) {
 			// The first tick in hell mode starts the gauge phase; time then stays frozen until
 			// that phase ends.
-			if (HellModeController.Instance.StartPhase == HellModeController.HellModeStartPhase.NONE) {
+			if (HellModeController.Instance.StartPhase == HellModeController.HellModeStartPhase.READY) {
 				HellModeController.Instance.StartPhase = HellModeController.HellModeStartPhase.GAUGE_UPDATE;
 				VisualizationController.Instance.SetGaugeUpdateProgress(2.0f);
 			}
@@ -456,7 +456,7 @@ public class ScoreController : MonoBehaviour {
 	public void AddScore(int amount, bool isBouns) {
 		this.Init();
 		
-		if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME &&
+		if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY &&
 			PhaseController.Instance.CurrentGamePhase != GamePhase.TELEPORT && 
 			PhaseController.Instance.IsInFinalBerserk == false) return;
 		
@@ -496,7 +496,7 @@ public class ScoreController : MonoBehaviour {
 	public void AddGivenDamage(int amount) {
 		this.Init();
 		
-		if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME && PhaseController.Instance.IsInFinalBerserk == false) return;
+		if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY && PhaseController.Instance.IsInFinalBerserk == false) return;
 		
 		this.scoreModel.DamageGiven += amount;
 	}

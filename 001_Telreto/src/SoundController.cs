@@ -139,7 +139,7 @@ public class SoundController : MonoBehaviour {
 			if(!ModelManager.Instance.SettingStorage.EffectSound) return;
 			
 			// Outside play, only effects listed in soundToPlayEvenSceneLoad are allowed.
-			if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME && PhaseController.Instance.IsInFinalBerserk == false && soundToPlayEvenSceneLoad.Contains(target.name) == false) return;
+			if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY && PhaseController.Instance.IsInFinalBerserk == false && soundToPlayEvenSceneLoad.Contains(target.name) == false) return;
 			
 			this.StartCoroutine(this.PlayEffectAfterCoroutine(target, target.time));
 		}
@@ -168,7 +168,7 @@ public class SoundController : MonoBehaviour {
 			
 			if(!ModelManager.Instance.SettingStorage.EffectSound) return;
 			
-			if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME && PhaseController.Instance.IsInFinalBerserk == false) return;
+			if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY && PhaseController.Instance.IsInFinalBerserk == false) return;
 			
 			
 			

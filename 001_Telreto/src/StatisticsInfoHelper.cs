@@ -300,7 +300,7 @@ public class StatisticsInfoHelper
         return new KeyValuePair<string, string>(nameKey, nameValue);
     }
 
-    public static Dictionary<string, string> DictionaryFactory(KeyValuePair<string,string>[] pairs)
+    public static Dictionary<string, string> DictionaryFactory(params KeyValuePair<string,string>[] pairs)
     {
         Dictionary<string, string> returnDict = new Dictionary<string, string>();
 

@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 
 using UnityEngine;
 using Telreto.FxR;
-using Telreto.FxR.Pattern;
 
 /// <summary>
 /// Forwards statistics calls to the binding made in Start; before Start, or with no binding, the

@@ -140,7 +140,7 @@ public class TileGroupSelector : MonoBehaviour
     /// Hard and blitz share "StartHardCore". "Start" is used only when no mode flag is set.
     /// </summary>
     void ApplySettings() {
-        Hashtable settingsTable = Telreto.MiniJSON.jsonDecode(settings) as Hashtable;
+        Hashtable settingsTable = MiniJSON.jsonDecode(settings) as Hashtable;
        
         string startSettingName = "Start";
         if (ModelManager.Instance.SettingStorage.hellModeActive) {
@@ -231,8 +231,8 @@ public class TileGroupSelector : MonoBehaviour
     /// entries. JSON numbers decode as double, which is why each is cast to double and then to int.
     /// </summary>
     void LoadStageData (string tileGroupsJson, string tileConnectionsJson) {
-        Hashtable tileGroupsTable = Telreto.MiniJSON.jsonDecode(tileGroupsJson) as Hashtable;
-        ArrayList tileConnectionArrayList = Telreto.MiniJSON.jsonDecode(tileConnectionsJson) as ArrayList;
+        Hashtable tileGroupsTable = MiniJSON.jsonDecode(tileGroupsJson) as Hashtable;
+        ArrayList tileConnectionArrayList = MiniJSON.jsonDecode(tileConnectionsJson) as ArrayList;
 
         foreach (object tileConnectionObj in tileConnectionArrayList) {
             Hashtable tileConnectionTable = tileConnectionObj as Hashtable;

@@ -174,7 +174,7 @@ public class UIListLazy : MonoBehaviour {
     /// panelPos plus the clip centre stays constant, so the window holds still and only the content
     /// scrolls.
     /// </summary>
-    public void SetVisibleIdx(int idx, Alignment alignment) {
+    public void SetVisibleIdx(int idx, Alignment alignment = Alignment.Front) {
         if (_arrangement == ArrangementEnum.Horizontal) {
             var range = _listPanel.clipRange;
             var panelPos = _listPanel.transform.localPosition;

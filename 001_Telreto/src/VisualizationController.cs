@@ -144,7 +144,7 @@ public class VisualizationController : MonoBehaviour
     [SerializeField]
     private EasyFontIntCache distanceLabel;
     [SerializeField]
-    private TextIntCache teleportPriceLabel;
+    private EasyFontIntCache teleportPriceLabel;
     [SerializeField]
     private EasyFontTextMesh teleportButtonLabel;
     [SerializeField]
@@ -810,7 +810,7 @@ public class VisualizationController : MonoBehaviour
     {
         if (itemView != null)
         {
-            itemView.SetGameOver(false);
+            itemView.SetGameOver(false, 0f);
         }
 
         if (shadeSpriteEnd != null)

@@ -138,7 +138,7 @@ public class FeverManager : MonoBehaviour {
 
 	//send to server to get FeverData (by api)
 	//check elapsed time, to avoid too many api request
-	public void RequestFeverData(Action successAction, ApiManager.OnFailed failedAction)
+	public void RequestFeverData(Action successAction, ApiManager.OnFailed failedAction = null)
 	{
         if(_lastRequest + MinRequestIntervalSec > Time.realtimeSinceStartup) {
             broadcastFeverUIRefresh();
@@ -154,7 +154,7 @@ public class FeverManager : MonoBehaviour {
         ForceRequestFeverData(successAction, failedAction);
 	}
 
-	public void ForceRequestFeverData(Action successAction, ApiManager.OnFailed failedAction)
+	public void ForceRequestFeverData(Action successAction, ApiManager.OnFailed failedAction = null)
 	{
         if(SceneLoadManager.Instance.IsInGameLoaded)
         {

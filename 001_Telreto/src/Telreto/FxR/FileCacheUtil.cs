@@ -2,7 +2,6 @@ using System.IO;
 using System.Text;
 using UnityEngine;
 using System.Collections;
-using MiniJSON;
 
 namespace Telreto.FxR
 {

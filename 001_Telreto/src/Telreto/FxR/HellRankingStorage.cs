@@ -5,7 +5,6 @@ using Telreto.FxR.Api;
 using Telreto.FxR.Common;
 using Telreto.FxR.Cache;
 using Telreto.FxR.GUI;
-using Telreto.FxR.GUI.Controller;
 
 using UnityEngine;
 

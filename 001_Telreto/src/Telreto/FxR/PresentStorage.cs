@@ -205,7 +205,7 @@ namespace Telreto.FxR
                 int num = 0;
                 for (int i = 0; i < this.presents.Count; i++)
                 {
-                    if (((this.presents[i].AwardType != AwardTypeEnum.Curr) && (this.presents[i].AwardType != AwardTypeEnum.Text)) && (this.presents[i].AwardType != AwardTypeEnum.yg_win_13_ticket))
+                    if (((this.presents[i].AwardType != AwardTypeEnum.Image) && (this.presents[i].AwardType != AwardTypeEnum.Text)) && (this.presents[i].AwardType != AwardTypeEnum.yg_win_13_ticket))
                     {
                         num++;
                     }
@@ -224,7 +224,7 @@ namespace Telreto.FxR
                 int num = 0;
                 for (int i = 0; i < this.presents.Count; i++)
                 {
-                    if ((((this.presents[i].AwardType != AwardTypeEnum.Curr) && (this.presents[i].AwardType != AwardTypeEnum.Text)) && (this.presents[i].AwardType != AwardTypeEnum.yg_win_13_ticket)) && (this.presents[i].AwardType != AwardTypeEnum.Ap))
+                    if ((((this.presents[i].AwardType != AwardTypeEnum.Image) && (this.presents[i].AwardType != AwardTypeEnum.Text)) && (this.presents[i].AwardType != AwardTypeEnum.yg_win_13_ticket)) && (this.presents[i].AwardType != AwardTypeEnum.Ap))
                     {
                         num++;
                     }

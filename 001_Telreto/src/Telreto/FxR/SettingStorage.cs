@@ -6,7 +6,6 @@ using System.Linq;
 using System.Security.Cryptography;
 
 using UnityEngine;
-using UnityEngine.Scripting;
 using Telreto.FxR.Util;
 
 namespace Telreto.FxR

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Telreto.FxR.GUI;
-using Telreto.FxR.GUI.Element;
 
 namespace Telreto.FxR
 {

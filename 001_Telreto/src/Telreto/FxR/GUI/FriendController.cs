@@ -177,7 +177,7 @@ namespace Telreto.FxR.GUI
         {
             inviteFriendIds.Clear();
             
-            if ((Telreto.FxR.GUI.ModelManager.Instance.FriendsStorage != null))
+            if ((Telreto.FxR.ModelManager.Instance.FriendsStorage != null))
             {
                 FriendsStorage storage = ModelManager.Instance.FriendsStorage;
                 List<FriendModel> list = storage.KakaoOnlyFriends;
@@ -197,7 +197,7 @@ namespace Telreto.FxR.GUI
             gameFriendIds.Clear();
             askFriendIds.Clear();
 
-            if (Telreto.FxR.GUI.ModelManager.Instance.FriendsStorage != null)
+            if (Telreto.FxR.ModelManager.Instance.FriendsStorage != null)
             {
                 FriendsStorage friendStorage = ModelManager.Instance.FriendsStorage;
                 gameFriendIds.AddRange(friendStorage.GameFriendIds);

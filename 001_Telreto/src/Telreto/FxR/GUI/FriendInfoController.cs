@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Telreto.FxR.Api;
-using Telreto.FxR.GUI.Element;
 
 namespace Telreto.FxR.GUI
 {

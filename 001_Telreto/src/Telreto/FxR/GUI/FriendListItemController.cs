@@ -224,18 +224,18 @@ namespace Telreto.FxR.GUI
 
         private void OnUserWantsInvite()
         {
-            if (Telreto.FxR.GUI.ModelManager.Instance.PresentStorage != null && this.friendModelToUse != null)
+            if (Telreto.FxR.ModelManager.Instance.PresentStorage != null && this.friendModelToUse != null)
             {
                 // An invite is sent only while Present_count is below Max_present. When the count
                 // has reached the limit, the box-full alert is shown and nothing is sent.
-                if (Telreto.FxR.GUI.ModelManager.Instance.PresentStorage.Present_count < Telreto.FxR.GUI.ModelManager.Instance.PresentStorage.Max_present)
+                if (Telreto.FxR.ModelManager.Instance.PresentStorage.Present_count < Telreto.FxR.ModelManager.Instance.PresentStorage.Max_present)
                 {
-                    PopupUtil.ShowLoadingOverlayPopupText(string.Format(Telreto.FxR.GUI.TextManager.Instance["Invite.TryInvite"], this.friendModelToUse.Name));
+                    PopupUtil.ShowLoadingOverlayPopupText(string.Format(Telreto.FxR.TextManager.Instance["Invite.TryInvite"], this.friendModelToUse.Name));
 
                     // The messenger message goes out first. The game server's invite API is called
                     // only from the success callback.
                     KakaoManager.Instance.SendKakaoMessage(this.friendModelToUse.UserIdForKakao, null
-                        , Telreto.FxR.GUI.TextManager.Instance["Invite.InviteMessage"], null, OnKakaoInviteSucceed, OnKakaoInviteFailed);
+                        , Telreto.FxR.TextManager.Instance["Invite.InviteMessage"], null, OnKakaoInviteSucceed, OnKakaoInviteFailed);
                 }
                 else
                 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using Telreto.FxR.Const;
 
 namespace Telreto.FxR.GUI
 {
@@ -258,7 +257,7 @@ namespace Telreto.FxR.GUI
          * 
          * pathにはResourceのOutGameフォルダからの標準パスを記述する
          * */
-		public void OpenEntityPage(string path, EntityMetaData metaData)
+		public void OpenEntityPage(string path, EntityMetaData metaData = null)
 		{
 			this.Init();
 
@@ -299,7 +298,7 @@ namespace Telreto.FxR.GUI
          * 
          * pathにはResourceのOutGameフォルダからの標準パスを記述する
          * */
-		public GameObject OpenEntityPopup(string path, EntityMetaData metaData)
+		public GameObject OpenEntityPopup(string path, EntityMetaData metaData = null)
 		{
 			return this.OpenEntityPopup(path, metaData, false);
 		}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Telreto.Scripts.Restructuring;
 
 namespace Telreto.FxR.GUI
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Telreto.Scripts.Restructuring;
 
 namespace Telreto.FxR.GUI
 {

@@ -1,10 +1,8 @@
 using UnityEngine;
-using Telreto.Common;
 using Telreto.FxR.Api;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using Telreto.FxR.Api.Datasource;
 
 namespace Telreto.FxR.GUI
 {

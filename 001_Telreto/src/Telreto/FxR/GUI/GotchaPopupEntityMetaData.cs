@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Telreto.Common;
 
 namespace Telreto.FxR.GUI
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Telreto.FxR.Api.Datasource;
 
 
 namespace Telreto.FxR.GUI

@@ -24,7 +24,7 @@ namespace Telreto.FxR.GUI
 
             selectView = this.view as GotchaSelectView;
 
-            MemoryKeyValueCache cache = ApiManager.Instance.Cache;
+            Common.MemoryKeyValueCache cache = ApiManager.Instance.Cache;
 
             if (selectView != null)
             {

@@ -1,4 +1,3 @@
-using Sorters;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Telreto.FxR.Data;
 
 namespace Telreto.FxR.GUI
 {

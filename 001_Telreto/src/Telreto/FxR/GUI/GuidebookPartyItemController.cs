@@ -3,8 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using CKTV;
-using Sorters;
+using static Telreto.FxR.Sorters;
 using Telreto.FxR.Api;
 
 namespace Telreto.FxR.GUI

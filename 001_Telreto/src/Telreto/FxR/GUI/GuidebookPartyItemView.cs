@@ -1,4 +1,3 @@
-using Telreto.FxR.Data;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

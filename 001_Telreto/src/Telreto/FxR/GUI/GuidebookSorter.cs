@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine;
 using Telreto.FxR;
 using Telreto.FxR.GUI;
-using Telreto.FxR.Audio;
 using System.Collections.Generic;
 using Hashtable = System.Collections.Hashtable;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Telreto.FxR.Data;
 
 namespace Telreto.FxR.GUI
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 
-using Telreto.FxR.Data;
 using Telreto.FxR.Util;
 
 namespace Telreto.FxR.GUI

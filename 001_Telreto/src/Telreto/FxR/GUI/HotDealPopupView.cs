@@ -6,7 +6,6 @@ using UnityEngine;
 using Telreto.FxR.GUI;
 using Telreto.FxR.Util;
 
-using Telreto.FxR.Data;
 
 namespace Telreto.FxR.GUI
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Telreto.FxR;
 using Telreto.FxR.GUI;
-using Telreto.FxR.Audio;
 using Telreto.FxR.Api;
 
 namespace Telreto.FxR.GUI

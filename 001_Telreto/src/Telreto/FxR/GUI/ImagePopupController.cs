@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Telreto.FxR;
 using Telreto.FxR.GUI;
-using Telreto.FxR.Audio;
 using Telreto.FxR.Api;
 
 namespace Telreto.FxR.GUI

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Telreto.FxR.Api;
-using Telreto.FxR.GUI.Custom;
 
 
 namespace Telreto.FxR.GUI
@@ -586,7 +585,6 @@ namespace Telreto.FxR.GUI
 				return "character";
 			case InventoryStorage.EquipType.Weapon:
 				return "weapon";
-			case InventoryStorage.EquipType.Item:
 			default:
 				return null;
 			}

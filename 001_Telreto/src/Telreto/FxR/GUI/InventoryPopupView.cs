@@ -1,5 +1,4 @@
 using Holoville.HOTween;
-using Holoville.HOTween.Plugins;
 using Telreto.FxR.GUI;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System.Collections;
 using Telreto.FxR.Api;
 using Telreto.FxR.Common;
-using Telreto.FxR.Model;
 using UnityEngine;
 
 namespace Telreto.FxR.GUI

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Telreto.FxR.Entity;
 using Telreto.FxR.Util;
 
 namespace Telreto.FxR.GUI

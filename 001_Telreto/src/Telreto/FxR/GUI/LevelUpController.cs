@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using TelretoX;
 using Telreto.FxR.Api;
 
 namespace Telreto.FxR.GUI

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TelretoX;
 
 namespace Telreto.FxR.GUI
 {

@@ -5,7 +5,7 @@ using Telreto.FxR.GUI;
 namespace Telreto.FxR.GUI
 {
     using UnityEngine;
-    using Sorters;
+    using static Sorters;
 
     /// <summary>アイテムリストオーバーレイパネルコントローラ.</summary>
     public class ListOverlayPanelController : ControllerBase

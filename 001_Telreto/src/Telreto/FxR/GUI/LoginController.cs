@@ -8,11 +8,8 @@ using UnityEngine;
 using AdFresca;
 using Telreto.FxR.Api;
 using Telreto.FxR.Common;
-using Telreto.FxR.InGame.Rendering;
 using Telreto.FxR.Util;
-using Telreto.FxR.Tutorial;
 using Telreto.FxR.Locale;
-using Telreto.FxR.Data;
 using Telreto.HttpUtil;
 
 

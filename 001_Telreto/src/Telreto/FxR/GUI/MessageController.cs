@@ -136,7 +136,7 @@ namespace Telreto.FxR.GUI
                     // back on each add.
                     allPresent[key] = (int.Parse(allPresent[key]) + present.Amount).ToString();
                 }
-                else if(present.AwardType != AwardTypeEnum.Heart &&
+                else if(present.AwardType != AwardTypeEnum.Image &&
                     present.AwardType != AwardTypeEnum.Text &&
                     present.AwardType != AwardTypeEnum.yg_win_13_ticket)
                 {

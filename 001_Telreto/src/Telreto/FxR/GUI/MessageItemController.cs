@@ -74,7 +74,7 @@ namespace Telreto.FxR.GUI
 			if (presentToUse != null) {
 				// Gifts with a payload are claimed directly; Text and ImageText gifts only fetch
 				// their detail, which does not claim them.
-				if (presentToUse.AwardType != AwardTypeEnum.Text && presentToUse.AwardType != AwardTypeEnum.ImageText) {
+				if (presentToUse.AwardType != AwardTypeEnum.Text && presentToUse.AwardType != AwardTypeEnum.Image) {
 					ReceivePresent (presentToUse, true);
 				} 
 				else {
@@ -121,7 +121,7 @@ namespace Telreto.FxR.GUI
 								OpenURLUtil.OpenURL(presentDetail["link"] as string);
 							}} );
 						break;
-					case AwardTypeEnum.ImageText :
+					case AwardTypeEnum.Image :
 							PopupUtil.ShowImagePopup(presentDetail["url_or_text"] as string, presentDetail["link"]as string );
 						break;	
 					}

@@ -102,7 +102,7 @@ namespace Telreto.FxR.GUI
 			if (presentToUse != null)
 			{
 				string friendName = string.Empty;
-				if (presentToUse.SenderType == PresentSenderTypeEnum.Friend)
+				if (presentToUse.SenderType == PresentModel.SenderTypeEnum.Friend)
 				{
 					FriendModel friend = ModelManager.Instance.FriendsStorage[presentToUse.Sender];
 					if (friend != null)

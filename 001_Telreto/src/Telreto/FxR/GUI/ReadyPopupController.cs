@@ -1,4 +1,3 @@
-using EasyMotion2D.Storybook;
 using Telreto.FxR.Api;
 using Telreto.FxR.Common;
 using System;

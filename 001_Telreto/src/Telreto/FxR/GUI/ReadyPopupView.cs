@@ -440,7 +440,7 @@ namespace Telreto.FxR.GUI
 			{
 				spriteName = ModelManager.Instance.UserDataStorage.CrystalType;
 			}
-			else if(type == ShopStorage.PriceType.Ruby)
+			else if(type == ShopStorage.PriceType.Money)
 				spriteName = "common_ruby";
 			
 			priceType.spriteName = spriteName;
@@ -597,7 +597,7 @@ namespace Telreto.FxR.GUI
 		public void SetPartyInfo(string partyType, int activecount)
 		{
 			List<SlotModel> slotList = ModelManager.Instance.InventoryStorage.SlotList;
-			List<HeroModel> heroList = ModelManager.Instance.PartyStorage.GetPartyList();
+			ModelManager.Instance.PartyStorage.GetPartyList();
 			Dictionary<string, PartyStorage.PartyModel> partyBonusDictionary = ModelManager.Instance.PartyStorage.PartyBonusDictionary;
 			this.partyType = partyType;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Telreto.FxR.Api;
 using Telreto.FxR.Util;
 using Telreto.FxR.Common;
-using Telreto.Plugins.EasyMotion2D.Extensions;
 
 
 namespace Telreto.FxR.GUI

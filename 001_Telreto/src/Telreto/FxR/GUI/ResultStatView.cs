@@ -6,10 +6,7 @@ using UnityEngine;
 using System.Collections;
 
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 
-using Telreto.FxR.Unlockable;
-using Telreto.FxR.StoryMode.Scene;
 using Telreto.FxR.Util;
 
 namespace Telreto.FxR.GUI

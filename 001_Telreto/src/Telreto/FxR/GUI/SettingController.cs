@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using Telreto.Plugins.EasyMotion2D.Extensions;
 using Telreto.HttpUtil;
 using Telreto.FxR.Api;
 using Telreto.FxR.Util;

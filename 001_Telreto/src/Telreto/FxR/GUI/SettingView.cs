@@ -177,7 +177,7 @@ namespace Telreto.FxR.GUI
         {
             GameObject buttonGameObject = GetButtonGameObject(settingName);
             // Only PUBLIC counts as on; every other privacy type shows as off.
-            bool isChecked = privacyType == UserDataStorage.PrivacyType.PUBLIC ? true : false;
+            bool isChecked = privacyType == UserDataStorage.PrivacyType.Everyone ? true : false;
 
             if (buttonGameObject != null)
             {

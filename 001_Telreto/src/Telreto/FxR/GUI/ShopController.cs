@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Telreto.FxR.Api;
-using Telreto.FxR.Network;
 using Telreto.FxR.GUI;
 
 namespace Telreto.FxR.GUI

@@ -4,10 +4,7 @@ using System;
 using System.Collections.Generic;
 using Telreto.FxR.Api;
 using Telreto.FxR.Util;
-using Telreto.Plugins.KakaoTalkInvitePlugin;
 using Telreto.Plugins.KakaoGameCenter;
-using Telreto.Plugins.ToastLibrary;
-using Telreto.Plugins.SocialLibrary;
 
 namespace Telreto.FxR.GUI {
 	public class ShopSlotController : ControllerBase {
@@ -93,7 +90,7 @@ namespace Telreto.FxR.GUI {
 			// The age check only covers real-money (cash) products and reruns PurchaseItem once it
 			// passes.
 			if (LocalizationManager.Instance.CheckShopAge () && product_type == "cash") {
-				CommonUtil.ShowPurchaseAgeCheckPopup(PurchaseItem);
+				CommonUtil.ShowPurchaseAgeCheckPopup(PurchaseItem, null);
 			} else {
 				PurchaseItem();
 			}
@@ -170,9 +167,7 @@ namespace Telreto.FxR.GUI {
 		{
 			switch (marketPurchasePhase)
 			{
-			case MarketPurchasePhase.Purchase:
-				break;
-			case MarketPurchasePhase.PurchaseError:
+			case MarketPurchasePhase.Store:
 				break;
 			}
 		}
@@ -308,7 +303,7 @@ namespace Telreto.FxR.GUI {
 		public static string Match(ShopStorage.PriceType what) {
 			if (what == ShopStorage.PriceType.Cash)
 				return "crystal";
-			else if (what == ShopStorage.PriceType.Gold)
+			else if (what == ShopStorage.PriceType.Money)
 				return "ruby";
 			else
 				return "real_money";

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Telreto.FxR.Api;
-using Telreto.FxR.Network;
 using System.Collections.Generic;
 
 namespace Telreto.FxR.GUI

@@ -51,7 +51,7 @@ namespace Telreto.FxR.GUI
                 {
                     priceType = ModelManager.Instance.UserDataStorage.CrystalType;
                 }
-                else if (productInfo.PriceType == ShopStorage.PriceType.Mileage)
+                else if (productInfo.PriceType == ShopStorage.PriceType.Money)
                 {
                     priceType = "common_ruby";
                 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Text.RegularExpressions;
-using GameDataEditor;
 
 namespace Telreto.FxR.GUI
 {
@@ -117,7 +116,7 @@ namespace Telreto.FxR.GUI
 		{
 			switch (type)
 			{
-				case StoryType.Normal:
+				case StoryType.DEFAULT:
 					limitObject.SetActive(false);
 					normalObject.SetActive(true);
 					break;
@@ -142,7 +141,7 @@ namespace Telreto.FxR.GUI
 				// sprite.
 				priceTypeString = ModelManager.Instance.UserDataStorage.CrystalType;
 			}
-			else if (type == ShopStorage.PriceType.Ruby)
+			else if (type == ShopStorage.PriceType.Money)
 			{
 				priceTypeString = "common_ruby";
 			}

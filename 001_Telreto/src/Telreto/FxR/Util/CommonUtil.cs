@@ -7,7 +7,6 @@ using Telreto.FxR.Locale;
 using Telreto.Plugins.KakaoGameCenter;
 using UnityEngine;
 using Telreto.FxR.Common;
-using Telreto.FxR.Mono;
 
 namespace Telreto.FxR.Util
 {

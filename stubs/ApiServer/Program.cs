@@ -1,0 +1,84 @@
+// Stand-in for the game's server: listens on 127.0.0.1 at the port given first on the command line and answers
+// every /api/<name> call with {"common":{"status":0},"data":...}, data being data/<name>.json ({} where there is none).
+// "{this_server}" in a data file becomes this server's own address (http://127.0.0.1:<port>).
+// The data folder is the second argument, or the copy of data/ beside the program.
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+
+namespace ApiServer
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			if (args.Length < 1)
+			{
+				Console.Error.WriteLine("usage: ApiServer <port> [data folder]");
+				return 1;
+			}
+			string dataFolder = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "data");
+			Start(int.Parse(args[0]), dataFolder);
+			Console.WriteLine("ApiServer on http://127.0.0.1:" + args[0] + "/ with data from " + dataFolder);
+			Thread.Sleep(Timeout.Infinite);
+			return 0;
+		}
+
+		/// <summary>
+		/// Starts listening and answers requests one at a time on a background thread until the listener is stopped.
+		/// </summary>
+		public static HttpListener Start(int port, string dataFolder)
+		{
+			HttpListener listener = new HttpListener();
+			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			listener.Start();
+			Thread thread = new Thread(() =>
+			{
+				while (listener.IsListening)
+				{
+					HttpListenerContext context;
+					try
+					{
+						context = listener.GetContext();
+					}
+					catch (Exception)
+					{
+						return;
+					}
+					Answer(context, dataFolder);
+				}
+			});
+			thread.IsBackground = true;
+			thread.Start();
+			return listener;
+		}
+
+		static void Answer(HttpListenerContext context, string dataFolder)
+		{
+			string path = context.Request.Url.AbsolutePath;
+			string request;
+			using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+			{
+				request = reader.ReadToEnd();
+			}
+			int status = 404;
+			string answer = string.Empty;
+			if (path.StartsWith("/api/") && path.Length > "/api/".Length)
+			{
+				string file = Path.Combine(dataFolder, path.Substring("/api/".Length) + ".json");
+				string data = File.Exists(file) ? File.ReadAllText(file).Trim().Replace("{this_server}", "http://" + context.Request.Url.Authority) : "{}";
+				answer = "{\"common\":{\"status\":0},\"data\":" + data + "}";
+				status = 200;
+			}
+			Console.WriteLine(context.Request.HttpMethod + " " + path + " " + status + " " + request.Replace('\r', ' ').Replace('\n', ' '));
+			byte[] bytes = Encoding.UTF8.GetBytes(answer);
+			context.Response.StatusCode = status;
+			context.Response.ContentType = "application/json; charset=utf-8";
+			context.Response.ContentLength64 = bytes.Length;
+			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+			context.Response.Close();
+		}
+	}
+}

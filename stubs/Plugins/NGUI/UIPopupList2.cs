@@ -1,0 +1,50 @@
+// Stand-in for the game's NGUI drop-down list UIPopupList2: keeps the items and the selected index.
+// The click message unfolds or folds it (onDropdownClicked / onDropdownFolded); setting selection
+// picks an item, shows it on textLabel, folds the list and sends functionName to eventReceiver (or
+// its own object).
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIPopupList2 : MonoBehaviour
+{
+	public List<string> items = new List<string>();
+	public UILabel2 textLabel;
+	public GameObject eventReceiver;
+	public string functionName = "OnSelectionChange";
+	public Action onDropdownClicked;
+	public Action onDropdownFolded;
+
+	[SerializeField]
+	private int mSelectedId;
+
+	private bool isOpen;
+
+	public int selectedId
+	{
+		get { return mSelectedId; }
+	}
+
+	public string selection
+	{
+		get { return 0 <= mSelectedId && mSelectedId < items.Count ? items[mSelectedId] : null; }
+		set
+		{
+			int idx = items.IndexOf(value);
+			if (idx < 0) return;
+			mSelectedId = idx;
+			if (textLabel != null) textLabel.text = value;
+			if (isOpen) OnClick();
+			if (string.IsNullOrEmpty(functionName)) return;
+			GameObject receiver = eventReceiver != null ? eventReceiver : gameObject;
+			receiver.SendMessage(functionName, SendMessageOptions.DontRequireReceiver);
+		}
+	}
+
+	public void OnClick()
+	{
+		isOpen = !isOpen;
+		Action callback = isOpen ? onDropdownClicked : onDropdownFolded;
+		if (callback != null) callback();
+	}
+}

@@ -1,0 +1,129 @@
+// Stand-in for Unity's Resources, TextAsset and AssetBundle. Resources.Load reads files under the
+// Resources root folder: text files become TextAssets; views (GameObjects) come from LoadView.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+	public static class Resources
+	{
+		static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv" };
+		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+		/// <summary>
+		/// TELRETO_RESOURCES, else the first "Resources" folder found walking up from the current
+		/// directory, then from the program's folder.
+		/// </summary>
+		public static string Root
+		{
+			get
+			{
+				string root = Environment.GetEnvironmentVariable("TELRETO_RESOURCES");
+				if (!string.IsNullOrEmpty(root)) return Path.GetFullPath(root);
+				foreach (string start in new string[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+					for (DirectoryInfo directory = new DirectoryInfo(start); directory != null; directory = directory.Parent)
+					{
+						string candidate = Path.Combine(directory.FullName, "Resources");
+						if (Directory.Exists(candidate)) return candidate;
+					}
+				return Path.Combine(Directory.GetCurrentDirectory(), "Resources");
+			}
+		}
+
+		/// <summary>The asset at the path (without extension) under the root, or null. The same path gives the same object.</summary>
+		public static Object Load(string path)
+		{
+			Object asset;
+			if (loaded.TryGetValue(path, out asset) && !Object.IsNull(asset)) return asset;
+			string file = Path.Combine(Root, path);
+			asset = null;
+			foreach (string extension in textExtensions)
+				if (File.Exists(file + extension))
+				{
+					asset = new TextAsset(File.ReadAllBytes(file + extension));
+					break;
+				}
+			if ((object)asset == null) asset = LoadView(path);
+			if ((object)asset == null) return null;
+			asset.name = Path.GetFileName(path);
+			loaded[path] = asset;
+			return asset;
+		}
+
+		/// <summary>
+		/// The one place where a view (a GameObject asset, as a prefab holds one) is to be read from the
+		/// files under the root. A view is built from Resources.NewAssetObject and its children. None yet.
+		/// </summary>
+		static Object LoadView(string path)
+		{
+			return null;
+		}
+
+		/// <summary>A GameObject outside the scene, as a loaded prefab: no Awake/Update, not found by Find; Instantiate makes a live copy.</summary>
+		public static GameObject NewAssetObject(string name) { return new GameObject(name, true); }
+
+		public static Object Load(string path, Type type)
+		{
+			Object asset = Load(path);
+			return type.IsInstanceOfType(asset) ? asset : null;
+		}
+
+		/// <summary>Every asset directly in the folder.</summary>
+		public static Object[] LoadAll(string path)
+		{
+			List<Object> assets = new List<Object>();
+			string folder = Path.Combine(Root, path);
+			if (!Directory.Exists(folder)) return assets.ToArray();
+			List<string> names = new List<string>();
+			foreach (string file in Directory.GetFiles(folder))
+			{
+				string name = Path.GetFileNameWithoutExtension(file);
+				if (names.Contains(name)) continue;
+				names.Add(name);
+				Object asset = Load(path.TrimEnd('/') + "/" + name);
+				if ((object)asset != null) assets.Add(asset);
+			}
+			return assets.ToArray();
+		}
+
+		public static Object GetBuiltinResource(Type type, string path)
+		{
+			if (type != typeof(Font)) return null;
+			Font font = new Font();
+			font.name = path;
+			return font;
+		}
+
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			loaded.Clear();
+			AsyncOperation operation = new AsyncOperation();
+			operation.isDone = true;
+			return operation;
+		}
+
+		internal static void Reset() { loaded.Clear(); }
+	}
+
+	public class TextAsset : Object
+	{
+		readonly byte[] content;
+
+		internal TextAsset(byte[] content) { this.content = content; }
+
+		public TextAsset(string text) { content = Encoding.UTF8.GetBytes(text); }
+
+		/// <summary>The content read as UTF-8 (a byte order mark is dropped).</summary>
+		public string text { get { return new StreamReader(new MemoryStream(content), Encoding.UTF8, true).ReadToEnd(); } }
+
+		public override string ToString() { return text; }
+	}
+
+	/// <summary>A downloaded asset bundle: it holds nothing, so Load answers null.</summary>
+	public class AssetBundle : Object
+	{
+		public Object Load(string name) { return null; }
+	}
+}

@@ -1,0 +1,97 @@
+// Stand-in for Unity's WWW: an HTTP GET or POST over HttpClient, run on a task and polled through
+// isDone. The frame loop waits at the start of each frame for the requests in flight, so a request
+// made in one frame is done in the next.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public class WWW : IDisposable
+	{
+		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+		static readonly List<Task> inFlight = new List<Task>();
+
+		readonly Task task;
+		volatile bool done;
+		string errorText;
+		byte[] data = new byte[0];
+
+		public WWW(string url) : this(url, null, null) { }
+
+		/// <summary>POST when postData is given; the headers go on the request (Content-Type on the body).</summary>
+		public WWW(string url, byte[] postData, Hashtable headers)
+		{
+			this.url = url;
+			HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+			if (postData != null) request.Content = new ByteArrayContent(postData);
+			if (headers != null)
+				foreach (DictionaryEntry header in headers)
+				{
+					string name = header.Key.ToString(), value = header.Value == null ? "" : header.Value.ToString();
+					if (request.Content != null && name.StartsWith("Content-", StringComparison.OrdinalIgnoreCase))
+						request.Content.Headers.TryAddWithoutValidation(name, value);
+					else
+						request.Headers.TryAddWithoutValidation(name, value);
+				}
+			task = Task.Run(() => Send(request));
+			lock (inFlight) inFlight.Add(task);
+		}
+
+		async Task Send(HttpRequestMessage request)
+		{
+			try
+			{
+				using (HttpResponseMessage response = await client.SendAsync(request))
+				{
+					data = await response.Content.ReadAsByteArrayAsync();
+					if (!response.IsSuccessStatusCode) errorText = (int)response.StatusCode + " " + response.ReasonPhrase;
+				}
+			}
+			catch (Exception exception)
+			{
+				errorText = exception.Message;
+			}
+			done = true;
+		}
+
+		public string url { get; private set; }
+
+		public bool isDone { get { return done; } }
+
+		public float progress { get { return done ? 1f : 0f; } }
+
+		/// <summary>Null on success, else the failure (HTTP status or exception message).</summary>
+		public string error { get { return done ? errorText : null; } }
+
+		public byte[] bytes { get { return done ? data : new byte[0]; } }
+
+		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
+
+		/// <summary>A blank texture: images are not decoded.</summary>
+		public Texture2D texture { get { return new Texture2D(2, 2); } }
+
+		public AssetBundle assetBundle { get { return new AssetBundle(); } }
+
+		public void Dispose() { }
+
+		public static string EscapeURL(string text) { return WebUtility.UrlEncode(text); }
+
+		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
+
+		/// <summary>Blocks until every request in flight has finished (each has its own 30 s timeout).</summary>
+		internal static void WaitForRequests()
+		{
+			Task[] tasks;
+			lock (inFlight)
+			{
+				tasks = inFlight.ToArray();
+				inFlight.Clear();
+			}
+			if (tasks.Length > 0) Task.WaitAll(tasks, TimeSpan.FromSeconds(40));
+		}
+	}
+}
