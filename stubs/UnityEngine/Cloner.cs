@@ -2,7 +2,8 @@
 // components. Component fields are copied as Unity serializes them: public or [SerializeField]
 // fields (not static, readonly or [NonSerialized]) of serializable types; the engine's own component
 // classes have all their fields copied. References to objects inside the copied hierarchy point at
-// their copies; arrays, List<T> and [Serializable] classes are copied, not shared.
+// their copies; arrays, List<T> and [Serializable] classes are copied, not shared. Views (Views.cs)
+// set and fill the same fields.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -108,7 +109,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>The fields a copy takes over, from the type down to (not including) the engine's base classes.</summary>
-		static List<FieldInfo> Fields(Type type)
+		internal static List<FieldInfo> Fields(Type type)
 		{
 			List<FieldInfo> fields;
 			if (fieldsByType.TryGetValue(type, out fields)) return fields;
@@ -126,7 +127,7 @@ namespace UnityEngine
 			return fields;
 		}
 
-		static bool IsSerializable(Type type)
+		internal static bool IsSerializable(Type type)
 		{
 			if (type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)) return true;
 			if (type.IsArray) return type.GetArrayRank() == 1 && IsSerializable(type.GetElementType());

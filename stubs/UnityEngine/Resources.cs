@@ -1,5 +1,5 @@
 // Stand-in for Unity's Resources, TextAsset and AssetBundle. Resources.Load reads files under the
-// Resources root folder: text files become TextAssets; views (GameObjects) come from LoadView.
+// Resources root folder: text files become TextAssets; views (GameObjects) come from LoadView (Views.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,7 +7,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public static class Resources
+	public static partial class Resources
 	{
 		static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv" };
 		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
@@ -43,22 +43,13 @@ namespace UnityEngine
 				if (File.Exists(file + extension))
 				{
 					asset = new TextAsset(File.ReadAllBytes(file + extension));
+					asset.name = Path.GetFileName(path);
 					break;
 				}
 			if ((object)asset == null) asset = LoadView(path);
 			if ((object)asset == null) return null;
-			asset.name = Path.GetFileName(path);
 			loaded[path] = asset;
 			return asset;
-		}
-
-		/// <summary>
-		/// The one place where a view (a GameObject asset, as a prefab holds one) is to be read from the
-		/// files under the root. A view is built from Resources.NewAssetObject and its children. None yet.
-		/// </summary>
-		static Object LoadView(string path)
-		{
-			return null;
 		}
 
 		/// <summary>A GameObject outside the scene, as a loaded prefab: no Awake/Update, not found by Find; Instantiate makes a live copy.</summary>

@@ -1,0 +1,102 @@
+using System;
+using System.Text;
+using UnityEngine;
+
+namespace Player
+{
+	/// <summary>
+	/// Runs the game as the engine would: the first scene, the frame loop, and typed commands that
+	/// stand in for the touch screen.
+	/// </summary>
+	public static class Game
+	{
+		/// <summary>Frames run after each command (five seconds of game time), so that the game settles.</summary>
+		public static int SettleFrames = 150;
+
+		public static bool HasQuit { get; private set; }
+
+		const string Help = "commands: click <object> | input <object> <text> | show | frames <n> | quit\n";
+
+		/// <summary>Loads the first scene and points the game at the server, as ServerSelect does.</summary>
+		public static void Start(string serverUrl)
+		{
+			HasQuit = false;
+			Application.SceneLoader = Scenes.Build;
+			Application.QuitHandler = delegate { HasQuit = true; };
+			Scenes.Build("Intro");
+			Application.loadedLevelName = "Intro";
+			Telreto.FxR.Api.ApiManager.Instance.DefaultServerUrl = serverUrl;
+		}
+
+		public static string Settle()
+		{
+			return Frames(SettleFrames);
+		}
+
+		static string Frames(int count)
+		{
+			for (int i = 0; i < count && !HasQuit; i++) PlayerLoop.RunFrame();
+			return "";
+		}
+
+		/// <summary>Runs one command line and returns what it prints.</summary>
+		public static string Execute(string line)
+		{
+			string[] words = line.Trim().Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+			string command = words.Length > 0 ? words[0] : "";
+			GameObject target = words.Length > 1 ? GameObject.Find(words[1]) : null;
+			if ((command == "click" || command == "input") && words.Length > 1 && target == null)
+				return "no active object '" + words[1] + "'\n";
+			switch (command)
+			{
+			case "click":
+				if (words.Length != 2) break;
+				// What NGUI's button scripts do on a touch: the object gets the OnClick message.
+				target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				return Settle();
+			case "input":
+				if (words.Length != 3 || target.GetComponent<UIInput2>() == null) break;
+				target.GetComponent<UIInput2>().text = words[2];
+				return Settle();
+			case "show":
+				return Show();
+			case "frames":
+				int count;
+				if (words.Length != 2 || !int.TryParse(words[1], out count)) break;
+				return Frames(count);
+			case "quit":
+				HasQuit = true;
+				return "";
+			}
+			return Help;
+		}
+
+		/// <summary>The scene's active objects as a tree, with the texts of their labels and the names of their sprites.</summary>
+		static string Show()
+		{
+			StringBuilder text = new StringBuilder("scene " + Application.loadedLevelName + "\n");
+			foreach (GameObject gameObject in GameObject.FindObjectsOfType(typeof(GameObject)))
+				if (gameObject.transform.parent == null && gameObject.name != "Essential Check") Show(gameObject.transform, 1, text);
+			return text.ToString();
+		}
+
+		static bool Show(Transform transform, int depth, StringBuilder text)
+		{
+			if (!transform.gameObject.activeSelf) return false;
+			StringBuilder line = new StringBuilder(new string(' ', depth * 2) + transform.name);
+			UILabel2 label = transform.GetComponent<UILabel2>();
+			if (label != null && label.enabled) line.Append(" \"" + label.text + "\"");
+			EasyFontTextMesh easyFont = transform.GetComponent<EasyFontTextMesh>();
+			if (easyFont != null && easyFont.enabled) line.Append(" \"" + easyFont.Text + "\"");
+			UIInput2 input = transform.GetComponent<UIInput2>();
+			if (input != null) line.Append(" input \"" + input.text + "\"");
+			UISprite sprite = transform.GetComponent<UISprite>();
+			if (sprite != null && sprite.enabled) line.Append(" [" + sprite.spriteName + "]");
+			bool shown = line.Length > depth * 2 + transform.name.Length;
+			StringBuilder children = new StringBuilder();
+			foreach (Transform child in transform) shown |= Show(child, depth + 1, children);
+			if (shown) text.Append(line).Append('\n').Append(children);
+			return shown;
+		}
+	}
+}
