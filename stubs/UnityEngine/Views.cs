@@ -220,7 +220,7 @@ namespace UnityEngine
 		/// named after the field, carrying a component of that type; the new components are filled the same
 		/// way, except for a type already on that path. A null [Serializable] class field gets a new instance
 		/// (as Unity's loading gives one) whose fields are filled the same way, with children on the component.
-		/// Abstract types, interfaces, arrays and lists are left alone. On a scene object the new children are
+		/// A null array or list gets an empty one. Abstract types and interfaces are left alone. On a scene object the new children are
 		/// awoken once filled, if their parent is active.
 		/// </summary>
 		public static void FillEmptyReferences(Component component) { Fill(component, component, new List<Type>(), new List<FieldInfo>()); }
@@ -234,8 +234,14 @@ namespace UnityEngine
 				Type type = field.FieldType;
 				object current = field.GetValue(holder);
 				if (path.Contains(type) || named.Contains(field) && current == null) continue;
+				bool list = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
+				if (current == null && (type.IsArray || list) && Cloner.IsSerializable(type))
+				{
+					field.SetValue(holder, type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type));
+					continue;
+				}
 				if (type.IsClass && !type.IsArray && type != typeof(string) && !typeof(Object).IsAssignableFrom(type)
-					&& !(type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) && Cloner.IsSerializable(type))
+					&& !list && Cloner.IsSerializable(type))
 				{
 					if (current == null)
 					{

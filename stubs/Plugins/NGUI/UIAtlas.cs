@@ -1,7 +1,6 @@
-// Stand-in for NGUI's UIAtlas (a sprite sheet): keeps the list of sprite names and rects; holds no
-// texture.
+// Stand-in for NGUI's UIAtlas (a sprite sheet): the atlas art is not shipped, so every sprite name
+// answers a blank placeholder sprite of that name with an empty rect; holds no texture.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIAtlas : MonoBehaviour
@@ -14,15 +13,8 @@ public class UIAtlas : MonoBehaviour
 		public Rect inner;
 	}
 
-	public List<Sprite> spriteList = new List<Sprite>();
-
-	/// <summary>The sprite of that name, or null.</summary>
 	public Sprite GetSprite(string name)
 	{
-		foreach (Sprite sprite in spriteList)
-		{
-			if (sprite.name == name) return sprite;
-		}
-		return null;
+		return new Sprite { name = name };
 	}
 }
