@@ -1,11 +1,13 @@
 // Stand-in for the game's server: listens on 127.0.0.1 at the port given first on the command line and answers
 // every /api/<name> call with {"common":{"status":0},"data":...}, data being data/<name>.json ({} where there is none).
+// A data file that holds "common" is the whole answer instead (e.g. {"common":{"status":-3}}, a refused call).
 // "{this_server}" in a data file becomes this server's own address (http://127.0.0.1:<port>).
 // The data folder is the second argument, or the copy of data/ beside the program.
 using System;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Text.Json;
 using System.Threading;
 
 namespace ApiServer
@@ -69,7 +71,7 @@ namespace ApiServer
 			{
 				string file = Path.Combine(dataFolder, path.Substring("/api/".Length) + ".json");
 				string data = File.Exists(file) ? File.ReadAllText(file).Trim().Replace("{this_server}", "http://" + context.Request.Url.Authority) : "{}";
-				answer = "{\"common\":{\"status\":0},\"data\":" + data + "}";
+				answer = JsonDocument.Parse(data).RootElement.TryGetProperty("common", out _) ? data : "{\"common\":{\"status\":0},\"data\":" + data + "}";
 				status = 200;
 			}
 			Console.WriteLine(context.Request.HttpMethod + " " + path + " " + status + " " + request.Replace('\r', ' ').Replace('\n', ' '));
