@@ -129,11 +129,3 @@ namespace EasyMotion2D
 		}
 	}
 }
-
-namespace EasyMotion2D.Storybook
-{
-	// Only declares the namespace that ReadyPopupController.cs names in a using directive.
-	static class StorybookNamespace
-	{
-	}
-}

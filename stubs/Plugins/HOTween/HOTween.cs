@@ -204,11 +204,3 @@ namespace Holoville.HOTween.Core
 		public delegate void TweenCallbackWParms(TweenEvent tweenEvent);
 	}
 }
-
-namespace Holoville.HOTween.Plugins
-{
-	// Only declares the namespace that InventoryPopupView.cs names in a using directive.
-	static class PluginsNamespace
-	{
-	}
-}
