@@ -80,6 +80,7 @@ namespace Player
 			return text.ToString();
 		}
 
+		/// <summary>Prints an object where it shows something, holds something that does, or is an open page or popup.</summary>
 		static bool Show(Transform transform, int depth, StringBuilder text)
 		{
 			if (!transform.gameObject.activeSelf) return false;
@@ -92,7 +93,8 @@ namespace Player
 			if (input != null) line.Append(" input \"" + input.text + "\"");
 			UISprite sprite = transform.GetComponent<UISprite>();
 			if (sprite != null && sprite.enabled) line.Append(" [" + sprite.spriteName + "]");
-			bool shown = line.Length > depth * 2 + transform.name.Length;
+			bool shown = line.Length > depth * 2 + transform.name.Length
+				|| transform.parent != null && (transform.parent.name == "Page" || transform.parent.name == "Popup");
 			StringBuilder children = new StringBuilder();
 			foreach (Transform child in transform) shown |= Show(child, depth + 1, children);
 			if (shown) text.Append(line).Append('\n').Append(children);
