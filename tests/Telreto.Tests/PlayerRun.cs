@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using Xunit;
+
+namespace Telreto.Tests
+{
+	/// <summary>
+	/// One start of the Player (the game as a user runs it) against the server stand-in on a free port, driven by
+	/// typed commands. Play again on the same run to restart the game with the prefs it kept; Answers replaces the
+	/// server's data file of an API name (its whole text, e.g. a refusal {"common":{"status":-3}}).
+	/// </summary>
+	public sealed class PlayerRun
+	{
+		/// <summary>The checkout this file was built from (two folders up from tests/Telreto.Tests).</summary>
+		public static readonly string Repository = FindRepository();
+
+		public readonly Dictionary<string, string> Answers = new Dictionary<string, string>();
+		public string Prefs = Path.Combine(TestSetup.Folder, Guid.NewGuid().ToString("N"), "Prefs");
+		public string Resources = Path.Combine(Repository, "Resources");
+
+		/// <summary>A new player's way from the start to the main page: terms, join, the join's and the server's notices.</summary>
+		public static readonly string[] ToMainPage = { "click OkButton", "click JoinButton", "input Nickname Hana", "click SubmitButton", "click OkButton", "click OkButton" };
+
+		/// <summary>Plays a new player to the main page, then the commands.</summary>
+		public string PlayFromMainPage(params string[] commands)
+		{
+			string[] all = new string[ToMainPage.Length + commands.Length];
+			ToMainPage.CopyTo(all, 0);
+			commands.CopyTo(all, ToMainPage.Length);
+			return Play(all);
+		}
+
+		/// <summary>Starts the Player, types the commands and quit, and returns all it printed.</summary>
+		public string Play(params string[] commands)
+		{
+			string data = Path.Combine(Repository, "stubs", "ApiServer", "data");
+			if (Answers.Count > 0)
+			{
+				string copy = Path.Combine(TestSetup.Folder, Guid.NewGuid().ToString("N"));
+				foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
+				{
+					string target = Path.Combine(copy, Path.GetRelativePath(data, file));
+					Directory.CreateDirectory(Path.GetDirectoryName(target));
+					File.Copy(file, target);
+				}
+				foreach (KeyValuePair<string, string> answer in Answers)
+				{
+					string target = Path.Combine(copy, answer.Key + ".json");
+					Directory.CreateDirectory(Path.GetDirectoryName(target));
+					File.WriteAllText(target, answer.Value);
+				}
+				data = copy;
+			}
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			HttpListener server = ApiServer.Program.Start(port, data);
+			try
+			{
+				ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" http://127.0.0.1:" + port);
+				start.RedirectStandardInput = true;
+				start.RedirectStandardOutput = true;
+				start.Environment["TELRETO_DATA_DIR"] = Prefs;
+				start.Environment["TELRETO_RESOURCES"] = Resources;
+				using (Process player = Process.Start(start))
+				{
+					foreach (string command in commands) player.StandardInput.WriteLine(command);
+					player.StandardInput.WriteLine("quit");
+					string output = player.StandardOutput.ReadToEnd();
+					Assert.True(player.WaitForExit(120000));
+					return output;
+				}
+			}
+			finally
+			{
+				server.Stop();
+			}
+		}
+
+		static string FindRepository([CallerFilePath] string source = "")
+		{
+			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", ".."));
+		}
+	}
+}
