@@ -2,6 +2,7 @@
 // every /api/<name> call with {"common":{"status":0},"data":...}, data being data/<name>.json ({} where there is none).
 // A data file that holds "common" is the whole answer instead (e.g. {"common":{"status":-3}}, a refused call).
 // "{this_server}" in a data file becomes this server's own address (http://127.0.0.1:<port>).
+// GET /<path> answers the file <path> of the data folder as it is (a terms text, a resource bundle), 404 where there is none.
 // The data folder is the second argument, or the copy of data/ beside the program.
 using System;
 using System.IO;
@@ -67,7 +68,14 @@ namespace ApiServer
 			}
 			int status = 404;
 			string answer = string.Empty;
-			if (path.StartsWith("/api/") && path.Length > "/api/".Length)
+			byte[] bytes = null;
+			string served = Path.GetFullPath(Path.Combine(dataFolder, Uri.UnescapeDataString(path).TrimStart('/')));
+			if (context.Request.HttpMethod == "GET" && served.StartsWith(Path.GetFullPath(dataFolder)) && File.Exists(served))
+			{
+				bytes = File.ReadAllBytes(served);
+				status = 200;
+			}
+			else if (path.StartsWith("/api/") && path.Length > "/api/".Length)
 			{
 				string file = Path.Combine(dataFolder, path.Substring("/api/".Length) + ".json");
 				string data = File.Exists(file) ? File.ReadAllText(file).Trim().Replace("{this_server}", "http://" + context.Request.Url.Authority) : "{}";
@@ -75,9 +83,9 @@ namespace ApiServer
 				status = 200;
 			}
 			Console.WriteLine(context.Request.HttpMethod + " " + path + " " + status + " " + request.Replace('\r', ' ').Replace('\n', ' '));
-			byte[] bytes = Encoding.UTF8.GetBytes(answer);
 			context.Response.StatusCode = status;
-			context.Response.ContentType = "application/json; charset=utf-8";
+			context.Response.ContentType = bytes != null ? "application/octet-stream" : "application/json; charset=utf-8";
+			if (bytes == null) bytes = Encoding.UTF8.GetBytes(answer);
 			context.Response.ContentLength64 = bytes.Length;
 			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 			context.Response.Close();
