@@ -15,7 +15,7 @@ namespace Player
 
 		public static bool HasQuit { get; private set; }
 
-		const string Help = "commands: click <object> | input <object> <text> | show | frames <n> | quit\n";
+		const string Help = "commands: click <object> | input <object> <text> | touch left|right | show | frames <n> | quit\n";
 
 		/// <summary>Loads the first scene and points the game at the server, as ServerSelect does.</summary>
 		public static void Start(string serverUrl)
@@ -58,6 +58,16 @@ namespace Player
 				if (words.Length != 3 || target.GetComponent<UIInput2>() == null) break;
 				target.GetComponent<UIInput2>().text = words[2];
 				return Settle();
+			case "touch":
+				if (words.Length != 2 || words[1] != "left" && words[1] != "right") break;
+				// A new touch on that half of the screen for one frame (in a run: left jumps, right attacks).
+				Touch touch = new Touch();
+				touch.phase = TouchPhase.Began;
+				touch.position = new Vector2(Screen.width * (words[1] == "left" ? 0.25f : 0.75f), Screen.height * 0.5f);
+				Input.touches = new Touch[] { touch };
+				PlayerLoop.RunFrame();
+				Input.touches = new Touch[0];
+				return "";
 			case "show":
 				return Show();
 			case "frames":

@@ -1,5 +1,7 @@
 // Stand-in for Unity's colliders and physics queries. Boxes are axis-aligned (rotation is ignored);
-// Physics/Physics2D test rays and circles against the enabled box colliders on active objects.
+// Physics/Physics2D test rays and circles against the enabled box colliders on active objects;
+// each frame, overlapping 2D boxes get OnTriggerEnter2D / OnTriggerStay2D / OnTriggerExit2D (every
+// 2D box counts as a trigger, as the game's colliders are).
 using System;
 using System.Collections.Generic;
 
@@ -77,6 +79,34 @@ namespace UnityEngine
 				if ((closest - point).sqrMagnitude <= radius * radius) found.Add(box);
 			}
 			return found.ToArray();
+		}
+
+		static readonly List<KeyValuePair<BoxCollider2D, BoxCollider2D>> contacts = new List<KeyValuePair<BoxCollider2D, BoxCollider2D>>();
+
+		/// <summary>Called by the frame loop: trigger messages for the pairs of boxes that began, went on or stopped overlapping.</summary>
+		internal static void StepContacts()
+		{
+			List<BoxCollider2D> boxes = Boxes(-1);
+			List<KeyValuePair<BoxCollider2D, BoxCollider2D>> now = new List<KeyValuePair<BoxCollider2D, BoxCollider2D>>();
+			Vector3[] min = new Vector3[boxes.Count], max = new Vector3[boxes.Count];
+			for (int i = 0; i < boxes.Count; i++) PhysicsBox.Extent(boxes[i].transform, boxes[i].center, boxes[i].size, out min[i], out max[i]);
+			for (int i = 0; i < boxes.Count; i++)
+				for (int j = i + 1; j < boxes.Count; j++)
+					if ((object)boxes[i].gameObject != boxes[j].gameObject && min[i].x <= max[j].x && min[j].x <= max[i].x && min[i].y <= max[j].y && min[j].y <= max[i].y)
+						now.Add(new KeyValuePair<BoxCollider2D, BoxCollider2D>(boxes[i], boxes[j]));
+			KeyValuePair<BoxCollider2D, BoxCollider2D>[] before = contacts.ToArray();
+			contacts.Clear();
+			contacts.AddRange(now);
+			foreach (KeyValuePair<BoxCollider2D, BoxCollider2D> pair in now)
+				Send(pair, Array.IndexOf(before, pair) >= 0 ? "OnTriggerStay2D" : "OnTriggerEnter2D");
+			foreach (KeyValuePair<BoxCollider2D, BoxCollider2D> pair in before)
+				if (!now.Contains(pair) && !Object.IsNull(pair.Key) && !Object.IsNull(pair.Value)) Send(pair, "OnTriggerExit2D");
+		}
+
+		static void Send(KeyValuePair<BoxCollider2D, BoxCollider2D> pair, string message)
+		{
+			if (!Object.IsNull(pair.Key) && !Object.IsNull(pair.Value)) PlayerLoop.SendMessageTo(pair.Key.gameObject, message, pair.Value);
+			if (!Object.IsNull(pair.Key) && !Object.IsNull(pair.Value)) PlayerLoop.SendMessageTo(pair.Value.gameObject, message, pair.Key);
 		}
 
 		static List<BoxCollider2D> Boxes(int layerMask)

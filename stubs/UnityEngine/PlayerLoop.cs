@@ -37,7 +37,7 @@ namespace UnityEngine
 		static readonly Dictionary<Type, Dictionary<string, List<MethodInfo>>> methodsByType = new Dictionary<Type, Dictionary<string, List<MethodInfo>>>();
 
 		/// <summary>
-		/// One frame: time advances, then Start (first frame of a component), Update, Invoke calls,
+		/// One frame: time advances, then Start (first frame of a component), trigger contacts, Update, Invoke calls,
 		/// coroutines, LateUpdate, WaitForEndOfFrame coroutines, destruction, and a requested level load.
 		/// Web requests in flight (WWW) are waited for first.
 		/// </summary>
@@ -54,6 +54,7 @@ namespace UnityEngine
 					behaviour.startCalled = true;
 					Call(behaviour, "Start");
 				}
+			Physics2D.StepContacts();
 			foreach (MonoBehaviour behaviour in RunningBehaviours())
 				if (behaviour.startCalled && IsRunning(behaviour)) Call(behaviour, "Update");
 			foreach (Invocation invocation in invocations.ToArray())

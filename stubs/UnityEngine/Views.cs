@@ -1,6 +1,6 @@
 // Stand-in for what Unity's prefabs hold. A view is a JSON file "<path>.view" under the Resources root
 // that Resources.Load builds into an asset GameObject, as a loaded prefab (format: name, active, tag,
-// layer, position, scale, components [{ "type": full type name, field: value, ... }], children [...]).
+// layer (a number or a name), position, scale, components [{ "type": full type name, field: value, ... }], children [...]).
 // Serialized references to components that a view leaves out get a new child carrying that component,
 // as the prefab would hold one; FillEmptyReferences does the same for objects made in code.
 using System;
@@ -61,7 +61,7 @@ namespace UnityEngine
 					case "name": break;
 					case "active": gameObject.SetActive(property.Value.GetBoolean()); break;
 					case "tag": gameObject.tag = property.Value.GetString(); break;
-					case "layer": gameObject.layer = property.Value.GetInt32(); break;
+					case "layer": gameObject.layer = property.Value.ValueKind == JsonValueKind.String ? LayerMask.NameToLayer(property.Value.GetString()) : property.Value.GetInt32(); break;
 					case "position": gameObject.transform.localPosition = (Vector3)ToValue(property.Value, typeof(Vector3), null, file + ": position"); break;
 					case "scale": gameObject.transform.localScale = (Vector3)ToValue(property.Value, typeof(Vector3), null, file + ": scale"); break;
 					case "components":
