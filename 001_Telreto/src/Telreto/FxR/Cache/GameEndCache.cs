@@ -71,7 +71,7 @@ namespace Telreto.FxR.Cache
 		{
 			for (int i = 0; i < GameEndCache._LIST.Length; i++)
 			{
-				FxRPlayerPrefs.SetString("GameEndCache." + GameEndCache._LIST[i], this._CACHE[GameEndCache._LIST[i]]);
+				FxRPlayerPrefs.SetString("GameEndCache." + GameEndCache._LIST[i], this._CACHE[GameEndCache._LIST[i]].ToString(), true);
 			}
 		}
 
