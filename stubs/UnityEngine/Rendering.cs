@@ -209,10 +209,14 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Layers by name: Unity's built-in ones, then each new name gets the next free number from 8.</summary>
+	/// <summary>
+	/// Layers by name: Unity's built-in ones, the game's own as its project numbers them (Tile 8, Hero 9, Enemy 10,
+	/// Item 11, Barrier 12, Box 13, so views can name masks by number), then each new name gets the next free number.
+	/// </summary>
+	[System.Serializable]
 	public struct LayerMask
 	{
-		static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
+		static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Tile", "Hero", "Enemy", "Item", "Barrier", "Box" };
 
 		public int value;
 
