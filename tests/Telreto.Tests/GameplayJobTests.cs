@@ -24,13 +24,34 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
-		public void GetSet_StartsTheGameAndLoadsTheRunner()
+		public void GetSet_StartsTheGameAndTheRunRuns()
 		{
-			string output = new PlayerRun().PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "frames 30", "show");
+			string output = new PlayerRun().PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "show", "frames 60", "show");
 
 			Assert.Contains("\"game_key\":", output.Substring(output.IndexOf("api/game_start")));
-			Assert.Contains("scene InGame loaded", output);
-			Assert.Contains("scene InGame\n", output.Substring(output.LastIndexOf("scene ")));
+			string[] shown = output.Split("scene InGame\n");
+			Assert.Equal(3, shown.Length);
+			Assert.NotEqual(Distance(shown[1]), Distance(shown[2]));
+		}
+
+		[Fact]
+		public void PauseThenMain_EndsTheRunAsTheUsersEnd_AndReportsIt()
+		{
+			string output = new PlayerRun().PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "click PauseButton", "click MainButton", "show", "click SkipButton", "click CloseButton", "show");
+
+			string gameEnd = output.Substring(output.IndexOf("api/game_end"));
+			Assert.Contains("\"game_id\":5001", gameEnd);
+			Assert.Contains("die_reason\":\"USER_END\"", output);
+			Assert.Contains("ResultStatPanel", gameEnd.Substring(gameEnd.IndexOf("scene OutGame\n")));
+			string main = output.Substring(output.LastIndexOf("scene OutGame\n"));
+			Assert.Contains("MainPanel", main);
+			Assert.Contains("rubyLabel \"1350\"", main);
+		}
+
+		static string Distance(string shown)
+		{
+			int at = shown.IndexOf("distanceLabel \"");
+			return shown.Substring(at, shown.IndexOf('\n', at) - at);
 		}
 	}
 }
