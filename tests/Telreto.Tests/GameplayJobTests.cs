@@ -48,6 +48,19 @@ namespace Telreto.Tests
 			Assert.Contains("rubyLabel \"1350\"", main);
 		}
 
+		[Theory]
+		[InlineData("HellButton", "HellGetSetButton", 1, "Ingame.HellScoreLabel")]
+		[InlineData("BlitzButton", "BlitzGetSetButton", 2, "Ingame.BlitzLevelLabel")]
+		public void OtherModes_StartAndEndWithTheirGameMode(string mode, string getSet, int gameMode, string hudLabel)
+		{
+			string output = new PlayerRun().PlayFromMainPage(ToReady[0], "click " + mode, "click " + getSet, "show", "click PauseButton", "click MainButton", "show");
+
+			Assert.Contains("\"game_mode\":" + gameMode, output.Substring(output.IndexOf("api/game_start")));
+			Assert.Contains(hudLabel, output.Substring(output.IndexOf("scene InGame\n")));
+			Assert.Contains("\"game_mode\":" + gameMode, output.Substring(output.IndexOf("api/game_end")));
+			Assert.Contains("ResultStatPanel", output.Substring(output.LastIndexOf("scene OutGame\n")));
+		}
+
 		static string Distance(string shown)
 		{
 			int at = shown.IndexOf("distanceLabel \"");
