@@ -29,5 +29,17 @@ namespace Telreto.Tests
 			Assert.Matches("Slot0\n(.|\n)*CrownOff(.|\n)*Slot2\n(.|\n)*CrownOn", LastShow(output));
 			Assert.Contains("api/represent_slot_change", output);
 		}
+
+		[Fact]
+		public void RankingBoard_TogglesToHellAndOpensTheRankingInfo()
+		{
+			string shown = LastShow(new PlayerRun().PlayFromMainPage("click MainRanking/ToggleButton", "click GlobalRankingHelpButton", "show"));
+
+			Assert.Contains("userName \"Tora\"", shown);
+			Assert.Contains("targetModeLabel \"ヘル\"", shown);
+			Assert.Contains("leagueInfo \"ブロンズC\"", shown);
+			Assert.Contains("remainingTime \"残り1時間59分\"", shown);
+			Assert.Matches("GlobalRankingInfoPopupPanel\n(.|\n)*leagueInfo \"ブロンズB\"", shown);
+		}
 	}
 }
