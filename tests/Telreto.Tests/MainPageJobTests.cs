@@ -1,3 +1,5 @@
+using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Telreto.Tests
@@ -40,6 +42,29 @@ namespace Telreto.Tests
 			Assert.Contains("leagueInfo \"ブロンズC\"", shown);
 			Assert.Contains("remainingTime \"残り1時間59分\"", shown);
 			Assert.Matches("GlobalRankingInfoPopupPanel\n(.|\n)*leagueInfo \"ブロンズB\"", shown);
+		}
+
+		[Fact]
+		public void LevelPlate_OpensTheLevelInfoWithLevelExperienceAndReward()
+		{
+			string shown = LastShow(new PlayerRun().PlayFromMainPage("click LevelPlateButton", "show"));
+
+			Assert.Matches("LevelInfoPopupPanel\n(.|\n)*Amount \"500\"(.|\n)*levelLabel \"Lv.2\"\n *expRatioLabel \"14%\"", shown);
+		}
+
+		[Fact]
+		public void ApTimer_CountsDownWithTheFramesAndRefillsAPointAtZero()
+		{
+			PlayerRun run = new PlayerRun();
+			string login = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "login.json"));
+			run.Answers["login"] = login.Replace("\"ap\": 5,", "\"ap\": 3,").Replace("\"ap_get_timer\": -1,", "\"ap_get_timer\": 125,");
+			MatchCollection timers = Regex.Matches(run.PlayFromMainPage("show", "frames 300", "show", "frames 3900", "show"), "apGetTimerLabel \"(\\d+):(\\d\\d)\"");
+
+			int[] seconds = new int[3];
+			for (int i = 0; i < 3; i++) seconds[i] = int.Parse(timers[i].Groups[1].Value) * 60 + int.Parse(timers[i].Groups[2].Value);
+			// The label follows the timer by whole seconds, so it may lag by one.
+			Assert.InRange(seconds[1], seconds[0] - 11, seconds[0] - 9);
+			Assert.InRange(seconds[2], seconds[0] - 141 + 600, seconds[0] - 139 + 600);
 		}
 	}
 }
