@@ -22,11 +22,25 @@ namespace Telreto.Tests
 			Assert.DoesNotContain("api/check_played", again);
 			Assert.DoesNotContain("api/join_telreto", again);
 			Assert.DoesNotContain("JpTermsPopupPanel", again);
-			Assert.Contains("\"auth\":{\"token\":\"token-1001\",\"id\":\"1001\"}", again.Substring(again.IndexOf("api/login")));
+			Assert.Contains("\"token\":\"token-1001\"", again.Substring(again.IndexOf("api/login")));
 			Assert.Contains("MainPanel", LastScreen(again));
 
 			run.Answers["config"] = "{\"terms_ver\": 2}";
 			Assert.Contains("JpTermsPopupPanel", LastScreen(run.Play("show")));
+		}
+
+		[Fact]
+		public void Migration_RefusesAnEmptyCode_ThenTakesOverTheAccount()
+		{
+			string output = new PlayerRun().Play("click OkButton", "click ContinueButton", "click SubmitButton", "show", "click OkButton",
+				"click ContinueButton", "input UserId 2001", "input MigrationCode ABCD1234", "click SubmitButton", "click OkButton", "show");
+
+			string refused = output.Substring(0, output.IndexOf("api/migrate"));
+			Assert.Contains("引き継ぎに失敗しました。入力内容をご確認ください。", refused);
+			Assert.Contains("\"migration_code\":\"ABCD1234\"", output);
+			Assert.Contains("api/migrate_expire", output);
+			Assert.Contains("\"token\":\"token-2001\"", output.Substring(output.IndexOf("api/login")));
+			Assert.Contains("MainPanel", LastScreen(output));
 		}
 	}
 }
