@@ -42,5 +42,17 @@ namespace Telreto.Tests
 			Assert.Contains("\"token\":\"token-2001\"", output.Substring(output.IndexOf("api/login")));
 			Assert.Contains("MainPanel", LastScreen(output));
 		}
+
+		[Fact]
+		public void UpdateRequired_OpensTheStoreAndQuits_WithoutLogin()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["gateway"] = "{\"need_update\": true, \"server\": \"{this_server}\", \"update_popup\": {\"title\": \"Update\", \"msg\": \"New!\", \"url\": \"http://store.example/telreto\"}}";
+			string output = run.Play("show", "click OkButton", "show");
+
+			Assert.Contains("New!", LastScreen(output));
+			Assert.EndsWith("OpenURL: http://store.example/telreto\n", output);
+			Assert.DoesNotContain("api/login", output);
+		}
 	}
 }
