@@ -1,5 +1,5 @@
 // Stand-in for Unity's Application and the device facts (platform, language, screen, system info,
-// vibration, asset bundle cache) as plain values. Level loading and quitting go to hooks the host sets.
+// vibration) as plain values. Level loading and quitting go to hooks the host sets.
 using System;
 using System.IO;
 
@@ -98,15 +98,5 @@ namespace UnityEngine
 	public static class Handheld
 	{
 		public static void Vibrate() { }
-	}
-
-	/// <summary>The asset bundle cache: nothing is cached.</summary>
-	public static class Caching
-	{
-		public static int expirationDelay { get; set; }
-		public static long maximumAvailableDiskSpace { get; set; }
-		public static long spaceOccupied { get { return 0; } }
-
-		public static bool IsVersionCached(string url, int version) { return false; }
 	}
 }

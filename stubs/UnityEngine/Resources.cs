@@ -1,4 +1,4 @@
-// Stand-in for Unity's Resources, TextAsset and AssetBundle. Resources.Load reads files under the
+// Stand-in for Unity's Resources and TextAsset. Resources.Load reads files under the
 // Resources root folder: text files become TextAssets; views (GameObjects) come from LoadView (Views.cs).
 using System;
 using System.Collections.Generic;
@@ -110,11 +110,5 @@ namespace UnityEngine
 		public string text { get { return new StreamReader(new MemoryStream(content), Encoding.UTF8, true).ReadToEnd(); } }
 
 		public override string ToString() { return text; }
-	}
-
-	/// <summary>A downloaded asset bundle: it holds nothing, so Load answers null.</summary>
-	public class AssetBundle : Object
-	{
-		public Object Load(string name) { return null; }
 	}
 }

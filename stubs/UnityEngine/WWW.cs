@@ -1,9 +1,11 @@
 // Stand-in for Unity's WWW: an HTTP GET or POST over HttpClient, run on a task and polled through
 // isDone. The frame loop waits at the start of each frame for the requests in flight, so a request
-// made in one frame is done in the next.
+// made in one frame is done in the next. LoadFromCacheOrDownload answers a bundle kept by Caching, else
+// downloads it (GET) and keeps it there.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -23,7 +25,10 @@ namespace UnityEngine
 		public WWW(string url) : this(url, null, null) { }
 
 		/// <summary>POST when postData is given; the headers go on the request (Content-Type on the body).</summary>
-		public WWW(string url, byte[] postData, Hashtable headers)
+		public WWW(string url, byte[] postData, Hashtable headers) : this(url, postData, headers, null) { }
+
+		/// <summary>When cacheFile is given, a successful answer is kept there.</summary>
+		WWW(string url, byte[] postData, Hashtable headers, string cacheFile)
 		{
 			this.url = url;
 			HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
@@ -37,11 +42,19 @@ namespace UnityEngine
 					else
 						request.Headers.TryAddWithoutValidation(name, value);
 				}
-			task = Task.Run(() => Send(request));
+			task = Task.Run(() => Send(request, cacheFile));
 			lock (inFlight) inFlight.Add(task);
 		}
 
-		async Task Send(HttpRequestMessage request)
+		/// <summary>Already done, with the bytes of a cached bundle.</summary>
+		WWW(string url, byte[] cached)
+		{
+			this.url = url;
+			data = cached;
+			done = true;
+		}
+
+		async Task Send(HttpRequestMessage request, string cacheFile)
 		{
 			try
 			{
@@ -49,6 +62,7 @@ namespace UnityEngine
 				{
 					data = await response.Content.ReadAsByteArrayAsync();
 					if (!response.IsSuccessStatusCode) errorText = (int)response.StatusCode + " " + response.ReasonPhrase;
+					else if (cacheFile != null) File.WriteAllBytes(cacheFile, data);
 				}
 			}
 			catch (Exception exception)
@@ -74,13 +88,23 @@ namespace UnityEngine
 		/// <summary>A blank texture: images are not decoded.</summary>
 		public Texture2D texture { get { return new Texture2D(2, 2); } }
 
-		public AssetBundle assetBundle { get { return new AssetBundle(); } }
+		public AssetBundle assetBundle { get { return new AssetBundle(bytes); } }
 
 		public void Dispose() { }
 
 		public static string EscapeURL(string text) { return WebUtility.UrlEncode(text); }
 
-		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
+		public static WWW LoadFromCacheOrDownload(string url, int version)
+		{
+			string file = Caching.FileOf(url, version);
+			if (File.Exists(file))
+			{
+				Debug.Log("WWW => " + url + " (version " + version + ") from the cache");
+				return new WWW(url, File.ReadAllBytes(file));
+			}
+			Debug.Log("WWW => downloading " + url + " (version " + version + ")");
+			return new WWW(url, null, null, file);
+		}
 
 		/// <summary>Blocks until every request in flight has finished (each has its own 30 s timeout).</summary>
 		internal static void WaitForRequests()

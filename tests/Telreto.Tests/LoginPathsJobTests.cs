@@ -1,3 +1,5 @@
+using System.IO;
+using System.IO.Compression;
 using Xunit;
 
 namespace Telreto.Tests
@@ -53,6 +55,26 @@ namespace Telreto.Tests
 			Assert.Contains("New!", LastScreen(output));
 			Assert.EndsWith("OpenURL: http://store.example/telreto\n", output);
 			Assert.DoesNotContain("api/login", output);
+		}
+
+		[Fact]
+		public void TextBundle_ChangesTheNextShownText_AndIsKeptForTheNextStart()
+		{
+			PlayerRun run = new PlayerRun();
+			MemoryStream bundle = new MemoryStream();
+			using (ZipArchive zip = new ZipArchive(bundle, ZipArchiveMode.Create))
+			using (StreamWriter writer = new StreamWriter(zip.CreateEntry("texts.json").Open()))
+				writer.Write(File.ReadAllText(Path.Combine(run.Resources, "Texts", "ja_JP", "texts.json")).Replace("ゲームを始める前に", "プレイ前に"));
+			run.Files["text_plain_2.zip"] = bundle.ToArray();
+			run.Answers["res_version"] = "{\"res_version\": {\"text_plain\": {\"ver\": 2, \"url\": \"{this_server}/text_plain_2.zip\"}}}";
+			string first = run.Play("show");
+
+			Assert.Contains("downloading http://127.0.0.1:", first);
+			Assert.Contains("Message \"プレイ前に利用規約をお読みのうえ、同意してください。\"", LastScreen(first));
+			string second = run.Play("show");
+			Assert.Contains("text_plain_2.zip (version 2) from the cache", second);
+			Assert.DoesNotContain("downloading", second);
+			Assert.Contains("プレイ前に", LastScreen(second));
 		}
 	}
 }

@@ -20,6 +20,8 @@ namespace Telreto.Tests
 		public static readonly string Repository = FindRepository();
 
 		public readonly Dictionary<string, string> Answers = new Dictionary<string, string>();
+		/// <summary>Files added to the server's data folder by their path there (e.g. a resource bundle it serves by GET).</summary>
+		public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
 		public string Prefs = Path.Combine(TestSetup.Folder, Guid.NewGuid().ToString("N"), "Prefs");
 		public string Resources = Path.Combine(Repository, "Resources");
 		int port;
@@ -40,7 +42,7 @@ namespace Telreto.Tests
 		public string Play(params string[] commands)
 		{
 			string data = Path.Combine(Repository, "stubs", "ApiServer", "data");
-			if (Answers.Count > 0)
+			if (Answers.Count > 0 || Files.Count > 0)
 			{
 				string copy = Path.Combine(TestSetup.Folder, Guid.NewGuid().ToString("N"));
 				foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
@@ -55,6 +57,7 @@ namespace Telreto.Tests
 					Directory.CreateDirectory(Path.GetDirectoryName(target));
 					File.WriteAllText(target, answer.Value);
 				}
+				foreach (KeyValuePair<string, byte[]> file in Files) File.WriteAllBytes(Path.Combine(copy, file.Key), file.Value);
 				data = copy;
 			}
 			if (port == 0)
