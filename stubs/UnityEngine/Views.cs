@@ -1,6 +1,7 @@
 // Stand-in for what Unity's prefabs hold. A view is a JSON file "<path>.view" under the Resources root
 // that Resources.Load builds into an asset GameObject, as a loaded prefab (format: name, active, tag,
-// layer, position, scale, components [{ "type": full type name, field: value, ... }], children [...]).
+// layer, position, scale, components [{ "type": full type name, field: value, ... }], children [...];
+// a field itself named type is given as "$type").
 // Serialized references to components that a view leaves out get a new child carrying that component,
 // as the prefab would hold one; FillEmptyReferences does the same for objects made in code.
 using System;
@@ -111,7 +112,7 @@ namespace UnityEngine
 			{
 				if (property.Name == "type") continue;
 				string where = file + ": " + component.GetType().FullName + "." + property.Name;
-				FieldInfo field = FindField(component.GetType(), property.Name, where);
+				FieldInfo field = FindField(component.GetType(), property.Name == "$type" ? "type" : property.Name, where);
 				field.SetValue(component, ToValue(property.Value, field.FieldType, root, where));
 				named.Add(field);
 			}

@@ -12,7 +12,8 @@ public class UILabel2 : UIWidget
 	/// <summary>Raised with the old and new value when animateText changes (a count-up in progress).</summary>
 	public OnTextChanged animateTextChanged;
 
-	public Font font;
+	/// <summary>Each label of a prefab has its font; the stand-in gives every label one.</summary>
+	public Font font = new Font();
 	public int fontSize;
 	public int lineWidth;
 	public Color effectColor = Color.black;
