@@ -1,0 +1,57 @@
+using Xunit;
+
+namespace Telreto.Tests
+{
+	/// <summary>
+	/// The inventory job as a user runs it: from a main-page slot's button, the inventory popup's list of
+	/// owned characters and weapons (newest first), equip, sell and lock.
+	/// </summary>
+	public class InventoryJobTests
+	{
+		static string LastScreen(string output)
+		{
+			return output.Substring(output.LastIndexOf("scene OutGame\n"));
+		}
+
+		[Fact]
+		public void Equip_PutsTheChosenCharacterInTheSlot()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click Slot0/CharacterButton", "click InventoryItem(Clone)", "click EquipButton", "show");
+
+			Assert.Contains("\"item_type\":\"character\"", output.Substring(output.IndexOf("api/equip")));
+			Assert.Contains("Slot0\n            Name \"弓使い\"", LastScreen(output));
+			Assert.DoesNotContain("InventoryPopupPanel", LastScreen(output));
+		}
+
+		[Fact]
+		public void Sell_RemovesTheWeaponAndRaisesTheRubies()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click Slot0/WeaponButton", "click InventoryItem(Clone)", "click SellButton", "click OkButton", "show");
+
+			Assert.Contains("\"inven_key\":\"4\"", output.Substring(output.IndexOf("api/inventory_sell")));
+			Assert.Contains("rubyLabel \"1400\"", LastScreen(output));
+			Assert.Contains("weaponCountLabel \"3/50\"", LastScreen(output));
+		}
+
+		[Fact]
+		public void Lock_IsStoredWithStoreUserData_AndShownInTheList()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click Slot2/CharacterButton", "click LockButton", "click ForgeListItem(Clone)", "click ConfirmButton", "show");
+
+			Assert.Contains("\"key\":\"INVENTORY_LOCK_LIST\"", output.Substring(output.IndexOf("api/store_user_data")));
+			Assert.Contains("actor_locked_list\\\":[\\\"3\\\"]", output.Substring(output.IndexOf("api/store_user_data")));
+			Assert.Contains("lockIcon []", LastScreen(output));
+		}
+
+		[Fact]
+		public void ALockAnsweredAtLogin_KeepsTheItemFromBeingSold()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["load_user_data"] = "{\"common\":{\"status\":0},\"data\":{\"user_misc_data\":\"{\\\"actor_locked_list\\\":[\\\"3\\\"]}\"}}";
+			string output = run.PlayFromMainPage("click Slot2/CharacterButton", "click SellButton", "show");
+
+			Assert.Contains("ロック中のため売却できません。", LastScreen(output));
+			Assert.DoesNotContain("api/inventory_sell", output);
+		}
+	}
+}
