@@ -1,7 +1,6 @@
 // Stand-in for what Unity's prefabs hold. A view is a JSON file "<path>.view" under the Resources root
 // that Resources.Load builds into an asset GameObject, as a loaded prefab (format: name, active, tag,
-// layer, position, scale, components [{ "type": full type name, field: value, ... }], children [...];
-// a field itself named type is given as "$type").
+// layer, position, scale, components [{ "type": full type name, field: value, ... }], children [...]).
 // Serialized references to components that a view leaves out get a new child carrying that component,
 // as the prefab would hold one; FillEmptyReferences does the same for objects made in code.
 using System;
@@ -104,7 +103,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		/// <summary>Sets the component's fields named in the entry; answers those fields.</summary>
+		/// <summary>Sets the component's fields named in the entry (a field itself named type as "$type"); answers those fields.</summary>
 		static List<FieldInfo> SetFields(Component component, JsonElement entry, GameObject root, string file)
 		{
 			List<FieldInfo> named = new List<FieldInfo>();
