@@ -1,0 +1,60 @@
+using System.Collections;
+using System.Collections.Generic;
+using Telreto.FxR;
+using Xunit;
+
+namespace Telreto.Tests
+{
+	/// <summary>
+	/// The quest job from the main page's quest button (QuestPanel), and the progress counting of QuestStorage it rests on.
+	/// </summary>
+	public class QuestJobTests
+	{
+		[Fact]
+		public void CompletingAFinishedQuest_GivesItsReward()
+		{
+			string output = new PlayerRun().PlayFromMainPage("show", "click QuestButton", "click SucceedButton", "show");
+
+			string main = output.Substring(output.IndexOf("scene OutGame\n"));
+			Assert.Contains("QuestBadge\n            Label \"1\"", main);
+			string after = output.Substring(output.LastIndexOf("scene OutGame\n"));
+			Assert.Contains("api/quest_complete", output);
+			Assert.Contains("Amount \"1/2\"", after);
+			Assert.Contains("rubyLabel \"1300\"", after);
+		}
+
+		[Fact]
+		public void Refresh_WithTooLittleMoney_IsRefused()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["quest_refresh"] = "{\"common\":{\"status\":-8},\"params\":{\"need\":300,\"has\":100,\"type\":\"money\"}}";
+			string output = run.PlayFromMainPage("click QuestButton", "click RefreshButton", "show", "click OkButton", "show");
+
+			Assert.Contains("300ルビーでクエストを更新しますか?", output);
+			string after = output.Substring(output.LastIndexOf("scene OutGame\n"));
+			Assert.Contains("ルビーが足りません。", after);
+			Assert.Contains("Message \"敵を30体倒す\"", after);
+		}
+
+		static Hashtable Quest(bool increasing, int progress)
+		{
+			Hashtable objective = new Hashtable { { "Kills", new Hashtable { { "order", "More" }, { "value", 30.0 }, { "increasing", increasing } } } };
+			return new Hashtable { { "id", "q" }, { "activated", true }, { "objective", objective },
+				{ "progress", new Hashtable { { "Kills", new Hashtable { { "value", (double)progress } } } } } };
+		}
+
+		[Theory]
+		[InlineData(true, 10, 25, 35, 1)]
+		[InlineData(false, 10, 25, 25, 0)]
+		public void StoredProgress_AddsUpOnlyWhereTheObjectiveKeepsIt(bool increasing, int before, int run, int after, int finished)
+		{
+			QuestStorage storage = new UnityEngine.GameObject("Quests").AddComponent<QuestStorage>();
+			storage.QuestDictionary.Add("q", new QuestContainer(Quest(increasing, before)));
+
+			storage.StoreQuestObject(QuestObjectiveType.Kills, run);
+
+			Assert.Equal(after, storage.QuestDictionary["q"].QuestProgress[QuestObjectiveType.Kills].Value);
+			Assert.Equal(finished, storage.CheckSucceedQuestCount);
+		}
+	}
+}
