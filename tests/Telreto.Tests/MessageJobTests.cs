@@ -1,4 +1,5 @@
 using System.Collections;
+using System.IO;
 using Telreto.FxR;
 using Xunit;
 
@@ -25,6 +26,22 @@ namespace Telreto.Tests
 			Assert.DoesNotContain("ルビー500", after);
 			Assert.Contains("プレゼントを受け取りました。", after);
 			Assert.Contains("rubyLabel \"1700\"", after);
+		}
+
+		[Fact]
+		public void EventNoticeAfterLogin_ThenAVoteFromItsMessage()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["login"] = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "login.json")).Replace("\"nickname\"", "\"event_win_13_vote_ticket\": true, \"nickname\"");
+			run.Answers["refresh_presents"] = "{\"presents\": [{\"id\": 7, \"from\": \"telreto\", \"type\": \"yg_win_13_ticket\", \"amount\": 1, \"timeout\": 86400}], \"present_count\": 1}";
+			string output = run.PlayFromMainPage("show", "click CloseButton", "click MailBoxButton", "click BVoteButton", "show", "click VoteButton", "show");
+
+			string[] shown = output.Split("scene OutGame\n");
+			Assert.Contains("Description \"投票イベント開催中!", shown[shown.Length - 3]);
+			Assert.Contains("チームBに投票しますか?", shown[shown.Length - 2]);
+			Assert.Contains("\"team\":\"B\"", output);
+			Assert.Contains("チームBに投票しました!", shown[shown.Length - 1]);
+			Assert.DoesNotContain("MessageItem", shown[shown.Length - 1]);
 		}
 
 		[Theory]
