@@ -19,7 +19,7 @@ namespace Telreto.Tests
 			string before = shown[shown.Length - 2], after = shown[shown.Length - 1];
 			Assert.Contains("MessageBadge\n            Label \"3\"", output);
 			Assert.Contains("Message \"運営からのプレゼント: ルビー500\"", before);
-			Assert.Contains("Left \"5時間 残り\"", before);
+			Assert.Contains("Left \"4時間 残り\"", before);
 			Assert.Contains("\"present_id\":1", output);
 			Assert.Contains("\"except_for_ap\":0", output);
 			Assert.Contains("Count \"1 / 100\"", after);
