@@ -26,6 +26,7 @@ namespace Player
 			Scenes.Build("Intro");
 			Application.loadedLevelName = "Intro";
 			Telreto.FxR.Api.ApiManager.Instance.DefaultServerUrl = serverUrl;
+			WWW.BaseAddress = new Uri(serverUrl.TrimEnd('/') + "/");
 		}
 
 		public static string Settle()

@@ -12,24 +12,42 @@ namespace UnityEngine
 		static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv" };
 		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
+		/// <summary>The first of the Resources folders.</summary>
+		public static string Root { get { return Roots[0]; } }
+
 		/// <summary>
-		/// TELRETO_RESOURCES, else the first "Resources" folder found walking up from the current
-		/// directory, then from the program's folder.
+		/// The folders TELRETO_RESOURCES lists (separated as in PATH; a file is taken from the first that
+		/// holds it, so a locale's folder can lay its few files over the common one), else the first
+		/// "Resources" folder found walking up from the current directory, then from the program's folder.
 		/// </summary>
-		public static string Root
+		public static string[] Roots
 		{
 			get
 			{
-				string root = Environment.GetEnvironmentVariable("TELRETO_RESOURCES");
-				if (!string.IsNullOrEmpty(root)) return Path.GetFullPath(root);
-				foreach (string start in new string[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
-					for (DirectoryInfo directory = new DirectoryInfo(start); directory != null; directory = directory.Parent)
-					{
-						string candidate = Path.Combine(directory.FullName, "Resources");
-						if (Directory.Exists(candidate)) return candidate;
-					}
-				return Path.Combine(Directory.GetCurrentDirectory(), "Resources");
+				string roots = Environment.GetEnvironmentVariable("TELRETO_RESOURCES");
+				if (!string.IsNullOrEmpty(roots))
+					return Array.ConvertAll(roots.Split(new char[] { Path.PathSeparator }, StringSplitOptions.RemoveEmptyEntries), Path.GetFullPath);
+				return new string[] { FindRoot() };
 			}
+		}
+
+		/// <summary>The file under the first root that holds it (the path under the first root when none does).</summary>
+		internal static string Find(string path)
+		{
+			foreach (string root in Roots)
+				if (File.Exists(Path.Combine(root, path)) || Directory.Exists(Path.Combine(root, path))) return Path.Combine(root, path);
+			return Path.Combine(Root, path);
+		}
+
+		static string FindRoot()
+		{
+			foreach (string start in new string[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+				for (DirectoryInfo directory = new DirectoryInfo(start); directory != null; directory = directory.Parent)
+				{
+					string candidate = Path.Combine(directory.FullName, "Resources");
+					if (Directory.Exists(candidate)) return candidate;
+				}
+			return Path.Combine(Directory.GetCurrentDirectory(), "Resources");
 		}
 
 		/// <summary>The asset at the path (without extension) under the root, or null. The same path gives the same object.</summary>
@@ -37,12 +55,11 @@ namespace UnityEngine
 		{
 			Object asset;
 			if (loaded.TryGetValue(path, out asset) && !Object.IsNull(asset)) return asset;
-			string file = Path.Combine(Root, path);
 			asset = null;
 			foreach (string extension in textExtensions)
-				if (File.Exists(file + extension))
+				if (File.Exists(Find(path + extension)))
 				{
-					asset = new TextAsset(File.ReadAllBytes(file + extension));
+					asset = new TextAsset(File.ReadAllBytes(Find(path + extension)));
 					asset.name = Path.GetFileName(path);
 					break;
 				}
@@ -65,7 +82,7 @@ namespace UnityEngine
 		public static Object[] LoadAll(string path)
 		{
 			List<Object> assets = new List<Object>();
-			string folder = Path.Combine(Root, path);
+			string folder = Find(path);
 			if (!Directory.Exists(folder)) return assets.ToArray();
 			List<string> names = new List<string>();
 			foreach (string file in Directory.GetFiles(folder))

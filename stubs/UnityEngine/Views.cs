@@ -26,7 +26,7 @@ namespace UnityEngine
 		/// </summary>
 		static Object LoadView(string path)
 		{
-			string file = Path.Combine(Root, path + ".view");
+			string file = Find(path + ".view");
 			if (!File.Exists(file)) return null;
 			try
 			{

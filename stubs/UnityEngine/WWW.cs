@@ -20,13 +20,17 @@ namespace UnityEngine
 		string errorText;
 		byte[] data = new byte[0];
 
+		/// <summary>Where a relative URL points (a view's URL to a file the server stand-in serves); the Player sets it to the server.</summary>
+		public static Uri BaseAddress;
+
 		public WWW(string url) : this(url, null, null) { }
 
 		/// <summary>POST when postData is given; the headers go on the request (Content-Type on the body).</summary>
 		public WWW(string url, byte[] postData, Hashtable headers)
 		{
 			this.url = url;
-			HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+			Uri address = BaseAddress != null && !Uri.IsWellFormedUriString(url, UriKind.Absolute) ? new Uri(BaseAddress, url) : new Uri(url, UriKind.RelativeOrAbsolute);
+			HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, address);
 			if (postData != null) request.Content = new ByteArrayContent(postData);
 			if (headers != null)
 				foreach (DictionaryEntry header in headers)
