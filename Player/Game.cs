@@ -15,12 +15,16 @@ namespace Player
 
 		public static bool HasQuit { get; private set; }
 
-		const string Help = "commands: click <object> | input <object> <text> | show | frames <n> | quit\n";
+		const string Help = "commands: click <object> | input <object> <text> | show | frames <n> | pause | resume [<seconds away>] | quit\n";
+
+		/// <summary>The phone is in the background: no frames run until resume.</summary>
+		static bool paused;
 
 		/// <summary>Loads the first scene and points the game at the server, as ServerSelect does.</summary>
 		public static void Start(string serverUrl)
 		{
 			HasQuit = false;
+			paused = false;
 			Application.SceneLoader = Scenes.Build;
 			Application.QuitHandler = delegate { HasQuit = true; };
 			Scenes.Build("Intro");
@@ -36,7 +40,7 @@ namespace Player
 
 		static string Frames(int count)
 		{
-			for (int i = 0; i < count && !HasQuit; i++) PlayerLoop.RunFrame();
+			for (int i = 0; i < count && !HasQuit && !paused; i++) PlayerLoop.RunFrame();
 			return "";
 		}
 
@@ -65,6 +69,16 @@ namespace Player
 				int count;
 				if (words.Length != 2 || !int.TryParse(words[1], out count)) break;
 				return Frames(count);
+			case "pause":
+			case "resume":
+				// The phone sends the app to the background or back: every active object gets OnApplicationPause.
+				int away = 0;
+				if (paused == (command == "pause") || words.Length > 2 || words.Length == 2 && (command == "pause" || !int.TryParse(words[1], out away))) break;
+				if (away > 0) System.Threading.Thread.Sleep(away * 1000);
+				paused = command == "pause";
+				foreach (GameObject gameObject in GameObject.FindObjectsOfType(typeof(GameObject)))
+					gameObject.SendMessage("OnApplicationPause", paused, SendMessageOptions.DontRequireReceiver);
+				return Settle();
 			case "quit":
 				HasQuit = true;
 				return "";
