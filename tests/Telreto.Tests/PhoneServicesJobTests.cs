@@ -45,5 +45,14 @@ namespace Telreto.Tests
 			Assert.Contains("api/gateway", resumed);
 			Assert.Contains("LoginPanel", resumed.Substring(resumed.LastIndexOf("scene OutGame\n")));
 		}
+
+		[Fact]
+		public void Analytics_EventsReachTheBindingAndTheFoxBridge()
+		{
+			string output = new PlayerRun().PlayFromMainPage();
+
+			Assert.Contains("StatisticsManager => Event: enter_main", output);
+			Assert.Contains("native FoxPlugin.sendLtv(2963)", output);
+		}
 	}
 }

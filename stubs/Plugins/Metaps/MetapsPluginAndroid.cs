@@ -1,5 +1,6 @@
-// Stand-in for the Metaps offer-wall SDK's Android bridge: remembers that it was initialized; shows
-// no offer wall and never raises its point events.
+// Stand-in for the Metaps offer-wall SDK's Android bridge: its calls go to the native side (printed by
+// the engine's AndroidJavaClass stand-in); it remembers that it was initialized, shows no offer wall and
+// never raises its point events.
 using UnityEngine;
 
 public class MetapsPluginAndroid : MonoBehaviour
@@ -23,6 +24,7 @@ public class MetapsPluginAndroid : MonoBehaviour
 
 	public static void Initialize(string applicationId, bool useInstallReport, int sdkMode)
 	{
+		new AndroidJavaClass("MetapsPluginAndroid").CallStatic("initialize", applicationId, useInstallReport, sdkMode);
 		initialized = true;
 	}
 
@@ -33,9 +35,11 @@ public class MetapsPluginAndroid : MonoBehaviour
 
 	public static void RunInstallReport()
 	{
+		new AndroidJavaClass("MetapsPluginAndroid").CallStatic("runInstallReport");
 	}
 
 	public static void LaunchOfferWall(string userId, string token)
 	{
+		new AndroidJavaClass("MetapsPluginAndroid").CallStatic("launchOfferWall", userId, token);
 	}
 }
