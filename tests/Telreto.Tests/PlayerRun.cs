@@ -20,8 +20,11 @@ namespace Telreto.Tests
 		public static readonly string Repository = FindRepository();
 
 		public readonly Dictionary<string, string> Answers = new Dictionary<string, string>();
+		/// <summary>Files added to the server's data folder by their path there (e.g. a resource bundle it serves by GET).</summary>
+		public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
 		public string Prefs = Path.Combine(TestSetup.Folder, Guid.NewGuid().ToString("N"), "Prefs");
 		public string Resources = Path.Combine(Repository, "Resources");
+		int port;
 
 		/// <summary>A new player's way from the start to the main page: terms, join, the join's and the server's notices.</summary>
 		public static readonly string[] ToMainPage = { "click OkButton", "click JoinButton", "input Nickname Hana", "click SubmitButton", "click OkButton", "click OkButton" };
@@ -39,7 +42,7 @@ namespace Telreto.Tests
 		public string Play(params string[] commands)
 		{
 			string data = Path.Combine(Repository, "stubs", "ApiServer", "data");
-			if (Answers.Count > 0)
+			if (Answers.Count > 0 || Files.Count > 0)
 			{
 				string copy = Path.Combine(TestSetup.Folder, Guid.NewGuid().ToString("N"));
 				foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
@@ -54,12 +57,17 @@ namespace Telreto.Tests
 					Directory.CreateDirectory(Path.GetDirectoryName(target));
 					File.WriteAllText(target, answer.Value);
 				}
+				foreach (KeyValuePair<string, byte[]> file in Files) File.WriteAllBytes(Path.Combine(copy, file.Key), file.Value);
 				data = copy;
 			}
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
+			if (port == 0)
+			{
+				// One port for all the plays of a run: the stored account is kept per server address.
+				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+			}
 			HttpListener server = ApiServer.Program.Start(port, data);
 			try
 			{
