@@ -22,6 +22,7 @@ namespace Telreto.Tests
 		public readonly Dictionary<string, string> Answers = new Dictionary<string, string>();
 		public string Prefs = Path.Combine(TestSetup.Folder, Guid.NewGuid().ToString("N"), "Prefs");
 		public string Resources = Path.Combine(Repository, "Resources");
+		int port;
 
 		/// <summary>A new player's way from the start to the main page: terms, join, the join's and the server's notices.</summary>
 		public static readonly string[] ToMainPage = { "click OkButton", "click JoinButton", "input Nickname Hana", "click SubmitButton", "click OkButton", "click OkButton" };
@@ -56,10 +57,14 @@ namespace Telreto.Tests
 				}
 				data = copy;
 			}
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
+			if (port == 0)
+			{
+				// One port for all the plays of a run: the stored account is kept per server address.
+				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+			}
 			HttpListener server = ApiServer.Program.Start(port, data);
 			try
 			{
