@@ -31,5 +31,31 @@ namespace Telreto.Tests
 			Assert.DoesNotContain("api/story_list", again);
 			Assert.Contains("MainPanel", LastShow(again));
 		}
+
+		[Fact]
+		public void Skip_PaysCrystals_ClearsTheStory_AndUnlocksTheNext()
+		{
+			string output = new PlayerRun().PlayFromMainPage(OpenStory, "click SkipButton", "show", "click Double/OkButton", "show");
+
+			Assert.Contains("クリスタル10個を使ってこのストーリーをクリアしますか?", output);
+			string shown = LastShow(output);
+			Assert.Contains("\"story_id\":\"story_001\"", output.Substring(output.IndexOf("api/crystal_story_clear")));
+			Assert.Contains("ストーリーをクリアしました。", shown);
+			Assert.Contains("crystalLabel \"20\"", shown);
+			Assert.DoesNotContain("lockIcon", shown);
+			Assert.DoesNotContain("SkipButton", shown);
+		}
+
+		[Fact]
+		public void Skip_RefusedByTheServerForWantOfCrystals_ShowsTheShortfall()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["crystal_story_clear"] = "{\"common\":{\"status\":-8,\"msg\":\"not enough\"},\"params\":{\"need\":10,\"has\":3,\"type\":\"cash\"}}";
+			string shown = LastShow(run.PlayFromMainPage(OpenStory, "click SkipButton", "click Double/OkButton", "show"));
+
+			Assert.Contains("クリスタルが7個足りません。ショップへ移動しますか?", shown);
+			Assert.Contains("crystalLabel \"30\"", shown);
+			Assert.Contains("SkipButton", shown);
+		}
 	}
 }
