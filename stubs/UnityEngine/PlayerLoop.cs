@@ -97,6 +97,12 @@ namespace UnityEngine
 			for (int i = 0; i < count; i++) RunFrame();
 		}
 
+		/// <summary>The device's clock goes on while no frame runs (the app in the background): real time only.</summary>
+		public static void PassRealtime(float seconds)
+		{
+			Time.currentRealtime += seconds;
+		}
+
 		/// <summary>For tests: destroys every object (with their OnDisable/OnDestroy), drops all pending work and resets time.</summary>
 		public static void Reset()
 		{

@@ -1,5 +1,6 @@
 using System.Collections;
 using Telreto.FxR.Cache;
+using Telreto.FxR.Util;
 using UnityEngine;
 using Xunit;
 
@@ -11,6 +12,7 @@ namespace Telreto.Tests
 		[Fact]
 		public void KeptResult_IsReadBackForTheResend_UntilRemoved()
 		{
+			FxRPlayerPrefs.SetString(FxRPlayerPrefs.USER_DID_KEY, "device-a");
 			Hashtable result = new Hashtable();
 			foreach (string key in new[] { "game_id", "score", "kill", "distance", "combo", "got_money", "berserk", "revival", "used_money" }) result[key] = 7L;
 			result["score"] = 12345L;

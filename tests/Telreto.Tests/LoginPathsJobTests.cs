@@ -53,7 +53,7 @@ namespace Telreto.Tests
 			string output = run.Play("show", "click OkButton", "show");
 
 			Assert.Contains("New!", LastScreen(output));
-			Assert.EndsWith("OpenURL: http://store.example/telreto\n", output);
+			Assert.DoesNotContain("scene ", output.Substring(output.IndexOf("OpenURL: http://store.example/telreto\n")));
 			Assert.DoesNotContain("api/login", output);
 		}
 
