@@ -56,8 +56,6 @@ namespace Player
 			{
 			case "click":
 				if (words.Length != 2) break;
-				// A button whose collider is off takes no touch.
-				if (target.GetComponent<Collider>() != null && !target.GetComponent<Collider>().enabled) return "'" + words[1] + "' takes no touch\n";
 				// What NGUI's button scripts do on a touch: the object gets the OnClick message.
 				target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 				return Settle();
