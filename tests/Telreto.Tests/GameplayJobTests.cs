@@ -61,6 +61,29 @@ namespace Telreto.Tests
 			Assert.Contains("ResultStatPanel", output.Substring(output.LastIndexOf("scene OutGame\n")));
 		}
 
+		[Fact]
+		public void AFailedGameEnd_IsSentAgainBeforeTheNextGameStart()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["game_end"] = "{\"common\":{\"status\":-4,\"msg\":\"busy\"}}";
+			string failed = run.PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "click PauseButton", "click MainButton");
+			run.Answers.Remove("game_end");
+			string again = run.Play("click OkButton", ToReady[0], ToReady[1], "click GetSetButton");
+
+			string sent = failed.Substring(failed.IndexOf("api/game_end"));
+			string resent = again.Substring(again.IndexOf("api/game_end"));
+			Assert.True(again.IndexOf("api/game_end") < again.IndexOf("api/game_start"));
+			Assert.Contains("\"game_id\":5001", resent);
+			Assert.Contains(Field(sent, "distance"), resent);
+			Assert.Contains("scene InGame loaded", resent);
+		}
+
+		static string Field(string request, string name)
+		{
+			int at = request.IndexOf("\"" + name + "\":");
+			return request.Substring(at, request.IndexOfAny(new[] { ',', '}' }, at) - at);
+		}
+
 		static string Distance(string shown)
 		{
 			int at = shown.IndexOf("distanceLabel \"");
