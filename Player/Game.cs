@@ -27,6 +27,8 @@ namespace Player
 			paused = false;
 			Application.SceneLoader = Scenes.Build;
 			Application.QuitHandler = delegate { HasQuit = true; };
+			// One seed, so that a run's stages, tile groups and enemies come the same way each time.
+			UnityEngine.Random.seed = 1;
 			Scenes.Build("Intro");
 			Application.loadedLevelName = "Intro";
 			Telreto.FxR.Api.ApiManager.Instance.DefaultServerUrl = serverUrl;

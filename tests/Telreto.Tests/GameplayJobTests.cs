@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Xunit;
 
 namespace Telreto.Tests
@@ -35,11 +36,16 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
-		public void PauseThenMain_EndsTheRunAsTheUsersEnd_AndReportsIt()
+		public void AttacksThenPauseAndMain_ReportTheRunsScoreAsTheUsersEnd()
 		{
-			string output = new PlayerRun().PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "click PauseButton", "click MainButton", "show", "click SkipButton", "click CloseButton", "show");
+			List<string> commands = new List<string> { ToReady[0], ToReady[1], "click GetSetButton" };
+			for (int i = 0; i < 12; i++) commands.AddRange(new[] { "touch right", "frames 5" });
+			commands.AddRange(new[] { "show", "click PauseButton", "click MainButton", "show", "click SkipButton", "click CloseButton", "show" });
+			string output = new PlayerRun().PlayFromMainPage(commands.ToArray());
 
 			string gameEnd = output.Substring(output.IndexOf("api/game_end"));
+			Assert.Contains("scoreLabel \"150\"", output.Substring(output.IndexOf("scene InGame\n")));
+			Assert.Contains("\"score\":150", gameEnd);
 			Assert.Contains("\"game_id\":5001", gameEnd);
 			Assert.Contains("die_reason\":\"USER_END\"", output);
 			Assert.Contains("ResultStatPanel", gameEnd.Substring(gameEnd.IndexOf("scene OutGame\n")));
