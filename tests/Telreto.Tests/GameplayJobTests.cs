@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using Xunit;
 
 namespace Telreto.Tests
@@ -52,6 +53,24 @@ namespace Telreto.Tests
 			string main = output.Substring(output.LastIndexOf("scene OutGame\n"));
 			Assert.Contains("MainPanel", main);
 			Assert.Contains("rubyLabel \"1350\"", main);
+		}
+
+		[Fact]
+		public void ANewBest_ShowsTheLevelUp_ThenTheRankingOfPassedFriends_ThenTheMainPageWithTheNewScore()
+		{
+			PlayerRun run = new PlayerRun();
+			string gameEnd = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "game_end.json"));
+			run.Answers["game_end"] = gameEnd.Replace("\"total_score\": 5280", "\"total_score\": 9500").Replace("\"money\": 1350,", "\"money\": 1350, \"score\": 9500, \"max_score\": 15200,");
+			string output = run.PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "click PauseButton", "click MainButton", "click SkipButton", "frames 150", "show",
+				"click OkButton", "click CloseButton", "show", "click ConfirmButton", "show");
+
+			string[] shown = output.Split("scene OutGame\n");
+			Assert.Contains("LevelupPopup", shown[shown.Length - 3]);
+			Assert.Contains("Level \"3\"", shown[shown.Length - 3]);
+			Assert.Contains("ResultRankingPopupPanel", shown[shown.Length - 2]);
+			Assert.Contains("Name \"Kuma\"", shown[shown.Length - 2]);
+			Assert.Contains("levelLabel \"3\"", shown[shown.Length - 1]);
+			Assert.Contains("score \"9500\"", shown[shown.Length - 1]);
 		}
 
 		[Theory]
