@@ -26,6 +26,19 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void ABooster_BoughtInTheReadyPopup_ShowsTheAnsweredCountAndRubies()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["shop_purchase"] = "{\"money\": 900, \"items\": {\"berserk\": 2, \"revival\": 1, \"shield\": 0, \"rubyplus\": 0, \"magnet\": 0}}";
+			string output = run.PlayFromMainPage(ToReady[0], ToReady[1], "click BuyButton", "show");
+
+			Assert.Contains("\"product_id\":\"berserk\"", output.Substring(output.IndexOf("api/shop_purchase")));
+			string shown = output.Substring(output.LastIndexOf("scene OutGame\n"));
+			Assert.Contains("berserkAmount \"2\"", shown);
+			Assert.Contains("rubyLabel \"900\"", shown);
+		}
+
+		[Fact]
 		public void GetSet_StartsTheGameAndTheRunRuns()
 		{
 			string output = new PlayerRun().PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "show", "frames 60", "show");
