@@ -1,5 +1,6 @@
 using System.IO;
 using System.IO.Compression;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Telreto.Tests
@@ -75,6 +76,25 @@ namespace Telreto.Tests
 			Assert.Contains("text_plain_2.zip (version 2) from the cache", second);
 			Assert.DoesNotContain("downloading", second);
 			Assert.Contains("プレイ前に", LastScreen(second));
+		}
+	
+		[Fact]
+		public void CryptoCheck_OfAStoredTokenThisDeviceCannotDecrypt()
+		{
+			PlayerRun run = new PlayerRun();
+			run.PlayFromMainPage();
+			string prefs = Path.Combine(run.Prefs, "PlayerPrefs.json");
+			File.WriteAllText(prefs, Regex.Replace(File.ReadAllText(prefs), "(\"UserGamerToken_for_[^\"]*\":)\"[^\"]*\"", "$1\"token-1001\""));
+			string checkedOk = run.Play("click OkButton", "show");
+
+			Assert.Contains("\"nickname\":\"Usagi\"", checkedOk.Substring(checkedOk.IndexOf("api/crypto_check")));
+			Assert.Contains("\"update_devid_id\":1", checkedOk.Substring(checkedOk.IndexOf("api/login")));
+			Assert.Contains("MainPanel", LastScreen(checkedOk));
+
+			run.Answers["crypto_check"] = "{\"common\":{\"status\":-160}}";
+			string refused = run.Play("show");
+			Assert.Contains("アカウントの認証に失敗しました。", LastScreen(refused));
+			Assert.DoesNotContain("api/login", refused);
 		}
 	}
 }
