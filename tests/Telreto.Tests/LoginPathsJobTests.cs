@@ -96,5 +96,31 @@ namespace Telreto.Tests
 			Assert.Contains("アカウントの認証に失敗しました。", LastScreen(refused));
 			Assert.DoesNotContain("api/login", refused);
 		}
+	
+		[Fact]
+		public void ServerNotRunning_ShowsTheNetworkError_AndTheRetryGoesOn()
+		{
+			PlayerRun run = new PlayerRun();
+			run.ServerAfter = 1;
+			string output = run.Play("show", "click OkButton", "show");
+
+			Assert.Contains("Title \"通信エラー\"", output);
+			Assert.DoesNotContain("通信エラー", LastScreen(output));
+			Assert.Contains("JpTermsPopupPanel", LastScreen(output));
+		}
+	
+		[Fact]
+		public void LoginRefusals_BannedShowsTheBan_VersionErrorQuits()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["login"] = "{\"common\":{\"status\":-16,\"msg\":\"banned\"},\"params\":{\"ban_date\":\"2027/01/01\",\"reason\":\"cheat\"}}";
+			string banned = run.Play("click OkButton", "click JoinButton", "input Nickname Hana", "click SubmitButton", "click OkButton", "show");
+			Assert.Contains("期限: 2027/01/01", LastScreen(banned));
+
+			run.Answers["login"] = "{\"common\":{\"status\":-1}}";
+			string version = run.Play("show", "click OkButton", "show");
+			Assert.Contains("バージョンエラー", LastScreen(version));
+			Assert.Equal(1, Regex.Matches(version, "scene OutGame\n").Count);
+		}
 	}
 }

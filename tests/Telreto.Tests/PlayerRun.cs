@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Text;
 using Xunit;
 
 namespace Telreto.Tests
@@ -24,6 +25,9 @@ namespace Telreto.Tests
 		public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
 		public string Prefs = Path.Combine(TestSetup.Folder, Guid.NewGuid().ToString("N"), "Prefs");
 		public string Resources = Path.Combine(Repository, "Resources");
+		/// <summary>Above 0, the server stand-in is not running for the first ServerAfter commands, the last of them a
+		/// show: it starts once that screen is printed.</summary>
+		public int ServerAfter;
 		int port;
 
 		/// <summary>A new player's way from the start to the main page: terms, join, the join's and the server's notices.</summary>
@@ -68,7 +72,7 @@ namespace Telreto.Tests
 				port = ((IPEndPoint)probe.LocalEndpoint).Port;
 				probe.Stop();
 			}
-			HttpListener server = ApiServer.Program.Start(port, data);
+			HttpListener server = ServerAfter > 0 ? null : ApiServer.Program.Start(port, data);
 			try
 			{
 				ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" http://127.0.0.1:" + port);
@@ -78,16 +82,26 @@ namespace Telreto.Tests
 				start.Environment["TELRETO_RESOURCES"] = Resources;
 				using (Process player = Process.Start(start))
 				{
-					foreach (string command in commands) player.StandardInput.WriteLine(command);
+					StringBuilder output = new StringBuilder();
+					for (int i = 0; i < commands.Length; i++)
+					{
+						player.StandardInput.WriteLine(commands[i]);
+						if (i + 1 != ServerAfter) continue;
+						player.StandardInput.Flush();
+						string line;
+						do output.Append(line = player.StandardOutput.ReadLine()).Append('\n');
+						while (line != null && (!line.StartsWith("scene ") || line.EndsWith(" loaded")));
+						server = ApiServer.Program.Start(port, data);
+					}
 					player.StandardInput.WriteLine("quit");
-					string output = player.StandardOutput.ReadToEnd();
+					output.Append(player.StandardOutput.ReadToEnd());
 					Assert.True(player.WaitForExit(120000));
-					return output;
+					return output.ToString();
 				}
 			}
 			finally
 			{
-				server.Stop();
+				if (server != null) server.Stop();
 			}
 		}
 
