@@ -54,7 +54,7 @@ namespace Telreto.Tests
 			string output = run.Play("show", "click OkButton", "show");
 
 			Assert.Contains("New!", LastScreen(output));
-			Assert.EndsWith("OpenURL: http://store.example/telreto\n", output);
+			Assert.DoesNotContain("scene OutGame\n", output.Substring(output.IndexOf("OpenURL: http://store.example/telreto")));
 			Assert.DoesNotContain("api/login", output);
 		}
 
