@@ -66,5 +66,21 @@ namespace Telreto.Tests
 			Assert.InRange(seconds[1], seconds[0] - 11, seconds[0] - 9);
 			Assert.InRange(seconds[2], seconds[0] - 141 + 600, seconds[0] - 139 + 600);
 		}
+
+		[Fact]
+		public void BottomBar_OpensOthersThenSettingsThenHomeAgain()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "show", "click OptionButton", "show", "click HomeButton", "show");
+
+			Assert.Matches("Popup\n *LaunchpadPopupPanel(.|\n)*Page\n *SettingPanel(.|\n)*Page\n *MainPanel", output);
+		}
+
+		[Fact]
+		public void Launchpad_CafeButtonOpensTheCafeUrlOfTheConfig()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "click CafeButton");
+
+			Assert.Contains("OpenURL: http://cafe.example/telreto", output);
+		}
 	}
 }
