@@ -82,5 +82,25 @@ namespace Telreto.Tests
 
 			Assert.Contains("OpenURL: http://cafe.example/telreto", output);
 		}
+
+		[Fact]
+		public void ChangeNick_SendsTheNewNicknameAndTheMainPageShowsIt()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "click ChangeNickButton", "input ChangeNickPopupPanel/Nickname Momo", "click ChangeNickPopupPanel/SubmitButton", "click OkButton", "show");
+
+			Assert.Contains("\"nickname\":\"Momo\"", output.Substring(output.LastIndexOf("api/global_ranking")));
+			Assert.Contains("userName \"Momo\"", LastShow(output));
+		}
+
+		[Fact]
+		public void ChangeNick_EmptyOrProhibitedNickname_IsRefusedWithItsMessage()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "click ChangeNickButton", "click ChangeNickPopupPanel/SubmitButton", "show",
+				"click OkButton", "input ChangeNickPopupPanel/Nickname 運営さん", "click ChangeNickPopupPanel/SubmitButton", "show");
+
+			Assert.Contains("ニックネームは1～8文字で入力してください。", output);
+			Assert.Contains("使用できない文字が含まれています。\n(運営)", LastShow(output));
+			Assert.Equal(output.IndexOf("api/global_ranking"), output.LastIndexOf("api/global_ranking"));
+		}
 	}
 }
