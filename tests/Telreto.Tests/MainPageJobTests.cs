@@ -102,5 +102,15 @@ namespace Telreto.Tests
 			Assert.Contains("使用できない文字が含まれています。\n(運営)", LastShow(output));
 			Assert.Equal(output.IndexOf("api/global_ranking"), output.LastIndexOf("api/global_ranking"));
 		}
+
+		[Fact]
+		public void Migration_RequestedCodeIsShownAndKeptForTheNextOpening()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "click MigrationButton", "click RequestButton",
+				"click RequestMigrationPopupPanel/CloseButton", "click MigrationButton", "show");
+
+			Assert.Matches("RequestMigrationPopupPanel\n(.|\n)*CodeInput input \"MG7K2Q9P\"(.|\n)*expiryDateLabel \"有効期限 2030-03-17", LastShow(output));
+			Assert.Equal(output.IndexOf("api/request_migration"), output.LastIndexOf("api/request_migration"));
+		}
 	}
 }
