@@ -112,5 +112,24 @@ namespace Telreto.Tests
 			Assert.Matches("RequestMigrationPopupPanel\n(.|\n)*CodeInput input \"MG7K2Q9P\"(.|\n)*expiryDateLabel \"有効期限 2030-03-17", LastShow(output));
 			Assert.Equal(output.IndexOf("api/request_migration"), output.LastIndexOf("api/request_migration"));
 		}
+
+		[Fact]
+		public void Settings_ASwitchFlippedIsStillFlippedAfterARestart()
+		{
+			PlayerRun run = new PlayerRun();
+			Assert.Contains("LowOptionSwitch \"軽量モード\" [switch_on]", LastShow(run.PlayFromMainPage("click OthersButton", "click OptionButton", "click LowOptionSwitch", "show")));
+
+			string shown = LastShow(run.Play("click JoinButton", "input Nickname Hana", "click SubmitButton", "click OkButton", "click OkButton", "click OthersButton", "click OptionButton", "show"));
+
+			Assert.Contains("LowOptionSwitch \"軽量モード\" [switch_on]", shown);
+		}
+
+		[Fact]
+		public void Settings_UnregisterAfterTheConfirmGoesBackToTheIntro()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "click OptionButton", "click UnregisterButton", "click OkButton");
+
+			Assert.Contains("scene Intro loaded", output.Substring(output.IndexOf("api/unregister")));
+		}
 	}
 }
