@@ -131,5 +131,16 @@ namespace Telreto.Tests
 
 			Assert.Contains("scene Intro loaded", output.Substring(output.IndexOf("api/unregister")));
 		}
+
+		[Fact]
+		public void FeverBanner_ShowsTheActiveEventOnTheMainPage()
+		{
+			PlayerRun run = new PlayerRun();
+			string fever = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "fever.json"));
+			run.Answers["fever"] = fever.Replace("\"start_time\": 1900000000", "\"start_time\": 1000000000").Replace("\"end_time\": 1900086400", "\"end_time\": 2000000000");
+			string shown = LastShow(run.PlayFromMainPage("show"));
+
+			Assert.Matches("FeverLongBanner\\(Clone\\)\n *StartTime \"2001/09/09 01:46から\"\n *EndTime \"2033/05/18 03:33まで\"\n *mainLabel \"Ruby Fever\"", shown);
+		}
 	}
 }
