@@ -74,7 +74,7 @@ namespace Player
 				// The phone sends the app to the background or back: every active object gets OnApplicationPause.
 				int away = 0;
 				if (paused == (command == "pause") || words.Length > 2 || words.Length == 2 && (command == "pause" || !int.TryParse(words[1], out away))) break;
-				if (away > 0) System.Threading.Thread.Sleep(away * 1000);
+				PlayerLoop.PassRealtime(away);
 				paused = command == "pause";
 				foreach (GameObject gameObject in GameObject.FindObjectsOfType(typeof(GameObject)))
 					gameObject.SendMessage("OnApplicationPause", paused, SendMessageOptions.DontRequireReceiver);

@@ -91,6 +91,12 @@ namespace UnityEngine
 			if (pendingLevel != null) LoadLevel();
 		}
 
+		/// <summary>The app spends the seconds in the background: real time passes, no frame runs.</summary>
+		public static void PassRealtime(float seconds)
+		{
+			Time.currentRealtime += seconds;
+		}
+
 		public static void RunFrames(int count)
 		{
 			for (int i = 0; i < count; i++) RunFrame();

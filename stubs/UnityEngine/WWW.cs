@@ -34,8 +34,9 @@ namespace UnityEngine
 		WWW(string url, byte[] postData, Hashtable headers, string cacheFile)
 		{
 			this.url = url;
-			Uri address = BaseAddress != null && !Uri.IsWellFormedUriString(url, UriKind.Absolute) ? new Uri(BaseAddress, url) : new Uri(url, UriKind.RelativeOrAbsolute);
-			HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, address);
+			HttpMethod method = postData == null ? HttpMethod.Get : HttpMethod.Post;
+			HttpRequestMessage request = BaseAddress == null || string.IsNullOrEmpty(url) || Uri.IsWellFormedUriString(url, UriKind.Absolute)
+				? new HttpRequestMessage(method, url) : new HttpRequestMessage(method, new Uri(BaseAddress, url));
 			if (postData != null) request.Content = new ByteArrayContent(postData);
 			if (headers != null)
 				foreach (DictionaryEntry header in headers)

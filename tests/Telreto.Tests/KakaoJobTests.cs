@@ -47,5 +47,16 @@ namespace Telreto.Tests
 
 			Assert.Contains("api/join\n", output.Substring(output.IndexOf("api/login")));
 		}
+
+		[Fact]
+		public void Invite_AKakaoFriend_SendsInviteAndCountsIt()
+		{
+			string output = PlayKakao(Korean(), "click FriendButton", "show", "click InviteButton", "click OkButton", "click OkButton", "show");
+
+			string list = output.Substring(output.IndexOf("api/invited_list"));
+			Assert.DoesNotContain("Norang", list);
+			Assert.Contains("\"friend_id\":\"88004\"", list.Substring(list.IndexOf("api/invite\n")));
+			Assert.Contains("Label \"초대한 친구 1명\"", output.Substring(output.LastIndexOf("scene OutGame\n")));
+		}
 	}
 }

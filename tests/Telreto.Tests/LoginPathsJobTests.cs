@@ -53,7 +53,8 @@ namespace Telreto.Tests
 			string output = run.Play("show", "click OkButton", "show");
 
 			Assert.Contains("New!", LastScreen(output));
-			Assert.EndsWith("OpenURL: http://store.example/telreto\n", output);
+			// What quitting sends the phone's native side (notices cancelled, analytics session ended) is printed last.
+			Assert.EndsWith("OpenURL: http://store.example/telreto\n", System.Text.RegularExpressions.Regex.Replace(output, "native .*\n", ""));
 			Assert.DoesNotContain("api/login", output);
 		}
 

@@ -39,7 +39,7 @@ namespace Telreto.Tests
 		[Fact]
 		public void LongPauseInTheMenus_GoesBackToTheLogin()
 		{
-			string output = new PlayerRun().PlayFromMainPage("show", "pause", "resume 11", "show");
+			string output = new PlayerRun().PlayFromMainPage("show", "pause", "resume 601", "show");
 
 			string resumed = output.Substring(output.IndexOf("MainPanel"));
 			Assert.Contains("api/gateway", resumed);
