@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Telreto.Tests
@@ -53,10 +54,39 @@ namespace Telreto.Tests
 		{
 			string output = PlayKakao(Korean(), "click FriendButton", "show", "click InviteButton", "click OkButton", "click OkButton", "show");
 
-			string list = output.Substring(output.IndexOf("api/invited_list"));
-			Assert.DoesNotContain("Norang", list);
-			Assert.Contains("\"friend_id\":\"88004\"", list.Substring(list.IndexOf("api/invite\n")));
+			Assert.Contains("api/invited_list", output);
+			Assert.Contains("\"friend_id\":\"88004\"", output.Substring(output.IndexOf("api/invite\n")));
 			Assert.Contains("Label \"초대한 친구 1명\"", output.Substring(output.LastIndexOf("scene OutGame\n")));
+		}
+
+		[Fact]
+		public void KakaoFriends_TheirIdsGoToScoreAndFriends_BlockedOnesCannotBeInvited()
+		{
+			string output = PlayKakao(Korean(), "click FriendButton", "show");
+
+			Assert.Contains("\"friend_ids\":[\"88002\",\"88003\"", output.Substring(output.IndexOf("api/score_and_friends")));
+			string page = output.Substring(output.LastIndexOf("scene OutGame\n"));
+			Assert.Contains("Info \"Sasum님을 초대해 보세요\"", page);
+			Assert.DoesNotContain("Norang", page);
+		}
+
+		[Fact]
+		public void KakaoTokens_KeptEncrypted_SentOnTheNextStart()
+		{
+			PlayerRun run = Korean();
+			string first = PlayKakao(run);
+			string prefs = File.ReadAllText(Path.Combine(run.Prefs, "PlayerPrefs.json"));
+			string second = run.Play();
+
+			Assert.Contains("\"token\":\"\"", Request(first, "gateway"));
+			Assert.Contains("accessToken", prefs);
+			Assert.DoesNotContain("kakao-test-token", prefs);
+			Assert.Contains("\"token\":\"kakao-test-token\"", Request(second, "gateway"));
+		}
+
+		static string Request(string output, string api)
+		{
+			return Regex.Match(output, "api/" + api + "\n\tRequest: .*").Value;
 		}
 	}
 }

@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Telreto.Tests
@@ -53,6 +55,20 @@ namespace Telreto.Tests
 
 			Assert.Contains("StatisticsManager => Event: enter_main", output);
 			Assert.Contains("native FoxPlugin.sendLtv(2963)", output);
+		}
+
+		[Fact]
+		public void DormancyNotice_AtLogin_FallsBackToSevenDays_AndFollowsTheRebootSwitch()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["config"] = Data("config").Replace("\"dormancy_use\": \"N\"", "\"dormancy_use\": \"Y\", \"dormancy_body\": \"Come back\", \"dormancy_duration\": \"soon\", \"android_reboot_reschedule\": \"Y\"");
+			long before = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			string output = run.PlayFromMainPage();
+
+			Match schedule = Regex.Match(output, "native com.telreto.notification.UnityNotification.ScheduleNotification\\(5000, \"FxR2\", \"Come back\", \"Come back\", (\\d+)\\)");
+			Assert.True(schedule.Success);
+			Assert.InRange(long.Parse(schedule.Groups[1].Value) - before, 604800000L, 604800000L + 120000L);
+			Assert.Contains("native com.telreto.notification.UnityNotification.SetRebootScheduler(True)", output);
 		}
 	}
 }
