@@ -71,17 +71,19 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
-		public void KakaoTokens_KeptEncrypted_SentOnTheNextStart()
+		public void KakaoTokens_KeptEncrypted_SentOnTheNextStart_ClearedByUnregister()
 		{
 			PlayerRun run = Korean();
 			string first = PlayKakao(run);
 			string prefs = File.ReadAllText(Path.Combine(run.Prefs, "PlayerPrefs.json"));
-			string second = run.Play();
+			string second = run.Play("click KakaoLoginButton", "click OkButton", "click OthersButton", "click OptionButton", "click UnregisterButton", "click OkButton");
 
 			Assert.Contains("\"token\":\"\"", Request(first, "gateway"));
 			Assert.Contains("accessToken", prefs);
 			Assert.DoesNotContain("kakao-test-token", prefs);
 			Assert.Contains("\"token\":\"kakao-test-token\"", Request(second, "gateway"));
+			Assert.Contains("scene Intro loaded", second.Substring(second.IndexOf("api/unregister")));
+			Assert.Contains("\"accessToken\":\"\"", File.ReadAllText(Path.Combine(run.Prefs, "PlayerPrefs.json")));
 		}
 
 		static string Request(string output, string api)

@@ -17,12 +17,16 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
-		public void Push_RegisteredAtStart_SendsTheTokenAfterLogin()
+		public void Push_RegisteredAtStart_SendsTheTokenAfterLogin_TheSwitchUnregistersAndRegisters()
 		{
-			string output = new PlayerRun().PlayFromMainPage();
+			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "click OptionButton", "click PushSwitch", "click PushSwitch");
 
 			Assert.Contains("native com.google.android.gcm.GCMRegistrar.register(", output);
-			Assert.Contains("\"token\":\"gcm-", output.Substring(output.IndexOf("api/reg_push_token")));
+			string sent = output.Substring(output.IndexOf("api/reg_push_token"));
+			Assert.Contains("\"token\":\"gcm-", sent);
+			string switched = sent.Substring(sent.IndexOf("native com.google.android.gcm.GCMRegistrar.unregister()"));
+			Assert.Contains("native com.telreto.notification.UnityNotification.CancelAllNotification()", switched);
+			Assert.Contains("native com.google.android.gcm.GCMRegistrar.register(", switched);
 		}
 
 		[Fact]
