@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Telreto.Tests
@@ -15,12 +17,16 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
-		public void Push_RegisteredAtStart_SendsTheTokenAfterLogin()
+		public void Push_RegisteredAtStart_SendsTheTokenAfterLogin_TheSwitchUnregistersAndRegisters()
 		{
-			string output = new PlayerRun().PlayFromMainPage();
+			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "click OptionButton", "click PushSwitch", "click PushSwitch");
 
 			Assert.Contains("native com.google.android.gcm.GCMRegistrar.register(", output);
-			Assert.Contains("\"token\":\"gcm-", output.Substring(output.IndexOf("api/reg_push_token")));
+			string sent = output.Substring(output.IndexOf("api/reg_push_token"));
+			Assert.Contains("\"token\":\"gcm-", sent);
+			string switched = sent.Substring(sent.IndexOf("native com.google.android.gcm.GCMRegistrar.unregister()"));
+			Assert.Contains("native com.telreto.notification.UnityNotification.CancelAllNotification()", switched);
+			Assert.Contains("native com.google.android.gcm.GCMRegistrar.register(", switched);
 		}
 
 		[Fact]
@@ -39,7 +45,7 @@ namespace Telreto.Tests
 		[Fact]
 		public void LongPauseInTheMenus_GoesBackToTheLogin()
 		{
-			string output = new PlayerRun().PlayFromMainPage("show", "pause", "resume 11", "show");
+			string output = new PlayerRun().PlayFromMainPage("show", "pause", "resume 601", "show");
 
 			string resumed = output.Substring(output.IndexOf("MainPanel"));
 			Assert.Contains("api/gateway", resumed);
@@ -53,6 +59,20 @@ namespace Telreto.Tests
 
 			Assert.Contains("StatisticsManager => Event: enter_main", output);
 			Assert.Contains("native FoxPlugin.sendLtv(2963)", output);
+		}
+
+		[Fact]
+		public void DormancyNotice_AtLogin_FallsBackToSevenDays_AndFollowsTheRebootSwitch()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["config"] = Data("config").Replace("\"dormancy_use\": \"N\"", "\"dormancy_use\": \"Y\", \"dormancy_body\": \"Come back\", \"dormancy_duration\": \"soon\", \"android_reboot_reschedule\": \"Y\"");
+			long before = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			string output = run.PlayFromMainPage();
+
+			Match schedule = Regex.Match(output, "native com.telreto.notification.UnityNotification.ScheduleNotification\\(5000, \"FxR2\", \"Come back\", \"Come back\", (\\d+)\\)");
+			Assert.True(schedule.Success);
+			Assert.InRange(long.Parse(schedule.Groups[1].Value) - before, 604800000L, 604800000L + 120000L);
+			Assert.Contains("native com.telreto.notification.UnityNotification.SetRebootScheduler(True)", output);
 		}
 	}
 }
