@@ -51,9 +51,6 @@ namespace Player
 			{
 			case "click":
 				if (words.Length != 2) break;
-				// NGUI's camera finds touched objects by their colliders: one whose collider is off takes no touch.
-				Collider collider = target.GetComponent<Collider>();
-				if (collider != null && !collider.enabled) return "'" + words[1] + "' takes no touch (its collider is off)\n";
 				// What NGUI's button scripts do on a touch: the object gets the OnClick message.
 				target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 				return Settle();

@@ -32,7 +32,7 @@ namespace Telreto.Tests
 
 			Assert.Contains("300ルビーでクエストを更新しますか?", output);
 			string after = output.Substring(output.LastIndexOf("scene OutGame\n"));
-			Assert.Contains("ルビーが足りません。", after);
+			Assert.Contains("Title \"ルビー不足\"", after);
 			Assert.Contains("Message \"敵を30体倒す\"", after);
 		}
 
