@@ -51,6 +51,8 @@ namespace Player
 			{
 			case "click":
 				if (words.Length != 2) break;
+				// A button whose collider is off takes no touch, as NGUI's raycast misses it.
+				if (target.GetComponent<Collider>() != null && !target.GetComponent<Collider>().enabled) return "'" + words[1] + "' is disabled\n";
 				// What NGUI's button scripts do on a touch: the object gets the OnClick message.
 				target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 				return Settle();

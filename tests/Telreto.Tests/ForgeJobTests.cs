@@ -26,5 +26,27 @@ namespace Telreto.Tests
 			Assert.Contains("itemName \"Lv.2 剣士\"", LastScreen(output));
 			Assert.Contains("actorCountLabel \"3/50\"", LastScreen(output));
 		}
+
+		[Fact]
+		public void RankUp_WithTheRecipesIngredients_GivesTheHigherRank()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click ForgeButton", "click RankUpTab", "click RankUp/TargetButton", "click ForgeListItem(Clone)", "click ConfirmButton",
+				"show", "click RankUpButton", "show");
+
+			Assert.Contains("name \"ランクアップの証\"", output);
+			Assert.Contains("\"inven_key\":5", output.Substring(output.IndexOf("api/training/rankup/character")));
+			Assert.Contains("rankName \"B\"", LastScreen(output));
+		}
+
+		[Fact]
+		public void RankUp_WithoutTheIngredients_IsRefusedBeforeTheServerIsAsked()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click ForgeButton", "click RankUpTab", "click RankUp/TargetButton", "click WeaponTab", "click ForgeListItem(Clone)",
+				"click ConfirmButton", "show", "click OkButton", "click RankUpButton");
+
+			Assert.Contains("素材が足りません。", output);
+			Assert.Contains("'RankUpButton' is disabled", output);
+			Assert.DoesNotContain("api/training/rankup", output);
+		}
 	}
 }

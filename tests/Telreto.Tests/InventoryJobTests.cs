@@ -16,10 +16,10 @@ namespace Telreto.Tests
 		[Fact]
 		public void Equip_PutsTheChosenCharacterInTheSlot()
 		{
-			string output = new PlayerRun().PlayFromMainPage("click Slot0/CharacterButton", "click InventoryItem(Clone)", "click EquipButton", "show");
+			string output = new PlayerRun().PlayFromMainPage("click Slot1/CharacterButton", "click InventoryItem(Clone)", "click EquipButton", "show");
 
 			Assert.Contains("\"item_type\":\"character\"", output.Substring(output.IndexOf("api/equip")));
-			Assert.Contains("Slot0\n            Name \"弓使い\"", LastScreen(output));
+			Assert.Contains("Slot1\n            Name \"剣士\"", LastScreen(output));
 			Assert.DoesNotContain("InventoryPopupPanel", LastScreen(output));
 		}
 
@@ -28,9 +28,9 @@ namespace Telreto.Tests
 		{
 			string output = new PlayerRun().PlayFromMainPage("click Slot0/WeaponButton", "click InventoryItem(Clone)", "click SellButton", "click OkButton", "show");
 
-			Assert.Contains("\"inven_key\":\"4\"", output.Substring(output.IndexOf("api/inventory_sell")));
+			Assert.Contains("\"inven_key\":\"5\"", output.Substring(output.IndexOf("api/inventory_sell")));
 			Assert.Contains("rubyLabel \"1400\"", LastScreen(output));
-			Assert.Contains("weaponCountLabel \"3/50\"", LastScreen(output));
+			Assert.Contains("weaponCountLabel \"4/50\"", LastScreen(output));
 		}
 
 		[Fact]
@@ -44,13 +44,23 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
-		public void ALockAnsweredAtLogin_KeepsTheItemFromBeingSold()
+		public void ALockAnsweredAtLogin_IsShown_AndTheItemCannotBeSold()
 		{
 			PlayerRun run = new PlayerRun();
 			run.Answers["load_user_data"] = "{\"common\":{\"status\":0},\"data\":{\"user_misc_data\":\"{\\\"actor_locked_list\\\":[\\\"3\\\"]}\"}}";
-			string output = run.PlayFromMainPage("click Slot2/CharacterButton", "click SellButton", "show");
+			string output = run.PlayFromMainPage("click Slot2/CharacterButton", "show", "click SellButton");
 
-			Assert.Contains("ロック中のため売却できません。", LastScreen(output));
+			Assert.Contains("lockIcon []", LastScreen(output));
+			Assert.Contains("'SellButton' is disabled", output);
+			Assert.DoesNotContain("api/inventory_sell", output);
+		}
+
+		[Fact]
+		public void AnEquippedItem_CannotBeSold()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click Slot0/CharacterButton", "click SellButton", "show");
+
+			Assert.Contains("装備中のため売却できません。", LastScreen(output));
 			Assert.DoesNotContain("api/inventory_sell", output);
 		}
 	}
