@@ -38,5 +38,33 @@ namespace Telreto.Tests
 			Assert.Contains("rubyLabel \"1200\"", shown);
 			Assert.Contains("crystalLabel \"30\"", shown);
 		}
+	
+
+		[Fact]
+		public void CashPurchase_AsksTheAgeFirstThenFailsUnpaidAndCreditsNothing()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click CrystalButton", "click ShopSlot0", "show", "click OkButton", "click OkButton", "show", "click TradeLawButton");
+
+			Assert.Contains("20歳以上ですか?", output.Substring(output.IndexOf("scene OutGame\n")));
+			string shown = LastShow(output);
+			Assert.Contains("購入できませんでした。", shown);
+			Assert.Contains("crystalLabel \"30\"", shown);
+			Assert.Contains("OpenURL: http://example.com/trade_law", output);
+		}
+
+		[Fact]
+		public void HotDeals_AreListedWithTheExpiredOneMarkedAndStayHiddenAfterARestart()
+		{
+			PlayerRun run = new PlayerRun();
+			string output = run.PlayFromMainPage("show", "click HiddenBox", "click HotDealCloseButton");
+
+			string shown = LastShow(output);
+			Assert.Contains("HotDealPopupPanel", shown);
+			Assert.Contains("amountLabel \"50\"", shown);
+			Assert.Contains("stateLabel \"期間終了\"", shown);
+			shown = LastShow(run.PlayFromMainPage("show"));
+			Assert.Contains("MainPanel", shown);
+			Assert.DoesNotContain("HotDealPopupPanel", shown);
+		}
 	}
 }
