@@ -66,5 +66,31 @@ namespace Telreto.Tests
 			Assert.Contains("MainPanel", shown);
 			Assert.DoesNotContain("HotDealPopupPanel", shown);
 		}
+	
+
+		[Fact]
+		public void GachaDraw_ShowsTheWonCharacterAndAddsItToTheInventory()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click GotchaButton", "click PremiumGotchaButton", "click OkButton", "show", "click RandomInfoButton");
+
+			string shown = LastShow(output);
+			Assert.Contains("InfoEffectPopupPanel", shown);
+			Assert.Contains("nameLabel \"弓使い\"", shown);
+			Assert.Contains("actorCountLabel \"4/50\"", shown);
+			Assert.Contains("crystalLabel \"15\"", shown);
+			Assert.Contains("OpenURL: http://example.com/gotcha_rates", output);
+		}
+
+		[Fact]
+		public void GachaWithTooFewCrystals_ShowsTheNotEnoughPopupAndNoResult()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["single_blind_gotcha"] = "{\"common\":{\"status\":-8,\"msg\":\"Not enough cash\"}}";
+			string shown = LastShow(run.PlayFromMainPage("click GotchaButton", "click PremiumGotchaButton", "click OkButton", "show"));
+
+			Assert.Contains("クリスタル不足", shown);
+			Assert.DoesNotContain("InfoEffectPopupPanel", shown);
+			Assert.Contains("crystalLabel \"30\"", shown);
+		}
 	}
 }
