@@ -76,7 +76,7 @@ namespace Telreto.Tests
 			string shown = LastShow(output);
 			Assert.Contains("InfoEffectPopupPanel", shown);
 			Assert.Contains("nameLabel \"弓使い\"", shown);
-			Assert.Contains("actorCountLabel \"4/50\"", shown);
+			Assert.Contains("actorCountLabel \"5/50\"", shown);
 			Assert.Contains("crystalLabel \"15\"", shown);
 			Assert.Contains("OpenURL: http://example.com/gotcha_rates", output);
 		}
@@ -91,6 +91,36 @@ namespace Telreto.Tests
 			Assert.Contains("クリスタル不足", shown);
 			Assert.DoesNotContain("InfoEffectPopupPanel", shown);
 			Assert.Contains("crystalLabel \"30\"", shown);
+		}
+	
+
+		[Fact]
+		public void BoardDrawAndRefresh_ShowTheWonCharacterThenTheRenewedBoards()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click GotchaButton", "click NormalGotchaButton", "click BoardGotchaButton", "show", "click OkButton",
+				"click GotchaRefreshButton", "click OkButton", "show");
+
+			string drawn = output.Substring(output.IndexOf("/api/gotcha\n"));
+			Assert.Contains("itemName \"弓使い\"", drawn);
+			Assert.Contains("rubyLabel \"700\"", drawn);
+			Assert.Contains("actorCountLabel \"5/50\"", drawn);
+			string shown = LastShow(output);
+			Assert.Contains("rankSprite [gotcha_base_s]", shown);
+			Assert.Contains("crystalLabel \"25\"", shown);
+		}
+
+		[Fact]
+		public void Mileage_ShowsTheGaugeAndTheReachedRewardsAndMovesAfterADraw()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click GotchaButton", "click NormalGotchaButton", "click MileageGauge", "show", "click MileageCloseButton",
+				"click BoardGotchaButton", "click OkButton", "click MileageGauge", "show");
+
+			string before = output.Substring(output.IndexOf("MileagePopupPanel"));
+			before = before.Substring(0, before.IndexOf("valueLabel \"20/100\""));
+			Assert.Matches("MileageSlot0\n +Reward \"達成\"", before);
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(before, "達成"));
+			Assert.Contains("nameLabel \"ガチャチケット 1\"", before);
+			Assert.Contains("valueLabel \"30/100\"", LastShow(output));
 		}
 	}
 }
