@@ -253,7 +253,14 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Every OnDestroy of the tree runs before any of its objects counts as destroyed, as in Unity.</summary>
 		static void DestroyTree(GameObject gameObject)
+		{
+			CallOnDestroy(gameObject);
+			MarkDestroyed(gameObject);
+		}
+
+		static void CallOnDestroy(GameObject gameObject)
 		{
 			foreach (Component component in gameObject.components.ToArray())
 			{
@@ -263,9 +270,14 @@ namespace UnityEngine
 					Call(behaviour, "OnDestroy");
 					StopCoroutines(behaviour, null, null);
 				}
-				component.isDestroyed = true;
 			}
-			foreach (Transform child in gameObject.transform.children.ToArray()) DestroyTree(child.gameObject);
+			foreach (Transform child in gameObject.transform.children.ToArray()) CallOnDestroy(child.gameObject);
+		}
+
+		static void MarkDestroyed(GameObject gameObject)
+		{
+			foreach (Component component in gameObject.components.ToArray()) component.isDestroyed = true;
+			foreach (Transform child in gameObject.transform.children.ToArray()) MarkDestroyed(child.gameObject);
 			gameObject.isDestroyed = true;
 			liveObjects.Remove(gameObject);
 		}

@@ -57,5 +57,52 @@ namespace Telreto.Tests
 			Assert.Contains("crystalLabel \"30\"", shown);
 			Assert.Contains("SkipButton", shown);
 		}
+
+		static readonly string[] ToStoryRun = { OpenStory, "click GameStartButton", "click StoryGetSetButton", "frames 3000" };
+
+		[Fact]
+		public void StoryRun_EndsWithStoryEnd_ShowsTheResult_AndTheListThenShowsItCleared()
+		{
+			PlayerRun run = new PlayerRun();
+			string output = run.PlayFromMainPage(ToStoryRun[0], ToStoryRun[1], ToStoryRun[2], ToStoryRun[3], "show", "click Box1", "click RetryButton", "show");
+
+			Assert.Contains("scene InGame loaded", output.Substring(output.IndexOf("api/story_start")));
+			string storyEnd = output.Substring(output.IndexOf("api/story_end"));
+			Assert.Contains("\"story_id\":\"story_001\"", storyEnd);
+			Assert.Contains("\"clear\":{", storyEnd);
+			string[] shows = output.Split("scene OutGame\n");
+			Assert.Contains("StoryModeResultPanel", shows[shows.Length - 2]);
+			Assert.Contains("Success [icon_success]", shows[shows.Length - 2]);
+			Assert.Contains("successLabel \"成功! カギ1個\"", shows[shows.Length - 2]);
+			Assert.Contains("Cleared\n            Label \"クリア済み\"", shows[shows.Length - 1]);
+			Assert.DoesNotContain("lockIcon", shows[shows.Length - 1]);
+		}
+
+		[Fact]
+		public void StoryRun_RefusedForWantOfAp_ShowsTheGamesPopupAndStaysInTheMenus()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["story_start"] = "{\"common\":{\"status\":-8},\"params\":{\"need\":1,\"has\":0,\"type\":\"ap\"}}";
+			string output = run.PlayFromMainPage(ToStoryRun[0], ToStoryRun[1], ToStoryRun[2], "show");
+
+			Assert.Contains("羽があと1個必要です。", LastShow(output));
+			Assert.Contains("MainPanel", LastShow(output));
+			Assert.DoesNotContain("scene InGame loaded", output);
+		}
+
+		[Fact]
+		public void RemainingRewards_OpenedWithCrystals_AfterTheBoxPicked()
+		{
+			string output = new PlayerRun().PlayFromMainPage(ToStoryRun[0], ToStoryRun[1], ToStoryRun[2], ToStoryRun[3],
+				"click Box1", "show", "click OpenButton", "click Double/OkButton", "show");
+
+			string[] shows = output.Split("scene OutGame\n");
+			Assert.Contains("Box1\n              Open\n                Amount \"1\"", shows[shows.Length - 2]);
+			Assert.Contains("Box2\n              Closed", shows[shows.Length - 2]);
+			Assert.Contains("Price \"5\"", shows[shows.Length - 2]);
+			Assert.Contains("\"remain_rewards\":\"remain-6001\"", output.Substring(output.IndexOf("api/open_story_remain_rewards")));
+			Assert.Contains("Box2\n              Open\n                Amount \"2\"", shows[shows.Length - 1]);
+			Assert.Contains("Label \"報酬を受け取りました\"", shows[shows.Length - 1]);
+		}
 	}
 }
