@@ -26,7 +26,7 @@ namespace UnityEngine
 		/// </summary>
 		static Object LoadView(string path)
 		{
-			string file = Path.Combine(Root, path + ".view");
+			string file = Find(path + ".view");
 			if (!File.Exists(file)) return null;
 			try
 			{
@@ -103,7 +103,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		/// <summary>Sets the component's fields named in the entry; answers those fields.</summary>
+		/// <summary>Sets the component's fields named in the entry (a field itself named type as "$type"); answers those fields.</summary>
 		static List<FieldInfo> SetFields(Component component, JsonElement entry, GameObject root, string file)
 		{
 			List<FieldInfo> named = new List<FieldInfo>();
@@ -111,7 +111,7 @@ namespace UnityEngine
 			{
 				if (property.Name == "type") continue;
 				string where = file + ": " + component.GetType().FullName + "." + property.Name;
-				FieldInfo field = FindField(component.GetType(), property.Name, where);
+				FieldInfo field = FindField(component.GetType(), property.Name == "$type" ? "type" : property.Name, where);
 				field.SetValue(component, ToValue(property.Value, field.FieldType, root, where));
 				named.Add(field);
 			}

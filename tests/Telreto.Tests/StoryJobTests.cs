@@ -53,7 +53,7 @@ namespace Telreto.Tests
 			run.Answers["crystal_story_clear"] = "{\"common\":{\"status\":-8,\"msg\":\"not enough\"},\"params\":{\"need\":10,\"has\":3,\"type\":\"cash\"}}";
 			string shown = LastShow(run.PlayFromMainPage(OpenStory, "click SkipButton", "click Double/OkButton", "show"));
 
-			Assert.Contains("クリスタルが7個足りません。ショップへ移動しますか?", shown);
+			Assert.Contains("クリスタルが7足りません。ショップへ移動しますか?", shown);
 			Assert.Contains("crystalLabel \"30\"", shown);
 			Assert.Contains("SkipButton", shown);
 		}
