@@ -1,5 +1,6 @@
 // Stand-in for Unity's Resources and TextAsset. Resources.Load reads files under the
-// Resources root folder: text files become TextAssets; views (GameObjects) come from LoadView (Views.cs).
+// Resources root folder: text files become TextAssets, "<name>.texture" files ("width height") blank
+// textures; views (GameObjects) come from LoadView (Views.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -63,6 +64,13 @@ namespace UnityEngine
 					asset.name = Path.GetFileName(path);
 					break;
 				}
+			if ((object)asset == null && File.Exists(Find(path + ".texture")))
+			{
+				// A blank texture of the size the file gives ("width height"), as the art stays blank.
+				string[] size = File.ReadAllText(Find(path + ".texture")).Split(new char[] { ' ', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+				asset = new Texture2D(int.Parse(size[0]), int.Parse(size[1]));
+				asset.name = Path.GetFileName(path);
+			}
 			if ((object)asset == null) asset = LoadView(path);
 			if ((object)asset == null) return null;
 			loaded[path] = asset;

@@ -26,5 +26,19 @@ namespace Telreto.Tests
 			Assert.DoesNotContain("TutorialTooltip", again);
 			Assert.DoesNotContain("api/tutorial_clear", again);
 		}
+
+		[Fact]
+		public void Opening_ForANewPlayer_ShowsItsImages_ThenStartsTheTutorialRun()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["tutorial_info"] = "{\"tutorial_clear\":[]}";
+			string output = run.PlayFromMainPage("show", "click SkipButton", "frames 30");
+
+			string shown = output.Substring(output.LastIndexOf("scene OutGame\n"));
+			Assert.Contains("OpeningPanel", shown);
+			Assert.Contains("ImagePopupPanel\n          SkipButton\n            Label \"次へ\"", shown);
+			Assert.DoesNotContain("MainPanel", shown);
+			Assert.Contains("scene InGame loaded", output.Substring(output.IndexOf("api/game_start")));
+		}
 	}
 }
