@@ -38,5 +38,89 @@ namespace Telreto.Tests
 			Assert.Contains("rubyLabel \"1200\"", shown);
 			Assert.Contains("crystalLabel \"30\"", shown);
 		}
+	
+
+		[Fact]
+		public void CashPurchase_AsksTheAgeFirstThenFailsUnpaidAndCreditsNothing()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click CrystalButton", "click ShopSlot0", "show", "click OkButton", "click OkButton", "show", "click TradeLawButton");
+
+			Assert.Contains("20歳以上ですか?", output.Substring(output.IndexOf("scene OutGame\n")));
+			string shown = LastShow(output);
+			Assert.Contains("購入できませんでした。", shown);
+			Assert.Contains("crystalLabel \"30\"", shown);
+			Assert.Contains("OpenURL: http://policy.example/telreto/tradelaw", output);
+		}
+
+		[Fact]
+		public void HotDeals_AreListedWithTheExpiredOneMarkedAndStayHiddenAfterARestart()
+		{
+			PlayerRun run = new PlayerRun();
+			string output = run.PlayFromMainPage("show", "click HiddenBox", "click HotDealCloseButton");
+
+			string shown = LastShow(output);
+			Assert.Contains("HotDealPopupPanel", shown);
+			Assert.Contains("amountLabel \"50\"", shown);
+			Assert.Contains("stateLabel \"期間終了\"", shown);
+			shown = LastShow(run.PlayFromMainPage("show"));
+			Assert.Contains("MainPanel", shown);
+			Assert.DoesNotContain("HotDealPopupPanel", shown);
+		}
+	
+
+		[Fact]
+		public void GachaDraw_ShowsTheWonCharacterAndAddsItToTheInventory()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click GotchaButton", "click PremiumGotchaButton", "click OkButton", "show", "click RandomInfoButton");
+
+			string shown = LastShow(output);
+			Assert.Contains("InfoEffectPopupPanel", shown);
+			Assert.Contains("nameLabel \"弓使い\"", shown);
+			Assert.Contains("actorCountLabel \"5/50\"", shown);
+			Assert.Contains("crystalLabel \"15\"", shown);
+			Assert.Contains("OpenURL: http://policy.example/telreto/gotcha_rates", output);
+		}
+
+		[Fact]
+		public void GachaWithTooFewCrystals_ShowsTheNotEnoughPopupAndNoResult()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["single_blind_gotcha"] = "{\"common\":{\"status\":-8,\"msg\":\"Not enough cash\"}}";
+			string shown = LastShow(run.PlayFromMainPage("click GotchaButton", "click PremiumGotchaButton", "click OkButton", "show"));
+
+			Assert.Contains("クリスタル不足", shown);
+			Assert.DoesNotContain("InfoEffectPopupPanel", shown);
+			Assert.Contains("crystalLabel \"30\"", shown);
+		}
+	
+
+		[Fact]
+		public void BoardDrawAndRefresh_ShowTheWonCharacterThenTheRenewedBoards()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click GotchaButton", "click NormalGotchaButton", "click BoardGotchaButton", "show", "click OkButton",
+				"click GotchaRefreshButton", "click OkButton", "show");
+
+			string drawn = output.Substring(output.IndexOf("/api/gotcha\n"));
+			Assert.Contains("itemName \"弓使い\"", drawn);
+			Assert.Contains("rubyLabel \"700\"", drawn);
+			Assert.Contains("actorCountLabel \"5/50\"", drawn);
+			string shown = LastShow(output);
+			Assert.Contains("rankSprite [gotcha_base_s]", shown);
+			Assert.Contains("crystalLabel \"25\"", shown);
+		}
+
+		[Fact]
+		public void Mileage_ShowsTheGaugeAndTheReachedRewardsAndMovesAfterADraw()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click GotchaButton", "click NormalGotchaButton", "click MileageGauge", "show", "click MileageCloseButton",
+				"click BoardGotchaButton", "click OkButton", "click MileageGauge", "show");
+
+			string before = output.Substring(output.IndexOf("MileagePopupPanel"));
+			before = before.Substring(0, before.IndexOf("valueLabel \"20/100\""));
+			Assert.Matches("MileageSlot0\n +Reward \"達成\"", before);
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(before, "達成"));
+			Assert.Contains("nameLabel \"ガチャチケット 1\"", before);
+			Assert.Contains("valueLabel \"30/100\"", LastShow(output));
+		}
 	}
 }
