@@ -92,6 +92,12 @@ namespace UnityEngine
 			if (pendingLevel != null) LoadLevel();
 		}
 
+		/// <summary>The time the app spent in the background: realtimeSinceStartup goes on, as on a phone.</summary>
+		public static void PassRealtime(float seconds)
+		{
+			Time.currentRealtime += seconds;
+		}
+
 		public static void RunFrames(int count)
 		{
 			for (int i = 0; i < count; i++) RunFrame();
