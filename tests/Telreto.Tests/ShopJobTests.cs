@@ -122,5 +122,17 @@ namespace Telreto.Tests
 			Assert.Contains("nameLabel \"ガチャチケット 1\"", before);
 			Assert.Contains("valueLabel \"30/100\"", LastShow(output));
 		}
+	
+
+		[Fact]
+		public void BoardDrawWithAFullInventory_OffersToSellAndOpensTheInventory()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["gotcha"] = "{\"common\":{\"status\":-9,\"msg\":\"Inventory full\"}}";
+			string output = run.PlayFromMainPage("click GotchaButton", "click NormalGotchaButton", "click BoardGotchaButton", "show", "click OkButton", "show");
+
+			Assert.Contains("所持数がいっぱいです。売却しますか?", output);
+			Assert.Contains("InventoryPopupPanel", LastShow(output));
+		}
 	}
 }
