@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Telreto.Tests
@@ -46,6 +47,48 @@ namespace Telreto.Tests
 			string output = PlayKakao(run);
 
 			Assert.Contains("api/join\n", output.Substring(output.IndexOf("api/login")));
+		}
+
+		[Fact]
+		public void Invite_AKakaoFriend_SendsInviteAndCountsIt()
+		{
+			string output = PlayKakao(Korean(), "click FriendButton", "show", "click InviteButton", "click OkButton", "click OkButton", "show");
+
+			Assert.Contains("api/invited_list", output);
+			Assert.Contains("\"friend_id\":\"88004\"", output.Substring(output.IndexOf("api/invite\n")));
+			Assert.Contains("Label \"초대한 친구 1명\"", output.Substring(output.LastIndexOf("scene OutGame\n")));
+		}
+
+		[Fact]
+		public void KakaoFriends_TheirIdsGoToScoreAndFriends_BlockedOnesCannotBeInvited()
+		{
+			string output = PlayKakao(Korean(), "click FriendButton", "show");
+
+			Assert.Contains("\"friend_ids\":[\"88002\",\"88003\"", output.Substring(output.IndexOf("api/score_and_friends")));
+			string page = output.Substring(output.LastIndexOf("scene OutGame\n"));
+			Assert.Contains("Info \"Sasum님을 초대해 보세요\"", page);
+			Assert.DoesNotContain("Norang", page);
+		}
+
+		[Fact]
+		public void KakaoTokens_KeptEncrypted_SentOnTheNextStart_ClearedByUnregister()
+		{
+			PlayerRun run = Korean();
+			string first = PlayKakao(run);
+			string prefs = File.ReadAllText(Path.Combine(run.Prefs, "PlayerPrefs.json"));
+			string second = run.Play("click KakaoLoginButton", "click OkButton", "click OthersButton", "click OptionButton", "click UnregisterButton", "click OkButton");
+
+			Assert.Contains("\"token\":\"\"", Request(first, "gateway"));
+			Assert.Contains("accessToken", prefs);
+			Assert.DoesNotContain("kakao-test-token", prefs);
+			Assert.Contains("\"token\":\"kakao-test-token\"", Request(second, "gateway"));
+			Assert.Contains("scene Intro loaded", second.Substring(second.IndexOf("api/unregister")));
+			Assert.Contains("\"accessToken\":\"\"", File.ReadAllText(Path.Combine(run.Prefs, "PlayerPrefs.json")));
+		}
+
+		static string Request(string output, string api)
+		{
+			return Regex.Match(output, "api/" + api + "\n\tRequest: .*").Value;
 		}
 	}
 }

@@ -66,5 +66,81 @@ namespace Telreto.Tests
 			Assert.InRange(seconds[1], seconds[0] - 11, seconds[0] - 9);
 			Assert.InRange(seconds[2], seconds[0] - 141 + 600, seconds[0] - 139 + 600);
 		}
+
+		[Fact]
+		public void BottomBar_OpensOthersThenSettingsThenHomeAgain()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "show", "click OptionButton", "show", "click HomeButton", "show");
+
+			Assert.Matches("Popup\n *LaunchpadPopupPanel(.|\n)*Page\n *SettingPanel(.|\n)*Page\n *MainPanel", output);
+		}
+
+		[Fact]
+		public void Launchpad_CafeButtonOpensTheCafeUrlOfTheConfig()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "click CafeButton");
+
+			Assert.Contains("OpenURL: http://cafe.example/telreto", output);
+		}
+
+		[Fact]
+		public void ChangeNick_SendsTheNewNicknameAndTheMainPageShowsIt()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "click ChangeNickButton", "input ChangeNickPopupPanel/Nickname Momo", "click ChangeNickPopupPanel/SubmitButton", "click OkButton", "show");
+
+			Assert.Contains("\"nickname\":\"Momo\"", output.Substring(output.LastIndexOf("api/global_ranking")));
+			Assert.Contains("userName \"Momo\"", LastShow(output));
+		}
+
+		[Fact]
+		public void ChangeNick_EmptyOrProhibitedNickname_IsRefusedWithItsMessage()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "click ChangeNickButton", "click ChangeNickPopupPanel/SubmitButton", "show",
+				"click OkButton", "input ChangeNickPopupPanel/Nickname 運営さん", "click ChangeNickPopupPanel/SubmitButton", "show");
+
+			Assert.Contains("ニックネームは1～8文字で入力してください。", output);
+			Assert.Contains("使用できない文字が含まれています。\n(運営)", LastShow(output));
+			Assert.Equal(output.IndexOf("api/global_ranking"), output.LastIndexOf("api/global_ranking"));
+		}
+
+		[Fact]
+		public void Migration_RequestedCodeIsShownAndKeptForTheNextOpening()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "click MigrationButton", "click RequestButton",
+				"click RequestMigrationPopupPanel/CloseButton", "click MigrationButton", "show");
+
+			Assert.Matches("RequestMigrationPopupPanel\n(.|\n)*CodeInput input \"MG7K2Q9P\"(.|\n)*expiryDateLabel \"有効期限 2030-03-17", LastShow(output));
+			Assert.Equal(output.IndexOf("api/request_migration"), output.LastIndexOf("api/request_migration"));
+		}
+
+		[Fact]
+		public void Settings_ASwitchFlippedIsStillFlippedAfterARestart()
+		{
+			PlayerRun run = new PlayerRun();
+			Assert.Contains("LowOptionSwitch \"軽量モード\" [switch_on]", LastShow(run.PlayFromMainPage("click OthersButton", "click OptionButton", "click LowOptionSwitch", "show")));
+
+			string shown = LastShow(run.Play("click JoinButton", "input Nickname Hana", "click SubmitButton", "click OkButton", "click OkButton", "click OthersButton", "click OptionButton", "show"));
+
+			Assert.Contains("LowOptionSwitch \"軽量モード\" [switch_on]", shown);
+		}
+
+		[Fact]
+		public void Settings_UnregisterAfterTheConfirmGoesBackToTheIntro()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "click OptionButton", "click UnregisterButton", "click OkButton");
+
+			Assert.Contains("scene Intro loaded", output.Substring(output.IndexOf("api/unregister")));
+		}
+
+		[Fact]
+		public void FeverBanner_ShowsTheActiveEventOnTheMainPage()
+		{
+			PlayerRun run = new PlayerRun();
+			string fever = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "fever.json"));
+			run.Answers["fever"] = fever.Replace("\"start_time\": 1900000000", "\"start_time\": 1000000000").Replace("\"end_time\": 1900086400", "\"end_time\": 2000000000");
+			string shown = LastShow(run.PlayFromMainPage("show"));
+
+			Assert.Matches("FeverLongBanner\\(Clone\\)\n *StartTime \"2001/09/09 01:46から\"\n *EndTime \"2033/05/18 03:33まで\"\n *mainLabel \"Ruby Fever\"", shown);
+		}
 	}
 }

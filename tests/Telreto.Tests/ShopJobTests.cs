@@ -49,7 +49,7 @@ namespace Telreto.Tests
 			string shown = LastShow(output);
 			Assert.Contains("購入できませんでした。", shown);
 			Assert.Contains("crystalLabel \"30\"", shown);
-			Assert.Contains("OpenURL: http://example.com/trade_law", output);
+			Assert.Contains("OpenURL: http://policy.example/telreto/tradelaw", output);
 		}
 
 		[Fact]
@@ -78,7 +78,7 @@ namespace Telreto.Tests
 			Assert.Contains("nameLabel \"弓使い\"", shown);
 			Assert.Contains("actorCountLabel \"5/50\"", shown);
 			Assert.Contains("crystalLabel \"15\"", shown);
-			Assert.Contains("OpenURL: http://example.com/gotcha_rates", output);
+			Assert.Contains("OpenURL: http://policy.example/telreto/gotcha_rates", output);
 		}
 
 		[Fact]
