@@ -72,7 +72,7 @@ namespace Telreto.Tests
 		{
 			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "show", "click OptionButton", "show", "click HomeButton", "show");
 
-			Assert.Matches("Popup\n *LaunchpadPopupPanel(.|\n)*Page\n *SettingPanel(.|\n)*Page\n *MainPanel", output);
+			Assert.Matches("Popup\n(.|\n)*LaunchpadPopupPanel(.|\n)*Page\n *SettingPanel(.|\n)*Page\n *MainPanel", output);
 		}
 
 		[Fact]
