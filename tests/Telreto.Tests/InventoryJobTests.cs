@@ -56,10 +56,11 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
-		public void AnEquippedItem_CannotBeSold()
+		public void TheSlotsCharacter_ShowsItsSkillInfo_AndCannotBeSoldWhileEquipped()
 		{
-			string output = new PlayerRun().PlayFromMainPage("click Slot0/CharacterButton", "click SellButton", "show");
+			string output = new PlayerRun().PlayFromMainPage("click Slot0/CharacterButton", "click SkillButton", "show", "click SellButton", "show");
 
+			Assert.Contains("mainTitle \"クリティカル Lv1\"", output);
 			Assert.Contains("装備中のため売却できません。", LastScreen(output));
 			Assert.DoesNotContain("api/inventory_sell", output);
 		}
