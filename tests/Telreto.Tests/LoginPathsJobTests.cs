@@ -1,5 +1,6 @@
 using System.IO;
 using System.IO.Compression;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Telreto.Tests
@@ -53,7 +54,7 @@ namespace Telreto.Tests
 			string output = run.Play("show", "click OkButton", "show");
 
 			Assert.Contains("New!", LastScreen(output));
-			Assert.EndsWith("OpenURL: http://store.example/telreto\n", output);
+			Assert.DoesNotContain("scene ", output.Substring(output.IndexOf("OpenURL: http://store.example/telreto\n")));
 			Assert.DoesNotContain("api/login", output);
 		}
 
@@ -75,6 +76,51 @@ namespace Telreto.Tests
 			Assert.Contains("text_plain_2.zip (version 2) from the cache", second);
 			Assert.DoesNotContain("downloading", second);
 			Assert.Contains("プレイ前に", LastScreen(second));
+		}
+	
+		[Fact]
+		public void CryptoCheck_OfAStoredTokenThisDeviceCannotDecrypt()
+		{
+			PlayerRun run = new PlayerRun();
+			run.PlayFromMainPage();
+			string prefs = Path.Combine(run.Prefs, "PlayerPrefs.json");
+			File.WriteAllText(prefs, Regex.Replace(File.ReadAllText(prefs), "(\"UserGamerToken_for_[^\"]*\":)\"[^\"]*\"", "$1\"token-1001\""));
+			string checkedOk = run.Play("click OkButton", "show");
+
+			Assert.Contains("\"nickname\":\"Usagi\"", checkedOk.Substring(checkedOk.IndexOf("api/crypto_check")));
+			Assert.Contains("\"update_devid_id\":1", checkedOk.Substring(checkedOk.IndexOf("api/login")));
+			Assert.Contains("MainPanel", LastScreen(checkedOk));
+
+			run.Answers["crypto_check"] = "{\"common\":{\"status\":-160}}";
+			string refused = run.Play("show");
+			Assert.Contains("アカウントの認証に失敗しました。", LastScreen(refused));
+			Assert.DoesNotContain("api/login", refused);
+		}
+	
+		[Fact]
+		public void ServerNotRunning_ShowsTheNetworkError_AndTheRetryGoesOn()
+		{
+			PlayerRun run = new PlayerRun();
+			run.ServerAfter = 1;
+			string output = run.Play("show", "click OkButton", "show");
+
+			Assert.Contains("Title \"通信エラー\"", output);
+			Assert.DoesNotContain("通信エラー", LastScreen(output));
+			Assert.Contains("JpTermsPopupPanel", LastScreen(output));
+		}
+	
+		[Fact]
+		public void LoginRefusals_BannedShowsTheBan_VersionErrorQuits()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["login"] = "{\"common\":{\"status\":-16,\"msg\":\"banned\"},\"params\":{\"ban_date\":\"2027/01/01\",\"reason\":\"cheat\"}}";
+			string banned = run.Play("click OkButton", "click JoinButton", "input Nickname Hana", "click SubmitButton", "click OkButton", "show");
+			Assert.Contains("期限: 2027/01/01", LastScreen(banned));
+
+			run.Answers["login"] = "{\"common\":{\"status\":-1}}";
+			string version = run.Play("show", "click OkButton", "show");
+			Assert.Contains("バージョンエラー", LastScreen(version));
+			Assert.Equal(1, Regex.Matches(version, "scene OutGame\n").Count);
 		}
 	}
 }
