@@ -22,5 +22,18 @@ namespace Telreto.Tests
 			Assert.Contains("P0\n                    Bg [Guide_BG_Thumb_On]", weapons);
 			Assert.Contains("P1\n                    Bg [Guide_BG_Thumb_Off]", weapons);
 		}
+
+		[Fact]
+		public void PartyTab_ShowsEachPartysBonus_AndEquipsAPartyTheSlotsDoNotHold()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click Slot1/CharacterButton", "click InventoryItem(Clone)", "click EquipButton",
+				"click OthersButton", "click GuidebookButton", "click PartyTab", "show", "click SelectButton", "click OkButton");
+
+			Assert.Contains("PartyName \"はじまりの三人\"\n                  PartyEffect \"撃破スコア 小\"", output);
+			Assert.Contains("PartyName \"剣と弓\"\n                  PartyEffect \"攻撃力 中\"", output);
+			string equips = output.Substring(output.LastIndexOf("PartyEffect"));
+			Assert.Contains("\"inven_key\":\"4\"", equips.Substring(equips.IndexOf("api/equip")));
+			Assert.Contains("\"inven_key\":\"3\"", equips.Substring(equips.LastIndexOf("api/equip")));
+		}
 	}
 }
