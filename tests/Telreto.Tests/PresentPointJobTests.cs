@@ -1,0 +1,48 @@
+using System.IO;
+using Xunit;
+
+namespace Telreto.Tests
+{
+	/// <summary>
+	/// The present points job from the others menu (PresentPointPopupPanel) and its box draw, and the coupon popup there.
+	/// </summary>
+	public class PresentPointJobTests
+	{
+		[Fact]
+		public void ABoxDrawn_ShowsTheAwardAndItsBalance()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["login"] = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "login.json")).Replace("\"present_point\": 3,", "\"present_point\": 23,");
+			string output = run.PlayFromMainPage("click OthersButton", "click PresentButton", "show", "click ReceiveButton", "click Box1", "show");
+
+			string[] shown = output.Split("scene OutGame\n");
+			Assert.Contains("Point \"3 / 10\"", shown[1]);
+			Assert.Contains("Receivable \"2\"", shown[1]);
+			Assert.Contains("api/present_point_gotcha", output);
+			Assert.Contains("Title \"ルビー 300個 獲得!\"", shown[2]);
+			Assert.Contains("rubyLabel \"1500\"", shown[2]);
+		}
+
+		[Fact]
+		public void TooFewPoints_LeaveTheBoxesShut()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "click PresentButton", "show");
+
+			Assert.Contains("Receivable \"0\"\n                ReceiveButton [common_button_grey]", output.Substring(output.LastIndexOf("scene OutGame\n")));
+		}
+
+		[Fact]
+		public void Coupon_AcceptedOrRefused()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "click CouponButton", "input Code SPRING2026", "click SubmitButton", "show");
+			PlayerRun run = new PlayerRun();
+			run.Answers["input_coupon"] = "{\"common\":{\"status\":-25}}";
+			string refused = run.PlayFromMainPage("click OthersButton", "click CouponButton", "click SubmitButton", "show");
+
+			Assert.Contains("\"coupon\":\"SPRING2026\"", output);
+			Assert.Contains("クーポンを使いました。", output.Substring(output.LastIndexOf("scene OutGame\n")));
+			Assert.Contains("\"coupon\":\"\"", refused);
+			Assert.Contains("このクーポンは使えません。", refused.Substring(refused.LastIndexOf("scene OutGame\n")));
+		}
+	}
+}
