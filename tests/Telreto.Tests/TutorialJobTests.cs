@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Telreto.Tests
@@ -28,17 +29,24 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
-		public void Opening_ForANewPlayer_ShowsItsImages_ThenStartsTheTutorialRun()
+		public void Opening_ThenTheTutorialRun_WaitsForJumpAndAttack_SendsTutorialClear_AndReachesTheMainPage()
 		{
 			PlayerRun run = new PlayerRun();
 			run.Answers["tutorial_info"] = "{\"tutorial_clear\":[]}";
-			string output = run.PlayFromMainPage("show", "click SkipButton", "frames 30");
+			string output = run.PlayFromMainPage("show", "click SkipButton", "frames 300", "show", "touch left", "frames 150", "show",
+				"touch right", "frames 300", "click PauseButton", "click MainButton", "click CloseButton", "show");
 
-			string shown = output.Substring(output.LastIndexOf("scene OutGame\n"));
-			Assert.Contains("OpeningPanel", shown);
-			Assert.Contains("ImagePopupPanel\n          SkipButton\n            Label \"次へ\"", shown);
-			Assert.DoesNotContain("MainPanel", shown);
-			Assert.Contains("scene InGame loaded", output.Substring(output.IndexOf("api/game_start")));
+			string[] shows = Regex.Split(output, "\nscene \\w+\n");
+			Assert.Contains("OpeningPanel", shows[shows.Length - 4]);
+			Assert.Contains("ImagePopupPanel\n          SkipButton\n            Label \"次へ\"", shows[shows.Length - 4]);
+			Assert.Contains("Dialogue\n      Label \"画面の左側をタッチしてジャンプ!\"", shows[shows.Length - 3]);
+			Assert.Contains("Dialogue\n      Label \"画面の右側をタッチして攻撃!\"", shows[shows.Length - 2]);
+			Assert.Contains("\"tutorial_ids\":[\"Ingame_Common\"]", output.Substring(output.IndexOf("api/game_end")));
+			Assert.Contains("MainPanel", shows[shows.Length - 1]);
+
+			string again = run.Play("click OkButton", "show");
+			Assert.DoesNotContain("OpeningPanel", again);
+			Assert.Contains("MainPanel", again.Substring(again.LastIndexOf("scene OutGame\n")));
 		}
 	}
 }
