@@ -86,6 +86,18 @@ namespace Telreto.Tests
 			Assert.Contains("\"accessToken\":\"\"", File.ReadAllText(Path.Combine(run.Prefs, "PlayerPrefs.json")));
 		}
 
+		[Fact]
+		public void Boast_AfterANewScore_SendsBoastPointForAPassedFriend()
+		{
+			string output = PlayKakao(Korean(), "click NormalStartButton", "click NormalButton", "click GetSetButton", "frames 30", "click PauseButton", "click MainButton",
+				"click SkipButton", "click CloseButton", "show", "click BoastButton", "click BoastButton", "click OkButton");
+
+			string passed = output.Substring(output.LastIndexOf("ResultRankingPopupPanel"));
+			Assert.Contains("Nickname \"Yeou\"", passed);
+			Assert.DoesNotContain("Nickname \"Gom\"", passed);
+			Assert.Contains("\"friend_id\":\"88003\"", Request(output, "send_boast_point"));
+		}
+
 		static string Request(string output, string api)
 		{
 			return Regex.Match(output, "api/" + api + "\n\tRequest: .*").Value;
