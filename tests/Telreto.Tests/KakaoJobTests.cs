@@ -50,6 +50,17 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void KakaoLogin_Withdrawn_OffersRestore()
+		{
+			PlayerRun run = Korean();
+			run.Answers["login"] = "{\"common\":{\"status\":-15}}";
+			string output = run.Play("click TopCheckBox", "click BottomCheckBox", "click OkButton", "click KakaoLoginButton", "show", "click OkButton");
+
+			Assert.Contains("Message \"탈퇴한 계정입니다. 복구하시겠습니까?\"", output);
+			Assert.Contains("api/restore\n", output);
+		}
+
+		[Fact]
 		public void Invite_AKakaoFriend_SendsInviteAndCountsIt()
 		{
 			string output = PlayKakao(Korean(), "click FriendButton", "show", "click InviteButton", "click OkButton", "click OkButton", "show");
