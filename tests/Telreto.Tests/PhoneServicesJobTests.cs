@@ -62,6 +62,15 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void Offers_TheGachaPagesFreeCrystalButton_LaunchesTheOfferWall()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click GotchaButton", "click FreeCrystalButton");
+
+			Assert.Contains("native MetapsPluginAndroid.initialize(", output);
+			Assert.Contains("native MetapsPluginAndroid.launchOfferWall(\"1001\"", output);
+		}
+
+		[Fact]
 		public void DormancyNotice_AtLogin_FallsBackToSevenDays_AndFollowsTheRebootSwitch()
 		{
 			PlayerRun run = new PlayerRun();
