@@ -89,9 +89,9 @@ namespace Telreto.Tests
 		[Theory]
 		[InlineData("HellButton", "HellGetSetButton", 1, "Ingame.HellScoreLabel")]
 		[InlineData("BlitzButton", "BlitzGetSetButton", 2, "Ingame.BlitzLevelLabel")]
-		public void OtherModes_StartAndEndWithTheirGameMode(string mode, string getSet, int gameMode, string hudLabel)
+		public void OtherModes_StartWithTheirGameMode_AndEndAtTheirTimeLimit(string mode, string getSet, int gameMode, string hudLabel)
 		{
-			string output = new PlayerRun().PlayFromMainPage(ToReady[0], "click " + mode, "click " + getSet, "show", "click PauseButton", "click MainButton", "show");
+			string output = new PlayerRun().PlayFromMainPage(ToReady[0], "click " + mode, "click " + getSet, "show", "frames 1900", "show");
 
 			Assert.Contains("\"game_mode\":" + gameMode, output.Substring(output.IndexOf("api/game_start")));
 			Assert.Contains(hudLabel, output.Substring(output.IndexOf("scene InGame\n")));
