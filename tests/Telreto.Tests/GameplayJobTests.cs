@@ -100,6 +100,20 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void Teleport_PaysTheStagesPrice_AndRaisesTheStageTargetAndPrice()
+		{
+			string output = new PlayerRun().PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "show", "click TeleportButton", "show", "click PauseButton", "click MainButton");
+
+			string[] shown = output.Split("scene InGame\n");
+			Assert.Contains("targetLabel \"300\"", shown[1]);
+			Assert.Contains("teleportPriceLabel \"100\"", shown[1]);
+			Assert.Contains("stageLabel \"2\"", shown[2]);
+			Assert.Contains("targetLabel \"600\"", shown[2]);
+			Assert.Contains("teleportPriceLabel \"200\"", shown[2]);
+			Assert.Contains("\"used_money\":100", output.Substring(output.IndexOf("api/game_end")));
+		}
+
+		[Fact]
 		public void AFailedGameEnd_IsSentAgainBeforeTheNextGameStart()
 		{
 			PlayerRun run = new PlayerRun();
