@@ -100,9 +100,9 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
-		public void Teleport_PaysTheStagesPrice_AndRaisesTheStageTargetAndPrice()
+		public void Teleport_PaysTheStagesPrice_RaisesTheStage_AndTheRunEndsWhenABatReachesTheHeroes()
 		{
-			string output = new PlayerRun().PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "show", "click TeleportButton", "show", "click PauseButton", "click MainButton");
+			string output = new PlayerRun().PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "show", "click TeleportButton", "show", "frames 600");
 
 			string[] shown = output.Split("scene InGame\n");
 			Assert.Contains("targetLabel \"300\"", shown[1]);
@@ -111,6 +111,7 @@ namespace Telreto.Tests
 			Assert.Contains("targetLabel \"600\"", shown[2]);
 			Assert.Contains("teleportPriceLabel \"200\"", shown[2]);
 			Assert.Contains("\"used_money\":100", output.Substring(output.IndexOf("api/game_end")));
+			Assert.Contains("\"die_reason\":\"DIE_FALL\"", output);
 		}
 
 		[Fact]
