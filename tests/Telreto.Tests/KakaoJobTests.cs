@@ -50,6 +50,17 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void KakaoLogin_Withdrawn_OffersRestore()
+		{
+			PlayerRun run = Korean();
+			run.Answers["login"] = "{\"common\":{\"status\":-15}}";
+			string output = run.Play("click TopCheckBox", "click BottomCheckBox", "click OkButton", "click KakaoLoginButton", "show", "click OkButton");
+
+			Assert.Contains("Message \"탈퇴한 계정입니다. 복구하시겠습니까?\"", output);
+			Assert.Contains("api/restore\n", output);
+		}
+
+		[Fact]
 		public void Invite_AKakaoFriend_SendsInviteAndCountsIt()
 		{
 			string output = PlayKakao(Korean(), "click FriendButton", "show", "click InviteButton", "click OkButton", "click OkButton", "show");
@@ -84,6 +95,18 @@ namespace Telreto.Tests
 			Assert.Contains("\"token\":\"kakao-test-token\"", Request(second, "gateway"));
 			Assert.Contains("scene Intro loaded", second.Substring(second.IndexOf("api/unregister")));
 			Assert.Contains("\"accessToken\":\"\"", File.ReadAllText(Path.Combine(run.Prefs, "PlayerPrefs.json")));
+		}
+
+		[Fact]
+		public void Boast_AfterANewScore_SendsBoastPointForAPassedFriend()
+		{
+			string output = PlayKakao(Korean(), "click NormalStartButton", "click NormalButton", "click GetSetButton", "frames 30", "click PauseButton", "click MainButton",
+				"click SkipButton", "click CloseButton", "show", "click BoastButton", "click BoastButton", "click OkButton");
+
+			string passed = output.Substring(output.LastIndexOf("ResultRankingPopupPanel"));
+			Assert.Contains("Nickname \"Yeou\"", passed);
+			Assert.DoesNotContain("Nickname \"Gom\"", passed);
+			Assert.Contains("\"friend_id\":\"88003\"", Request(output, "send_boast_point"));
 		}
 
 		static string Request(string output, string api)
