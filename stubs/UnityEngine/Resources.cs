@@ -1,6 +1,6 @@
 // Stand-in for Unity's Resources and TextAsset. Resources.Load reads files under the
 // Resources root folder: text files become TextAssets, "<name>.texture" files ("width height") blank
-// textures; views (GameObjects) come from LoadView (Views.cs).
+// textures; other assets ("<name>.asset") and views (GameObjects) come from LoadAsset and LoadView (Views.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -71,6 +71,7 @@ namespace UnityEngine
 				asset = new Texture2D(int.Parse(size[0]), int.Parse(size[1]));
 				asset.name = Path.GetFileName(path);
 			}
+			if ((object)asset == null) asset = LoadAsset(path);
 			if ((object)asset == null) asset = LoadView(path);
 			if ((object)asset == null) return null;
 			loaded[path] = asset;

@@ -2,7 +2,8 @@
 // that Resources.Load builds into an asset GameObject, as a loaded prefab (format: name, active, tag,
 // layer (a number or a name), position, scale, components [{ "type": full type name, field: value, ... }], children [...]).
 // Serialized references to components that a view leaves out get a new child carrying that component,
-// as the prefab would hold one; FillEmptyReferences does the same for objects made in code.
+// as the prefab would hold one; FillEmptyReferences does the same for objects made in code. An asset that is
+// no GameObject is a JSON file "<path>.asset" ({ "type": full type name, field: value, ... }).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -47,6 +48,31 @@ namespace UnityEngine
 				loaded.Remove(path);
 				if (exception is InvalidDataException) throw;
 				throw new InvalidDataException("View " + file + ": " + exception.Message, exception);
+			}
+		}
+
+		/// <summary>
+		/// Builds the file "path.asset", or answers null when there is none: an asset that is no GameObject (a
+		/// sprite asset, ...), as JSON { "type": its full type name, field: value, ... } with the values as in a view.
+		/// </summary>
+		static Object LoadAsset(string path)
+		{
+			string file = Find(path + ".asset");
+			if (!File.Exists(file)) return null;
+			using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(file), viewOptions))
+			{
+				JsonElement typeName;
+				Type type = document.RootElement.TryGetProperty("type", out typeName) ? FindType(typeName.GetString()) : null;
+				if (type == null || !typeof(Object).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type)) throw Bad(file, "no asset type");
+				Object asset = (Object)NewValue(type);
+				foreach (JsonProperty property in document.RootElement.EnumerateObject())
+					if (property.Name != "type")
+					{
+						FieldInfo field = FindField(type, property.Name, file);
+						field.SetValue(asset, ToValue(property.Value, field.FieldType, null, file + ": " + property.Name));
+					}
+				asset.name = Path.GetFileName(path);
+				return asset;
 			}
 		}
 

@@ -82,6 +82,16 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void BundleDraw_ShowsTheWonWeaponAndAddsItToTheInventory()
+		{
+			string shown = LastShow(new PlayerRun().PlayFromMainPage("click GotchaButton", "click BundleGotchaButton", "click OkButton", "click NextButton", "show"));
+
+			Assert.Contains("nameLabel \"木の杖\"", shown);
+			Assert.Contains("weaponCountLabel \"6/50\"", shown);
+			Assert.Contains("crystalLabel \"0\"", shown);
+		}
+
+		[Fact]
 		public void GachaWithTooFewCrystals_ShowsTheNotEnoughPopupAndNoResult()
 		{
 			PlayerRun run = new PlayerRun();
