@@ -4,7 +4,7 @@ using Xunit;
 namespace Telreto.Tests
 {
 	/// <summary>
-	/// The present points job from the others menu (PresentPointPopupPanel) and its box draw, and the coupon popup there.
+	/// The present points job from the others menu (PresentPointPopupPanel) and its box draw (which quest progress counts), and the coupon popup there.
 	/// </summary>
 	public class PresentPointJobTests
 	{
@@ -12,7 +12,8 @@ namespace Telreto.Tests
 		public void ABoxDrawn_ShowsTheAwardAndItsBalance()
 		{
 			PlayerRun run = new PlayerRun();
-			run.Answers["login"] = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "login.json")).Replace("\"present_point\": 3,", "\"present_point\": 23,");
+			run.Answers["login"] = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "login.json")).Replace("\"present_point\": 3,", "\"present_point\": 23,")
+				.Replace("\"quests\": {", "\"quests\": { \"q_box\": { \"id\": \"q_box\", \"activated\": true, \"objective\": { \"Present_gotcha\": { \"order\": \"More\", \"value\": 3, \"increasing\": true } }, \"progress\": { \"Present_gotcha\": { \"value\": 0 } } },");
 			string output = run.PlayFromMainPage("click OthersButton", "click PresentButton", "show", "click ReceiveButton", "click Box1", "show");
 
 			string[] shown = output.Split("scene OutGame\n");
@@ -21,6 +22,7 @@ namespace Telreto.Tests
 			Assert.Contains("api/present_point_gotcha", output);
 			Assert.Contains("Title \"ルビー 300個 獲得!\"", shown[2]);
 			Assert.Contains("rubyLabel \"1500\"", shown[2]);
+			Assert.Contains("\"quest_progress\":{\"q_box\":{\"present_gotcha\":1}}", output.Substring(output.IndexOf("api/quest_progress_update")));
 		}
 
 		[Fact]
