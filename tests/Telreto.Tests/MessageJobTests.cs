@@ -13,10 +13,10 @@ namespace Telreto.Tests
 		[Fact]
 		public void ReceiveOneThenAll_AddsTheRewardsAndEmptiesTheList()
 		{
-			string output = new PlayerRun().PlayFromMainPage("show", "click MailBoxButton", "show", "click ReceiveButton", "click OkButton", "click ReceiveAllButton", "show");
+			string output = new PlayerRun().PlayFromMainPage("show", "click MailBoxButton", "show", "click ReceiveButton", "click OkButton", "click ReceiveAllButton", "show", "click OkButton", "click HomeButton", "show");
 
 			string[] shown = output.Split("scene OutGame\n");
-			string before = shown[shown.Length - 2], after = shown[shown.Length - 1];
+			string before = shown[shown.Length - 3], after = shown[shown.Length - 2];
 			Assert.Contains("MessageBadge\n            Label \"3\"", output);
 			Assert.Contains("Message \"運営からのプレゼント: ルビー500\"", before);
 			Assert.Contains("Left \"4時間 残り\"", before);
@@ -26,6 +26,7 @@ namespace Telreto.Tests
 			Assert.DoesNotContain("ルビー500", after);
 			Assert.Contains("プレゼントを受け取りました。", after);
 			Assert.Contains("rubyLabel \"1700\"", after);
+			Assert.Contains("MessageBadge\n            Label \"1\"", shown[shown.Length - 1]);
 		}
 
 		[Fact]
