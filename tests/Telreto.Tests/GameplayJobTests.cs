@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using Xunit;
 
 namespace Telreto.Tests
@@ -22,6 +23,19 @@ namespace Telreto.Tests
 			Assert.Contains("AlertPopupPanel", shown);
 			Assert.Contains("羽があと1個必要です。", shown);
 			Assert.DoesNotContain("scene InGame loaded", output);
+		}
+
+		[Fact]
+		public void ABooster_BoughtInTheReadyPopup_ShowsTheAnsweredCountAndRubies()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["shop_purchase"] = "{\"money\": 900, \"items\": {\"berserk\": 2, \"revival\": 1, \"shield\": 0, \"rubyplus\": 0, \"magnet\": 0}}";
+			string output = run.PlayFromMainPage(ToReady[0], ToReady[1], "click BuyButton", "show");
+
+			Assert.Contains("\"product_id\":\"berserk\"", output.Substring(output.IndexOf("api/shop_purchase")));
+			string shown = output.Substring(output.LastIndexOf("scene OutGame\n"));
+			Assert.Contains("berserkAmount \"2\"", shown);
+			Assert.Contains("rubyLabel \"900\"", shown);
 		}
 
 		[Fact]
@@ -52,6 +66,24 @@ namespace Telreto.Tests
 			string main = output.Substring(output.LastIndexOf("scene OutGame\n"));
 			Assert.Contains("MainPanel", main);
 			Assert.Contains("rubyLabel \"1350\"", main);
+		}
+
+		[Fact]
+		public void ANewBest_ShowsTheLevelUp_ThenTheRankingOfPassedFriends_ThenTheMainPageWithTheNewScore()
+		{
+			PlayerRun run = new PlayerRun();
+			string gameEnd = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "game_end.json"));
+			run.Answers["game_end"] = gameEnd.Replace("\"total_score\": 5280", "\"total_score\": 9500").Replace("\"score\": 5280", "\"score\": 9500");
+			string output = run.PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "click PauseButton", "click MainButton", "click SkipButton", "frames 150", "show",
+				"click OkButton", "click CloseButton", "show", "click ConfirmButtonJp", "show");
+
+			string[] shown = output.Split("scene OutGame\n");
+			Assert.Contains("LevelupPopup", shown[shown.Length - 3]);
+			Assert.Contains("Level \"3\"", shown[shown.Length - 3]);
+			Assert.Contains("ResultRankingPopupPanel", shown[shown.Length - 2]);
+			Assert.Contains("Nickname \"Kuma\"", shown[shown.Length - 2]);
+			Assert.Contains("levelLabel \"3\"", shown[shown.Length - 1]);
+			Assert.Contains("score \"9500\"", shown[shown.Length - 1]);
 		}
 
 		[Theory]
