@@ -107,5 +107,20 @@ namespace Telreto.Tests
 			Assert.Contains("Box2\n              Open\n                Amount \"2\"", shows[shows.Length - 1]);
 			Assert.Contains("Label \"報酬を受け取りました\"", shows[shows.Length - 1]);
 		}
+
+		[Fact]
+		public void StoryRun_CountsOnlyTheStorysClearType_AndFailsAtTheRunsEnd()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["story_list"] = "{\"stories\":{\"story_001\":{\"story_id\":\"story_001\",\"title\":\"Slime Hunt\",\"story_type\":\"DEFAULT\",\"order\":1,"
+				+ "\"stage_id\":\"Stage_Story\",\"clear\":{\"type\":\"Kills\",\"value\":30},\"clear_text\":\"Defeat {0} enemies\",\"penalty_text\":\"\",\"entrance_fee\":{\"ap\":1,\"money\":0}}}}";
+			run.Answers["story_end"] = "{\"clear_value\":0,\"penalty_value\":0,\"product_id\":\"\",\"remain_rewards\":\"\",\"score_info\":{\"total_score\":0,\"distance_score\":0,\"distance\":0,\"combo_score\":0}}";
+			string output = run.PlayFromMainPage(ToStoryRun[0], ToStoryRun[1], ToStoryRun[2], "frames 600", "show", "frames 6000", "show");
+
+			string running = output.Substring(output.IndexOf("scene InGame\n"));
+			Assert.Contains("clearLabel \"Defeat 30 enemies\"", running.Substring(0, running.IndexOf("scene OutGame")));
+			Assert.Contains("\"Distance\":2000.", output.Substring(output.IndexOf("api/story_end")));
+			Assert.Contains("failedLabel \"失敗…\"", LastShow(output));
+		}
 	}
 }
