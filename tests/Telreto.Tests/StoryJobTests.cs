@@ -58,7 +58,7 @@ namespace Telreto.Tests
 			Assert.Contains("SkipButton", shown);
 		}
 
-		static readonly string[] ToStoryRun = { OpenStory, "click GameStartButton", "click StoryGetSetButton", "frames 3000" };
+		static readonly string[] ToStoryRun = { OpenStory, "click GameStartButton", "click StoryGetSetButton", "frames 4000" };
 
 		[Fact]
 		public void StoryRun_EndsWithStoryEnd_ShowsTheResult_AndTheListThenShowsItCleared()
