@@ -58,15 +58,18 @@ namespace Telreto.Tests
 			Assert.Contains("SkipButton", shown);
 		}
 
-		static readonly string[] ToStoryRun = { OpenStory, "click GameStartButton", "click StoryGetSetButton", "frames 3000" };
+		static readonly string[] ToStoryRun = { OpenStory, "click GameStartButton", "click StoryGetSetButton", "frames 4000" };
 
 		[Fact]
 		public void StoryRun_EndsWithStoryEnd_ShowsTheResult_AndTheListThenShowsItCleared()
 		{
 			PlayerRun run = new PlayerRun();
-			string output = run.PlayFromMainPage(ToStoryRun[0], ToStoryRun[1], ToStoryRun[2], ToStoryRun[3], "show", "click Box1", "click RetryButton", "show");
+			string output = run.PlayFromMainPage(ToStoryRun[0], ToStoryRun[1], ToStoryRun[2], "frames 150", "show", ToStoryRun[3], "show", "click Box1", "click RetryButton", "show");
 
-			Assert.Contains("scene InGame loaded", output.Substring(output.IndexOf("api/story_start")));
+			string running = output.Substring(output.IndexOf("scene InGame\n"));
+			Assert.Matches("clearLabel \"Run [1-9][0-9]{2} m\"", running.Substring(0, running.IndexOf("scene OutGame")));
+			Assert.Contains("penaltyLabel \"Jump 20 times: failed\"", running);
+			Assert.Contains("\"Distance\":1000.", output.Substring(output.IndexOf("api/story_end")));
 			string storyEnd = output.Substring(output.IndexOf("api/story_end"));
 			Assert.Contains("\"story_id\":\"story_001\"", storyEnd);
 			Assert.Contains("\"clear\":{", storyEnd);
@@ -103,6 +106,21 @@ namespace Telreto.Tests
 			Assert.Contains("\"remain_rewards\":\"remain-6001\"", output.Substring(output.IndexOf("api/open_story_remain_rewards")));
 			Assert.Contains("Box2\n              Open\n                Amount \"2\"", shows[shows.Length - 1]);
 			Assert.Contains("Label \"報酬を受け取りました\"", shows[shows.Length - 1]);
+		}
+
+		[Fact]
+		public void StoryRun_CountsOnlyTheStorysClearType_AndFailsAtTheRunsEnd()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["story_list"] = "{\"stories\":{\"story_001\":{\"story_id\":\"story_001\",\"title\":\"Slime Hunt\",\"story_type\":\"DEFAULT\",\"order\":1,"
+				+ "\"stage_id\":\"Stage_Story\",\"clear\":{\"type\":\"Kills\",\"value\":30},\"clear_text\":\"Defeat {0} enemies\",\"penalty_text\":\"\",\"entrance_fee\":{\"ap\":1,\"money\":0}}}}";
+			run.Answers["story_end"] = "{\"clear_value\":0,\"penalty_value\":0,\"product_id\":\"\",\"remain_rewards\":\"\",\"score_info\":{\"total_score\":0,\"distance_score\":0,\"distance\":0,\"combo_score\":0}}";
+			string output = run.PlayFromMainPage(ToStoryRun[0], ToStoryRun[1], ToStoryRun[2], "frames 600", "show", "frames 6000", "show");
+
+			string running = output.Substring(output.IndexOf("scene InGame\n"));
+			Assert.Contains("clearLabel \"Defeat 30 enemies\"", running.Substring(0, running.IndexOf("scene OutGame")));
+			Assert.Contains("\"Distance\":2000.", output.Substring(output.IndexOf("api/story_end")));
+			Assert.Contains("failedLabel \"失敗…\"", LastShow(output));
 		}
 	}
 }
