@@ -89,14 +89,28 @@ namespace Telreto.Tests
 		[Theory]
 		[InlineData("HellButton", "HellGetSetButton", 1, "Ingame.HellScoreLabel")]
 		[InlineData("BlitzButton", "BlitzGetSetButton", 2, "Ingame.BlitzLevelLabel")]
-		public void OtherModes_StartAndEndWithTheirGameMode(string mode, string getSet, int gameMode, string hudLabel)
+		public void OtherModes_StartWithTheirGameMode_AndEndAtTheirTimeLimit(string mode, string getSet, int gameMode, string hudLabel)
 		{
-			string output = new PlayerRun().PlayFromMainPage(ToReady[0], "click " + mode, "click " + getSet, "show", "click PauseButton", "click MainButton", "show");
+			string output = new PlayerRun().PlayFromMainPage(ToReady[0], "click " + mode, "click " + getSet, "show", "frames 1900", "show");
 
 			Assert.Contains("\"game_mode\":" + gameMode, output.Substring(output.IndexOf("api/game_start")));
 			Assert.Contains(hudLabel, output.Substring(output.IndexOf("scene InGame\n")));
 			Assert.Contains("\"game_mode\":" + gameMode, output.Substring(output.IndexOf("api/game_end")));
 			Assert.Contains("ResultStatPanel", output.Substring(output.LastIndexOf("scene OutGame\n")));
+		}
+
+		[Fact]
+		public void Teleport_PaysTheStagesPrice_AndRaisesTheStageTargetAndPrice()
+		{
+			string output = new PlayerRun().PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "show", "click TeleportButton", "show", "click PauseButton", "click MainButton");
+
+			string[] shown = output.Split("scene InGame\n");
+			Assert.Contains("targetLabel \"300\"", shown[1]);
+			Assert.Contains("teleportPriceLabel \"100\"", shown[1]);
+			Assert.Contains("stageLabel \"2\"", shown[2]);
+			Assert.Contains("targetLabel \"600\"", shown[2]);
+			Assert.Contains("teleportPriceLabel \"200\"", shown[2]);
+			Assert.Contains("\"used_money\":100", output.Substring(output.IndexOf("api/game_end")));
 		}
 
 		[Fact]
