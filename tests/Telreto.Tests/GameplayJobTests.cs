@@ -59,7 +59,9 @@ namespace Telreto.Tests
 
 			string gameEnd = output.Substring(output.IndexOf("api/game_end"));
 			Assert.Contains("scoreLabel \"150\"", output.Substring(output.IndexOf("scene InGame\n")));
+			Assert.Contains("gemCountLabel \"10\"", output.Substring(output.IndexOf("scene InGame\n")));
 			Assert.Contains("\"score\":150", gameEnd);
+			Assert.Contains("\"got_money\":10", gameEnd);
 			Assert.Contains("\"game_id\":5001", gameEnd);
 			Assert.Contains("die_reason\":\"USER_END\"", output);
 			Assert.Contains("ResultStatPanel", gameEnd.Substring(gameEnd.IndexOf("scene OutGame\n")));
