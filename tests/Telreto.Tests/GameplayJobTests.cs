@@ -39,13 +39,19 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void AMercenaryRowCentred_GoesWithThePartyToGameStart()
+		{
+			string output = new PlayerRun().PlayFromMainPage(ToReady[0], ToReady[1], "click Row(Clone)", "click GetSetButton");
+
+			Assert.Contains("\"friend_id\":\"rival1\"", output.Substring(output.IndexOf("api/game_start")));
+		}
+
+		[Fact]
 		public void GetSet_StartsTheGameAndTheRunRuns()
 		{
 			string output = new PlayerRun().PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "show", "frames 60", "show");
 
 			Assert.Contains("\"game_key\":", output.Substring(output.IndexOf("api/game_start")));
-			// The centred mercenary row, a recommended player of the ranking, goes with the party.
-			Assert.Contains("\"friend_id\":\"rival1\"", output.Substring(output.IndexOf("api/game_start")));
 			string[] shown = output.Split("scene InGame\n");
 			Assert.Equal(3, shown.Length);
 			Assert.NotEqual(Distance(shown[1]), Distance(shown[2]));
