@@ -51,7 +51,7 @@ namespace Player
 		{
 			string[] words = line.Trim().Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
 			string command = words.Length > 0 ? words[0] : "";
-			GameObject target = words.Length > 1 ? GameObject.Find(words[1]) : null;
+			GameObject target = words.Length > 1 ? Find(words[1]) : null;
 			if ((command == "click" || command == "input") && words.Length > 1 && target == null)
 				return "no active object '" + words[1] + "'\n";
 			switch (command)
@@ -98,6 +98,16 @@ namespace Player
 				return "";
 			}
 			return Help;
+		}
+
+		/// <summary>The named active object; "name#n" is the n-th active object of that name (rows of a list share one).</summary>
+		static GameObject Find(string name)
+		{
+			int hash = name.LastIndexOf('#'), index;
+			if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out index)) return GameObject.Find(name);
+			foreach (GameObject found in GameObject.FindObjectsOfType(typeof(GameObject)))
+				if (found.name == name.Substring(0, hash) && --index == 0) return found;
+			return null;
 		}
 
 		/// <summary>The scene's active objects as a tree, with the texts of their labels and the names of their sprites.</summary>

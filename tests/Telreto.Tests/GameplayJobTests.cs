@@ -47,6 +47,20 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void ALockedMercenary_IsUnlockedWithUnlockFriend_ThenGoesToGameStart()
+		{
+			PlayerRun run = new PlayerRun();
+			string friends = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "game_friends.json"));
+			run.Answers["game_friends"] = friends.Replace("\"game_friends\": [", "\"friend_hiring_timer_table\": {\"1004\": 3600}, \"game_friends\": [{\"user_id\": \"1004\", \"nickname\": \"Neko\", "
+				+ "\"last_game_time\": 1767225600, \"score\": 7000, \"message_allow\": true, \"leader\": {\"character\": {\"id\": \"Hero_003\", \"lv\": 1, \"rank\": \"C\"}, \"weapon\": {\"id\": \"Weapon_003\", \"lv\": 1, \"rank\": \"C\"}}},");
+			string output = run.PlayFromMainPage(ToReady[0], ToReady[1], "click Row(Clone)#4", "click GetSetButton", "click OkButton");
+
+			Assert.Contains("\"friend_id\":\"1004\"", output.Substring(output.IndexOf("api/unlock_friend")));
+			Assert.Contains("\"friend_id\":\"1004\"", output.Substring(output.IndexOf("api/game_start")));
+			Assert.True(output.IndexOf("api/unlock_friend") < output.IndexOf("api/game_start"));
+		}
+
+		[Fact]
 		public void GetSet_StartsTheGameAndTheRunRuns()
 		{
 			string output = new PlayerRun().PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "show", "frames 60", "show");
