@@ -4,7 +4,7 @@ using Xunit;
 namespace Telreto.Tests
 {
 	/// <summary>
-	/// The present points job from the others menu (PresentPointPopupPanel) and its box draw (which quest progress counts), and the coupon popup there.
+	/// The present points job from the others menu (PresentPointPopupPanel) and its box draw (which quest progress counts), the present points sent to a game friend from a run's result page, and the coupon popup there.
 	/// </summary>
 	public class PresentPointJobTests
 	{
@@ -23,6 +23,16 @@ namespace Telreto.Tests
 			Assert.Contains("Title \"ルビー 300個 獲得!\"", shown[2]);
 			Assert.Contains("rubyLabel \"1500\"", shown[2]);
 			Assert.Contains("\"quest_progress\":{\"q_box\":{\"present_gotcha\":1}}", output.Substring(output.IndexOf("api/quest_progress_update")));
+		}
+
+		[Fact]
+		public void ARunWithAGameFriend_SendsHimPresentPointsFromTheResultPage()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click NormalStartButton", "click NormalButton", "click Row(Clone)#3", "click GetSetButton", "frames 30",
+				"click PauseButton", "click MainButton", "show");
+
+			Assert.Contains("\"friend_id\":\"1002\"", output.Substring(output.IndexOf("api/send_present_point")));
+			Assert.Contains("Message \"Kumaさんにプレゼントポイントを送りました\"", output.Substring(output.LastIndexOf("scene OutGame\n")));
 		}
 
 		[Fact]
