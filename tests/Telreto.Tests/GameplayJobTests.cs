@@ -111,8 +111,8 @@ namespace Telreto.Tests
 		}
 
 		[Theory]
-		[InlineData("HellButton", "HellGetSetButton", 1, "Ingame.HellScoreLabel")]
-		[InlineData("BlitzButton", "BlitzGetSetButton", 2, "Ingame.BlitzLevelLabel")]
+		[InlineData("HellButton", "HellGetSetButton", 1, "hellScoreLabel \"ヘルスコア\"")]
+		[InlineData("BlitzButton", "BlitzGetSetButton", 2, "hellScoreLabel \"Lv.0\"")]
 		public void OtherModes_StartWithTheirGameMode_AndEndAtTheirTimeLimit(string mode, string getSet, int gameMode, string hudLabel)
 		{
 			string output = new PlayerRun().PlayFromMainPage(ToReady[0], "click " + mode, "click " + getSet, "show", "frames 1900", "show");
