@@ -150,15 +150,6 @@ namespace UnityEngine
 			return received;
 		}
 
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			for (Transform current = transform; (object)current != null; current = current.parent)
-				received |= PlayerLoop.SendMessageTo(current.gameObject, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
-		}
-
 		/// <summary>An active object of the scene by name, or by path "a/b" (a leading "/" means a root object).</summary>
 		public static GameObject Find(string name)
 		{

@@ -18,7 +18,6 @@ namespace UnityEngine
 			public MonoBehaviour owner;
 			public string methodName;
 			public float time;
-			public float repeatRate;
 			public bool cancelled;
 		}
 
@@ -60,8 +59,7 @@ namespace UnityEngine
 			foreach (Invocation invocation in invocations.ToArray())
 			{
 				if (invocation.cancelled || invocation.time > Time.time) continue;
-				if (invocation.repeatRate > 0f) invocation.time += invocation.repeatRate;
-				else invocation.cancelled = true;
+				invocation.cancelled = true;
 				if (!invocation.owner.isDestroyed) CallMethod(invocation.owner, invocation.methodName, null, true);
 			}
 			invocations.RemoveAll(delegate(Invocation invocation) { return invocation.cancelled || invocation.owner.isDestroyed; });
@@ -386,13 +384,12 @@ namespace UnityEngine
 
 		// ---- Invoke ----
 
-		internal static void AddInvoke(MonoBehaviour owner, string methodName, float delay, float repeatRate)
+		internal static void AddInvoke(MonoBehaviour owner, string methodName, float delay)
 		{
 			Invocation invocation = new Invocation();
 			invocation.owner = owner;
 			invocation.methodName = methodName;
 			invocation.time = Time.time + delay;
-			invocation.repeatRate = repeatRate;
 			invocations.Add(invocation);
 		}
 
