@@ -8,11 +8,6 @@ namespace Telreto.Tests
 	/// </summary>
 	public class ForgeJobTests
 	{
-		static string LastScreen(string output)
-		{
-			return output.Substring(output.LastIndexOf("scene OutGame\n"));
-		}
-
 		[Fact]
 		public void LevelUp_RaisesTheTargetsLevel_AndUsesUpTheIngredient()
 		{
@@ -22,9 +17,9 @@ namespace Telreto.Tests
 			string call = output.Substring(output.IndexOf("api/training/levelup/character"));
 			Assert.Contains("\"ingredients\":[{", call);
 			Assert.Contains("\"inven_key\":1", call);
-			Assert.Contains("TargetLevel \"2\"", LastScreen(output));
-			Assert.Contains("itemName \"Lv.2 剣士\"", LastScreen(output));
-			Assert.Contains("actorCountLabel \"3/50\"", LastScreen(output));
+			Assert.Contains("TargetLevel \"2\"", PlayerRun.LastScreen(output));
+			Assert.Contains("itemName \"Lv.2 剣士\"", PlayerRun.LastScreen(output));
+			Assert.Contains("actorCountLabel \"3/50\"", PlayerRun.LastScreen(output));
 		}
 
 		[Fact]
@@ -35,7 +30,7 @@ namespace Telreto.Tests
 
 			Assert.Contains("name \"ランクアップの証\"", output);
 			Assert.Contains("\"inven_key\":5", output.Substring(output.IndexOf("api/training/rankup/character")));
-			Assert.Contains("rankName \"B\"", LastScreen(output));
+			Assert.Contains("rankName \"B\"", PlayerRun.LastScreen(output));
 		}
 
 		[Fact]

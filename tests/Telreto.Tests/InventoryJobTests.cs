@@ -8,19 +8,14 @@ namespace Telreto.Tests
 	/// </summary>
 	public class InventoryJobTests
 	{
-		static string LastScreen(string output)
-		{
-			return output.Substring(output.LastIndexOf("scene OutGame\n"));
-		}
-
 		[Fact]
 		public void Equip_PutsTheChosenCharacterInTheSlot()
 		{
 			string output = new PlayerRun().PlayFromMainPage("click Slot1/CharacterButton", "click InventoryItem(Clone)", "click EquipButton", "show");
 
 			Assert.Contains("\"item_type\":\"character\"", output.Substring(output.IndexOf("api/equip")));
-			Assert.Contains("Slot1\n            Name \"剣士\"", LastScreen(output));
-			Assert.DoesNotContain("InventoryPopupPanel", LastScreen(output));
+			Assert.Contains("Slot1\n            Name \"剣士\"", PlayerRun.LastScreen(output));
+			Assert.DoesNotContain("InventoryPopupPanel", PlayerRun.LastScreen(output));
 		}
 
 		[Fact]
@@ -29,8 +24,8 @@ namespace Telreto.Tests
 			string output = new PlayerRun().PlayFromMainPage("click Slot0/WeaponButton", "click InventoryItem(Clone)", "click SellButton", "click OkButton", "show");
 
 			Assert.Contains("\"inven_key\":\"5\"", output.Substring(output.IndexOf("api/inventory_sell")));
-			Assert.Contains("rubyLabel \"1400\"", LastScreen(output));
-			Assert.Contains("weaponCountLabel \"4/50\"", LastScreen(output));
+			Assert.Contains("rubyLabel \"1400\"", PlayerRun.LastScreen(output));
+			Assert.Contains("weaponCountLabel \"4/50\"", PlayerRun.LastScreen(output));
 		}
 
 		[Fact]
@@ -40,7 +35,7 @@ namespace Telreto.Tests
 
 			Assert.Contains("\"key\":\"INVENTORY_LOCK_LIST\"", output.Substring(output.IndexOf("api/store_user_data")));
 			Assert.Contains("actor_locked_list\\\":[\\\"3\\\"]", output.Substring(output.IndexOf("api/store_user_data")));
-			Assert.Contains("lockIcon []", LastScreen(output));
+			Assert.Contains("lockIcon []", PlayerRun.LastScreen(output));
 		}
 
 		[Fact]
@@ -50,7 +45,7 @@ namespace Telreto.Tests
 			run.Answers["load_user_data"] = "{\"common\":{\"status\":0},\"data\":{\"user_misc_data\":\"{\\\"actor_locked_list\\\":[\\\"3\\\"]}\"}}";
 			string output = run.PlayFromMainPage("click Slot2/CharacterButton", "show", "click SellButton");
 
-			Assert.Contains("lockIcon []", LastScreen(output));
+			Assert.Contains("lockIcon []", PlayerRun.LastScreen(output));
 			Assert.Contains("'SellButton' is disabled", output);
 			Assert.DoesNotContain("api/inventory_sell", output);
 		}
@@ -61,7 +56,7 @@ namespace Telreto.Tests
 			string output = new PlayerRun().PlayFromMainPage("click Slot0/CharacterButton", "click SkillButton", "show", "click SellButton", "show");
 
 			Assert.Contains("mainTitle \"クリティカル Lv1\"", output);
-			Assert.Contains("装備中のため売却できません。", LastScreen(output));
+			Assert.Contains("装備中のため売却できません。", PlayerRun.LastScreen(output));
 			Assert.DoesNotContain("api/inventory_sell", output);
 		}
 	}

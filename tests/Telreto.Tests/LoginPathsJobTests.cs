@@ -10,11 +10,6 @@ namespace Telreto.Tests
 	/// </summary>
 	public class LoginPathsJobTests
 	{
-		static string LastScreen(string output)
-		{
-			return output.Substring(output.LastIndexOf("scene OutGame\n"));
-		}
-
 		[Fact]
 		public void ReturningPlayer_LogsInWithTheStoredAccount_TermsAgainOnlyWhenNewer()
 		{
@@ -26,10 +21,10 @@ namespace Telreto.Tests
 			Assert.DoesNotContain("api/join_telreto", again);
 			Assert.DoesNotContain("JpTermsPopupPanel", again);
 			Assert.Contains("\"token\":\"token-1001\"", again.Substring(again.IndexOf("api/login")));
-			Assert.Contains("MainPanel", LastScreen(again));
+			Assert.Contains("MainPanel", PlayerRun.LastScreen(again));
 
 			run.Answers["config"] = "{\"terms_ver\": 2}";
-			Assert.Contains("JpTermsPopupPanel", LastScreen(run.Play("show")));
+			Assert.Contains("JpTermsPopupPanel", PlayerRun.LastScreen(run.Play("show")));
 		}
 
 		[Fact]
@@ -43,7 +38,7 @@ namespace Telreto.Tests
 			Assert.Contains("\"migration_code\":\"ABCD1234\"", output);
 			Assert.Contains("api/migrate_expire", output);
 			Assert.Contains("\"token\":\"token-2001\"", output.Substring(output.IndexOf("api/login")));
-			Assert.Contains("MainPanel", LastScreen(output));
+			Assert.Contains("MainPanel", PlayerRun.LastScreen(output));
 		}
 
 		[Fact]
@@ -53,7 +48,7 @@ namespace Telreto.Tests
 			run.Answers["gateway"] = "{\"need_update\": true, \"server\": \"{this_server}\", \"update_popup\": {\"title\": \"Update\", \"msg\": \"New!\", \"url\": \"http://store.example/telreto\"}}";
 			string output = run.Play("show", "click OkButton", "show");
 
-			Assert.Contains("New!", LastScreen(output));
+			Assert.Contains("New!", PlayerRun.LastScreen(output));
 			Assert.DoesNotContain("scene ", output.Substring(output.IndexOf("OpenURL: http://store.example/telreto\n")));
 			Assert.DoesNotContain("api/login", output);
 		}
@@ -71,11 +66,11 @@ namespace Telreto.Tests
 			string first = run.Play("show");
 
 			Assert.Contains("downloading http://127.0.0.1:", first);
-			Assert.Contains("Message \"プレイ前に利用規約をお読みのうえ、同意してください。\"", LastScreen(first));
+			Assert.Contains("Message \"プレイ前に利用規約をお読みのうえ、同意してください。\"", PlayerRun.LastScreen(first));
 			string second = run.Play("show");
 			Assert.Contains("text_plain_2.zip (version 2) from the cache", second);
 			Assert.DoesNotContain("downloading", second);
-			Assert.Contains("プレイ前に", LastScreen(second));
+			Assert.Contains("プレイ前に", PlayerRun.LastScreen(second));
 		}
 	
 		[Fact]
@@ -89,11 +84,11 @@ namespace Telreto.Tests
 
 			Assert.Contains("\"nickname\":\"Usagi\"", checkedOk.Substring(checkedOk.IndexOf("api/crypto_check")));
 			Assert.Contains("\"update_devid_id\":1", checkedOk.Substring(checkedOk.IndexOf("api/login")));
-			Assert.Contains("MainPanel", LastScreen(checkedOk));
+			Assert.Contains("MainPanel", PlayerRun.LastScreen(checkedOk));
 
 			run.Answers["crypto_check"] = "{\"common\":{\"status\":-160}}";
 			string refused = run.Play("show");
-			Assert.Contains("アカウントの認証に失敗しました。", LastScreen(refused));
+			Assert.Contains("アカウントの認証に失敗しました。", PlayerRun.LastScreen(refused));
 			Assert.DoesNotContain("api/login", refused);
 		}
 	
@@ -105,8 +100,8 @@ namespace Telreto.Tests
 			string output = run.Play("show", "click OkButton", "show");
 
 			Assert.Contains("Title \"通信エラー\"", output);
-			Assert.DoesNotContain("通信エラー", LastScreen(output));
-			Assert.Contains("JpTermsPopupPanel", LastScreen(output));
+			Assert.DoesNotContain("通信エラー", PlayerRun.LastScreen(output));
+			Assert.Contains("JpTermsPopupPanel", PlayerRun.LastScreen(output));
 		}
 	
 		[Fact]
@@ -115,11 +110,11 @@ namespace Telreto.Tests
 			PlayerRun run = new PlayerRun();
 			run.Answers["login"] = "{\"common\":{\"status\":-16,\"msg\":\"banned\"},\"params\":{\"ban_date\":\"2027/01/01\",\"reason\":\"cheat\"}}";
 			string banned = run.Play("click OkButton", "click JoinButton", "input Nickname Hana", "click SubmitButton", "click OkButton", "show");
-			Assert.Contains("期限: 2027/01/01", LastScreen(banned));
+			Assert.Contains("期限: 2027/01/01", PlayerRun.LastScreen(banned));
 
 			run.Answers["login"] = "{\"common\":{\"status\":-1}}";
 			string version = run.Play("show", "click OkButton", "show");
-			Assert.Contains("バージョンエラー", LastScreen(version));
+			Assert.Contains("バージョンエラー", PlayerRun.LastScreen(version));
 			Assert.Equal(1, Regex.Matches(version, "scene OutGame\n").Count);
 		}
 	}

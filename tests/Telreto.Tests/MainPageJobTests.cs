@@ -9,15 +9,10 @@ namespace Telreto.Tests
 	/// </summary>
 	public class MainPageJobTests
 	{
-		static string LastShow(string output)
-		{
-			return output.Substring(output.LastIndexOf("scene OutGame\n"));
-		}
-
 		[Fact]
 		public void SwapSlots_ExchangesTheNamesOfSlot0AndSlot1()
 		{
-			string shown = LastShow(new PlayerRun().PlayFromMainPage("click Slot0/SwapButton", "show"));
+			string shown = PlayerRun.LastScreen(new PlayerRun().PlayFromMainPage("click Slot0/SwapButton", "show"));
 
 			Assert.Matches("Slot0\n *Name \"弓使い\"(.|\n)*Slot1\n *Name \"剣士\"", shown);
 		}
@@ -28,14 +23,14 @@ namespace Telreto.Tests
 			string output = new PlayerRun().PlayFromMainPage("show", "click Slot2/CrownOff", "show");
 
 			Assert.Matches("Slot0\n(.|\n)*CrownOn(.|\n)*Slot1\n", output.Substring(0, output.LastIndexOf("scene OutGame\n")));
-			Assert.Matches("Slot0\n(.|\n)*CrownOff(.|\n)*Slot2\n(.|\n)*CrownOn", LastShow(output));
+			Assert.Matches("Slot0\n(.|\n)*CrownOff(.|\n)*Slot2\n(.|\n)*CrownOn", PlayerRun.LastScreen(output));
 			Assert.Contains("api/represent_slot_change", output);
 		}
 
 		[Fact]
 		public void RankingBoard_TogglesToHellAndOpensTheRankingInfo()
 		{
-			string shown = LastShow(new PlayerRun().PlayFromMainPage("click MainRanking/ToggleButton", "click GlobalRankingHelpButton", "show"));
+			string shown = PlayerRun.LastScreen(new PlayerRun().PlayFromMainPage("click MainRanking/ToggleButton", "click GlobalRankingHelpButton", "show"));
 
 			Assert.Contains("userName \"Tora\"", shown);
 			Assert.Contains("targetModeLabel \"ヘル\"", shown);
@@ -47,7 +42,7 @@ namespace Telreto.Tests
 		[Fact]
 		public void LevelPlate_OpensTheLevelInfoWithLevelExperienceAndReward()
 		{
-			string shown = LastShow(new PlayerRun().PlayFromMainPage("click LevelPlateButton", "show"));
+			string shown = PlayerRun.LastScreen(new PlayerRun().PlayFromMainPage("click LevelPlateButton", "show"));
 
 			Assert.Matches("LevelInfoPopupPanel\n(.|\n)*Amount \"500\"(.|\n)*levelLabel \"Lv.2\"\n *expRatioLabel \"14%\"", shown);
 		}
@@ -89,7 +84,7 @@ namespace Telreto.Tests
 			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "click ChangeNickButton", "input ChangeNickPopupPanel/Nickname Momo", "click ChangeNickPopupPanel/SubmitButton", "click OkButton", "show");
 
 			Assert.Contains("\"nickname\":\"Momo\"", output.Substring(output.LastIndexOf("api/global_ranking")));
-			Assert.Contains("userName \"Momo\"", LastShow(output));
+			Assert.Contains("userName \"Momo\"", PlayerRun.LastScreen(output));
 		}
 
 		[Fact]
@@ -99,7 +94,7 @@ namespace Telreto.Tests
 				"click OkButton", "input ChangeNickPopupPanel/Nickname 運営さん", "click ChangeNickPopupPanel/SubmitButton", "show");
 
 			Assert.Contains("ニックネームは1～8文字で入力してください。", output);
-			Assert.Contains("使用できない文字が含まれています。\n(運営)", LastShow(output));
+			Assert.Contains("使用できない文字が含まれています。\n(運営)", PlayerRun.LastScreen(output));
 			Assert.Equal(output.IndexOf("api/global_ranking"), output.LastIndexOf("api/global_ranking"));
 		}
 
@@ -109,7 +104,7 @@ namespace Telreto.Tests
 			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "click MigrationButton", "click RequestButton",
 				"click RequestMigrationPopupPanel/CloseButton", "click MigrationButton", "show");
 
-			Assert.Matches("RequestMigrationPopupPanel\n(.|\n)*CodeInput input \"MG7K2Q9P\"(.|\n)*expiryDateLabel \"有効期限 2030-03-17", LastShow(output));
+			Assert.Matches("RequestMigrationPopupPanel\n(.|\n)*CodeInput input \"MG7K2Q9P\"(.|\n)*expiryDateLabel \"有効期限 2030-03-17", PlayerRun.LastScreen(output));
 			Assert.Equal(output.IndexOf("api/request_migration"), output.LastIndexOf("api/request_migration"));
 		}
 
@@ -117,9 +112,9 @@ namespace Telreto.Tests
 		public void Settings_ASwitchFlippedIsStillFlippedAfterARestart()
 		{
 			PlayerRun run = new PlayerRun();
-			Assert.Contains("LowOptionSwitch \"軽量モード\" [switch_on]", LastShow(run.PlayFromMainPage("click OthersButton", "click OptionButton", "click LowOptionSwitch", "show")));
+			Assert.Contains("LowOptionSwitch \"軽量モード\" [switch_on]", PlayerRun.LastScreen(run.PlayFromMainPage("click OthersButton", "click OptionButton", "click LowOptionSwitch", "show")));
 
-			string shown = LastShow(run.Play("click JoinButton", "input Nickname Hana", "click SubmitButton", "click OkButton", "click OkButton", "click OthersButton", "click OptionButton", "show"));
+			string shown = PlayerRun.LastScreen(run.Play("click JoinButton", "input Nickname Hana", "click SubmitButton", "click OkButton", "click OkButton", "click OthersButton", "click OptionButton", "show"));
 
 			Assert.Contains("LowOptionSwitch \"軽量モード\" [switch_on]", shown);
 		}
@@ -138,7 +133,7 @@ namespace Telreto.Tests
 			PlayerRun run = new PlayerRun();
 			string fever = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "fever.json"));
 			run.Answers["fever"] = fever.Replace("\"start_time\": 1900000000", "\"start_time\": 1000000000").Replace("\"end_time\": 1900086400", "\"end_time\": 2000000000");
-			string shown = LastShow(run.PlayFromMainPage("show"));
+			string shown = PlayerRun.LastScreen(run.PlayFromMainPage("show"));
 
 			Assert.Matches("FeverLongBanner\\(Clone\\)\n *StartTime \"2001/09/09 01:46から\"\n *EndTime \"2033/05/18 03:33まで\"\n *mainLabel \"Ruby Fever\"", shown);
 		}

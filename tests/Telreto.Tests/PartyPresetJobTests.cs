@@ -8,11 +8,6 @@ namespace Telreto.Tests
 	/// </summary>
 	public class PartyPresetJobTests
 	{
-		static string LastScreen(string output)
-		{
-			return output.Substring(output.LastIndexOf("scene OutGame\n"));
-		}
-
 		[Fact]
 		public void SavingTheParty_SendsItWithStoreUserData_AndListsIt()
 		{
@@ -21,7 +16,7 @@ namespace Telreto.Tests
 			string call = output.Substring(output.IndexOf("api/store_user_data"));
 			Assert.Contains("\"key\":\"PARTY_PRESET_INFO\"", call);
 			Assert.Contains("PartyMemo\\\":\\\"Tsuyoi\\\"", call);
-			Assert.Contains("PartyPresetItem(Clone)\n              PartyMemo \"Tsuyoi\"", LastScreen(output));
+			Assert.Contains("PartyPresetItem(Clone)\n              PartyMemo \"Tsuyoi\"", PlayerRun.LastScreen(output));
 		}
 
 		[Fact]
@@ -34,7 +29,7 @@ namespace Telreto.Tests
 
 			Assert.Contains("PartyMemo \"Nibanme\"", output);
 			Assert.Contains("\"inven_key\":\"2\"", output.Substring(output.IndexOf("api/equip_all")));
-			Assert.Contains("Slot0\n            Name \"弓使い\"", LastScreen(output));
+			Assert.Contains("Slot0\n            Name \"弓使い\"", PlayerRun.LastScreen(output));
 		}
 	}
 }

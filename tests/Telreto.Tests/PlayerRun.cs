@@ -105,6 +105,12 @@ namespace Telreto.Tests
 			}
 		}
 
+		/// <summary>What the output printed from its last screen of the menus on (the last show of the OutGame scene).</summary>
+		public static string LastScreen(string output)
+		{
+			return output.Substring(output.LastIndexOf("scene OutGame\n"));
+		}
+
 		static string FindRepository([CallerFilePath] string source = "")
 		{
 			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", ".."));

@@ -8,11 +8,6 @@ namespace Telreto.Tests
 	/// </summary>
 	public class ShopJobTests
 	{
-		static string LastShow(string output)
-		{
-			return output.Substring(output.LastIndexOf("scene OutGame\n"));
-		}
-
 		[Fact]
 		public void RubyPurchase_ShowsTheBalancesTheServerAnswered()
 		{
@@ -20,7 +15,7 @@ namespace Telreto.Tests
 
 			Assert.Contains("sellitemLabel \"1000\"", output);
 			Assert.Contains("\"product_id\":\"money_1\"", output);
-			string shown = LastShow(output);
+			string shown = PlayerRun.LastScreen(output);
 			Assert.Contains("ルビーを購入しました。", shown);
 			Assert.Contains("rubyLabel \"2200\"", shown);
 			Assert.Contains("crystalLabel \"20\"", shown);
@@ -33,7 +28,7 @@ namespace Telreto.Tests
 			run.Answers["shop_purchase"] = "{\"common\":{\"status\":-8,\"msg\":\"Not enough cash\"},\"params\":{\"need\":45,\"has\":30,\"type\":\"cash\"}}";
 			string output = run.PlayFromMainPage("click RubyButton", "click ShopSlot1", "click OkButton", "show");
 
-			string shown = LastShow(output);
+			string shown = PlayerRun.LastScreen(output);
 			Assert.Contains("クリスタルが15足りません。", shown);
 			Assert.Contains("rubyLabel \"1200\"", shown);
 			Assert.Contains("crystalLabel \"30\"", shown);
@@ -46,7 +41,7 @@ namespace Telreto.Tests
 			string output = new PlayerRun().PlayFromMainPage("click CrystalButton", "click ShopSlot0", "show", "click OkButton", "click OkButton", "show", "click TradeLawButton");
 
 			Assert.Contains("20歳以上ですか?", output.Substring(output.IndexOf("scene OutGame\n")));
-			string shown = LastShow(output);
+			string shown = PlayerRun.LastScreen(output);
 			Assert.Contains("購入できませんでした。", shown);
 			Assert.Contains("crystalLabel \"30\"", shown);
 			Assert.Contains("OpenURL: http://policy.example/telreto/tradelaw", output);
@@ -58,11 +53,11 @@ namespace Telreto.Tests
 			PlayerRun run = new PlayerRun();
 			string output = run.PlayFromMainPage("show", "click HiddenBox", "click HotDealCloseButton");
 
-			string shown = LastShow(output);
+			string shown = PlayerRun.LastScreen(output);
 			Assert.Contains("HotDealPopupPanel", shown);
 			Assert.Contains("amountLabel \"50\"", shown);
 			Assert.Contains("stateLabel \"期間終了\"", shown);
-			shown = LastShow(run.PlayFromMainPage("show"));
+			shown = PlayerRun.LastScreen(run.PlayFromMainPage("show"));
 			Assert.Contains("MainPanel", shown);
 			Assert.DoesNotContain("HotDealPopupPanel", shown);
 		}
@@ -73,7 +68,7 @@ namespace Telreto.Tests
 		{
 			string output = new PlayerRun().PlayFromMainPage("click GotchaButton", "click PremiumGotchaButton", "click OkButton", "show", "click RandomInfoButton");
 
-			string shown = LastShow(output);
+			string shown = PlayerRun.LastScreen(output);
 			Assert.Contains("InfoEffectPopupPanel", shown);
 			Assert.Contains("nameLabel \"弓使い\"", shown);
 			Assert.Contains("actorCountLabel \"5/50\"", shown);
@@ -84,7 +79,7 @@ namespace Telreto.Tests
 		[Fact]
 		public void BundleDraw_ShowsTheWonWeaponAndAddsItToTheInventory()
 		{
-			string shown = LastShow(new PlayerRun().PlayFromMainPage("click GotchaButton", "click BundleGotchaButton", "click OkButton", "click NextButton", "show"));
+			string shown = PlayerRun.LastScreen(new PlayerRun().PlayFromMainPage("click GotchaButton", "click BundleGotchaButton", "click OkButton", "click NextButton", "show"));
 
 			Assert.Contains("nameLabel \"木の杖\"", shown);
 			Assert.Contains("weaponCountLabel \"6/50\"", shown);
@@ -96,7 +91,7 @@ namespace Telreto.Tests
 		{
 			PlayerRun run = new PlayerRun();
 			run.Answers["single_blind_gotcha"] = "{\"common\":{\"status\":-8,\"msg\":\"Not enough cash\"}}";
-			string shown = LastShow(run.PlayFromMainPage("click GotchaButton", "click PremiumGotchaButton", "click OkButton", "show"));
+			string shown = PlayerRun.LastScreen(run.PlayFromMainPage("click GotchaButton", "click PremiumGotchaButton", "click OkButton", "show"));
 
 			Assert.Contains("クリスタル不足", shown);
 			Assert.DoesNotContain("InfoEffectPopupPanel", shown);
@@ -114,7 +109,7 @@ namespace Telreto.Tests
 			Assert.Contains("itemName \"弓使い\"", drawn);
 			Assert.Contains("rubyLabel \"700\"", drawn);
 			Assert.Contains("actorCountLabel \"5/50\"", drawn);
-			string shown = LastShow(output);
+			string shown = PlayerRun.LastScreen(output);
 			Assert.Contains("rankSprite [gotcha_base_s]", shown);
 			Assert.Contains("crystalLabel \"25\"", shown);
 		}
@@ -130,7 +125,7 @@ namespace Telreto.Tests
 			Assert.Matches("MileageSlot0\n +Reward \"達成\"", before);
 			Assert.Single(System.Text.RegularExpressions.Regex.Matches(before, "達成"));
 			Assert.Contains("nameLabel \"ガチャチケット 1\"", before);
-			Assert.Contains("valueLabel \"30/100\"", LastShow(output));
+			Assert.Contains("valueLabel \"30/100\"", PlayerRun.LastScreen(output));
 		}
 	
 
@@ -142,7 +137,7 @@ namespace Telreto.Tests
 			string output = run.PlayFromMainPage("click GotchaButton", "click NormalGotchaButton", "click BoardGotchaButton", "show", "click OkButton", "show");
 
 			Assert.Contains("所持数がいっぱいです。売却しますか?", output);
-			Assert.Contains("InventoryPopupPanel", LastShow(output));
+			Assert.Contains("InventoryPopupPanel", PlayerRun.LastScreen(output));
 		}
 	}
 }

@@ -9,16 +9,11 @@ namespace Telreto.Tests
 	{
 		const string OpenStory = "click StoryStartButton";
 
-		static string LastShow(string output)
-		{
-			return output.Substring(output.LastIndexOf("scene OutGame\n"));
-		}
-
 		[Fact]
 		public void StoryList_ShowsTheStories_AndTheNextStartTakesItFromTheCache()
 		{
 			PlayerRun run = new PlayerRun();
-			string shown = LastShow(run.PlayFromMainPage(OpenStory, "show"));
+			string shown = PlayerRun.LastScreen(run.PlayFromMainPage(OpenStory, "show"));
 
 			Assert.Contains("StoryPopupPanel", shown);
 			Assert.Contains("Title \"The First Road\"", shown);
@@ -29,7 +24,7 @@ namespace Telreto.Tests
 			string again = run.Play("click OkButton", "show");
 			Assert.Contains("api/story_info", again);
 			Assert.DoesNotContain("api/story_list", again);
-			Assert.Contains("MainPanel", LastShow(again));
+			Assert.Contains("MainPanel", PlayerRun.LastScreen(again));
 		}
 
 		[Fact]
@@ -38,7 +33,7 @@ namespace Telreto.Tests
 			string output = new PlayerRun().PlayFromMainPage(OpenStory, "click SkipButton", "show", "click Double/OkButton", "show");
 
 			Assert.Contains("クリスタル10個を使ってこのストーリーをクリアしますか?", output);
-			string shown = LastShow(output);
+			string shown = PlayerRun.LastScreen(output);
 			Assert.Contains("\"story_id\":\"story_001\"", output.Substring(output.IndexOf("api/crystal_story_clear")));
 			Assert.Contains("ストーリーをクリアしました。", shown);
 			Assert.Contains("crystalLabel \"20\"", shown);
@@ -51,7 +46,7 @@ namespace Telreto.Tests
 		{
 			PlayerRun run = new PlayerRun();
 			run.Answers["crystal_story_clear"] = "{\"common\":{\"status\":-8,\"msg\":\"not enough\"},\"params\":{\"need\":10,\"has\":3,\"type\":\"cash\"}}";
-			string shown = LastShow(run.PlayFromMainPage(OpenStory, "click SkipButton", "click Double/OkButton", "show"));
+			string shown = PlayerRun.LastScreen(run.PlayFromMainPage(OpenStory, "click SkipButton", "click Double/OkButton", "show"));
 
 			Assert.Contains("クリスタルが7足りません。ショップへ移動しますか?", shown);
 			Assert.Contains("crystalLabel \"30\"", shown);
@@ -88,8 +83,8 @@ namespace Telreto.Tests
 			run.Answers["story_start"] = "{\"common\":{\"status\":-8},\"params\":{\"need\":1,\"has\":0,\"type\":\"ap\"}}";
 			string output = run.PlayFromMainPage(ToStoryRun[0], ToStoryRun[1], ToStoryRun[2], "show");
 
-			Assert.Contains("羽があと1個必要です。", LastShow(output));
-			Assert.Contains("MainPanel", LastShow(output));
+			Assert.Contains("羽があと1個必要です。", PlayerRun.LastScreen(output));
+			Assert.Contains("MainPanel", PlayerRun.LastScreen(output));
 			Assert.DoesNotContain("scene InGame loaded", output);
 		}
 
@@ -120,7 +115,7 @@ namespace Telreto.Tests
 			string running = output.Substring(output.IndexOf("scene InGame\n"));
 			Assert.Contains("clearLabel \"Defeat 30 enemies\"", running.Substring(0, running.IndexOf("scene OutGame")));
 			Assert.Contains("\"Distance\":2000.", output.Substring(output.IndexOf("api/story_end")));
-			Assert.Contains("failedLabel \"失敗…\"", LastShow(output));
+			Assert.Contains("failedLabel \"失敗…\"", PlayerRun.LastScreen(output));
 		}
 	}
 }
