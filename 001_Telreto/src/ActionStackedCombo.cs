@@ -308,7 +308,7 @@ public class ActionStackedCombo : ActionBase
 			case ItemToAdd.LIGHTNING:
 				if(!HeroController.Instance.HeroEffect.IsBerserk)
 				{
-					// Lightning does not restart while already active, and outside PLAYING it is
+					// Lightning does not restart while already active, and outside PLAY it is
 					// not triggered at all, only the ignored HUD.
 					if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY && !HeroController.Instance.HeroEffect.IsLightning)
 					{

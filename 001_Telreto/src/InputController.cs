@@ -96,7 +96,7 @@ public class InputController : MonoBehaviour
 	IEnumerator AttackInput()
 	{
 		// Reschedules itself every 0.5 s, so a touch held still on the right half attacks twice a
-		// second while PLAYING.
+		// second while in PLAY.
 		yield return new WaitForSeconds(0.5f);
 
 		// 画面右側で押し続けているタッチを認識

@@ -72,7 +72,7 @@ namespace Telreto.FxR.GUI
 		public void OnPresentButtonPressed()
 		{
 			if (presentToUse != null) {
-				// Gifts with a payload are claimed directly; Text and ImageText gifts only fetch
+				// Gifts with a payload are claimed directly; Text and Image gifts only fetch
 				// their detail, which does not claim them.
 				if (presentToUse.AwardType != AwardTypeEnum.Text && presentToUse.AwardType != AwardTypeEnum.Image) {
 					ReceivePresent (presentToUse, true);

@@ -176,7 +176,7 @@ namespace Telreto.FxR.GUI
         public void SetIsChecked(string settingName, UserDataStorage.PrivacyType privacyType)
         {
             GameObject buttonGameObject = GetButtonGameObject(settingName);
-            // Only PUBLIC counts as on; every other privacy type shows as off.
+            // Only Everyone counts as on; every other privacy type shows as off.
             bool isChecked = privacyType == UserDataStorage.PrivacyType.Everyone ? true : false;
 
             if (buttonGameObject != null)
