@@ -39,6 +39,28 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void AMercenaryRowCentred_GoesWithThePartyToGameStart()
+		{
+			string output = new PlayerRun().PlayFromMainPage(ToReady[0], ToReady[1], "click Row(Clone)", "click GetSetButton");
+
+			Assert.Contains("\"friend_id\":\"rival1\"", output.Substring(output.IndexOf("api/game_start")));
+		}
+
+		[Fact]
+		public void ALockedMercenary_IsUnlockedWithUnlockFriend_ThenGoesToGameStart()
+		{
+			PlayerRun run = new PlayerRun();
+			string friends = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "game_friends.json"));
+			run.Answers["game_friends"] = friends.Replace("\"game_friends\": [", "\"friend_hiring_timer_table\": {\"1004\": 3600}, \"game_friends\": [{\"user_id\": \"1004\", \"nickname\": \"Neko\", "
+				+ "\"last_game_time\": 1767225600, \"score\": 7000, \"message_allow\": true, \"leader\": {\"character\": {\"id\": \"Hero_003\", \"lv\": 1, \"rank\": \"C\"}, \"weapon\": {\"id\": \"Weapon_003\", \"lv\": 1, \"rank\": \"C\"}}},");
+			string output = run.PlayFromMainPage(ToReady[0], ToReady[1], "click Row(Clone)#4", "click GetSetButton", "click OkButton");
+
+			Assert.Contains("\"friend_id\":\"1004\"", output.Substring(output.IndexOf("api/unlock_friend")));
+			Assert.Contains("\"friend_id\":\"1004\"", output.Substring(output.IndexOf("api/game_start")));
+			Assert.True(output.IndexOf("api/unlock_friend") < output.IndexOf("api/game_start"));
+		}
+
+		[Fact]
 		public void GetSet_StartsTheGameAndTheRunRuns()
 		{
 			string output = new PlayerRun().PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "show", "frames 60", "show");
@@ -59,7 +81,9 @@ namespace Telreto.Tests
 
 			string gameEnd = output.Substring(output.IndexOf("api/game_end"));
 			Assert.Contains("scoreLabel \"150\"", output.Substring(output.IndexOf("scene InGame\n")));
+			Assert.Contains("gemCountLabel \"10\"", output.Substring(output.IndexOf("scene InGame\n")));
 			Assert.Contains("\"score\":150", gameEnd);
+			Assert.Contains("\"got_money\":10", gameEnd);
 			Assert.Contains("\"game_id\":5001", gameEnd);
 			Assert.Contains("die_reason\":\"USER_END\"", output);
 			Assert.Contains("ResultStatPanel", gameEnd.Substring(gameEnd.IndexOf("scene OutGame\n")));
@@ -100,9 +124,9 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
-		public void Teleport_PaysTheStagesPrice_AndRaisesTheStageTargetAndPrice()
+		public void Teleport_PaysTheStagesPrice_RaisesTheStage_AndTheRunEndsWhenABatReachesTheHeroes()
 		{
-			string output = new PlayerRun().PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "show", "click TeleportButton", "show", "click PauseButton", "click MainButton");
+			string output = new PlayerRun().PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "show", "click TeleportButton", "show", "frames 600");
 
 			string[] shown = output.Split("scene InGame\n");
 			Assert.Contains("targetLabel \"300\"", shown[1]);
@@ -111,6 +135,7 @@ namespace Telreto.Tests
 			Assert.Contains("targetLabel \"600\"", shown[2]);
 			Assert.Contains("teleportPriceLabel \"200\"", shown[2]);
 			Assert.Contains("\"used_money\":100", output.Substring(output.IndexOf("api/game_end")));
+			Assert.Contains("\"die_reason\":\"DIE_FALL\"", output);
 		}
 
 		[Fact]
