@@ -1,26 +1,6 @@
-// Stand-in for the Play Store billing binding: the store answers unpaid. Product queries succeed
-// with nothing owned, and every purchase fails with MarketErrorCode.Unknown through onFailed.
-using System;
-using UnityEngine;
-
-public class PlayStoreMarketBinding : MonoBehaviour, IMarketBinding
+// Stand-in for the Play Store billing binding: the store answers unpaid, as the game's own
+// EditorMarketBinding does. Product queries succeed with nothing owned, and every purchase fails
+// with MarketErrorCode.Unknown through onFailed.
+public class PlayStoreMarketBinding : EditorMarketBinding
 {
-	public void Init()
-	{
-	}
-
-	public bool IsMarketAvailable()
-	{
-		return true;
-	}
-
-	public void RequestProductData(string[] identifiers, Action onSucceed, Action onFailed)
-	{
-		onSucceed();
-	}
-
-	public void PurchaseProduct(string indentifier, Action<MarketPurchasePhase> onPhasePassed, Action onSucceed, Action<MarketErrorCode> onFailed)
-	{
-		onFailed(MarketErrorCode.Unknown);
-	}
 }
