@@ -32,7 +32,7 @@ namespace Telreto.Tests
 				"click PauseButton", "click MainButton", "show");
 
 			Assert.Contains("\"friend_id\":\"1002\"", output.Substring(output.IndexOf("api/send_present_point")));
-			Assert.Contains("Message \"Kumaさんにプレゼントポイントを送りました\"", output.Substring(output.LastIndexOf("scene OutGame\n")));
+			Assert.Contains("Message \"Kumaさんにプレゼントポイントを送りました\"", PlayerRun.LastScreen(output));
 		}
 
 		[Fact]
