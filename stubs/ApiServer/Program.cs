@@ -1,7 +1,8 @@
 // Stand-in for the game's server: listens on 127.0.0.1 at the port given first on the command line and answers
 // every /api/<name> call with {"common":{"status":0},"data":...}, data being data/<name>.json ({} where there is none).
 // A data file that holds "common" is the whole answer instead (e.g. {"common":{"status":-3}}, a refused call).
-// "{this_server}" in a data file becomes this server's own address (http://127.0.0.1:<port>).
+// "{this_server}" in a data file becomes this server's own address (http://127.0.0.1:<port>), "{request.<key>}" the
+// request's value of that key (e.g. the privacy type the client sends, answered back).
 // GET /<path> answers the file <path> of the data folder as it is (a terms text, a resource bundle), 404 where there is none.
 // The data folder is the second argument, or the copy of data/ beside the program.
 using System;
@@ -9,6 +10,7 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace ApiServer
@@ -79,6 +81,7 @@ namespace ApiServer
 			{
 				string file = Path.Combine(dataFolder, path.Substring("/api/".Length) + ".json");
 				string data = File.Exists(file) ? File.ReadAllText(file).Trim().Replace("{this_server}", "http://" + context.Request.Url.Authority) : "{}";
+				data = Regex.Replace(data, "\\{request\\.(\\w+)\\}", key => JsonDocument.Parse(request).RootElement.GetProperty(key.Groups[1].Value).ToString());
 				answer = JsonDocument.Parse(data).RootElement.TryGetProperty("common", out _) ? data : "{\"common\":{\"status\":0},\"data\":" + data + "}";
 				status = 200;
 			}

@@ -1,6 +1,6 @@
 // Stand-in for Unity's WWW: an HTTP GET or POST over HttpClient, run on a task and polled through
-// isDone. The frame loop waits at the start of each frame for the requests in flight, so a request
-// made in one frame is done in the next. LoadFromCacheOrDownload answers a bundle kept by Caching, else
+// isDone. The frame loop waits at the start of each frame for the requests in flight, and a request
+// is done no earlier than the frame after the one that made it. LoadFromCacheOrDownload answers a bundle kept by Caching, else
 // downloads it (GET) and keeps it there.
 using System;
 using System.Collections;
@@ -19,6 +19,7 @@ namespace UnityEngine
 
 		readonly Task task;
 		volatile bool done;
+		readonly int frame = Time.frameCount;
 		string errorText;
 		byte[] data = new byte[0];
 
@@ -79,14 +80,14 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 
-		public bool isDone { get { return done; } }
+		public bool isDone { get { return done && Time.frameCount > frame; } }
 
-		public float progress { get { return done ? 1f : 0f; } }
+		public float progress { get { return isDone ? 1f : 0f; } }
 
 		/// <summary>Null on success, else the failure (HTTP status or exception message).</summary>
-		public string error { get { return done ? errorText : null; } }
+		public string error { get { return isDone ? errorText : null; } }
 
-		public byte[] bytes { get { return done ? data : new byte[0]; } }
+		public byte[] bytes { get { return isDone ? data : new byte[0]; } }
 
 		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
 

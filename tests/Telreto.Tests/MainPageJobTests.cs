@@ -63,11 +63,15 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
-		public void BottomBar_OpensOthersThenSettingsThenHomeAgain()
+		public void BottomBar_OpensOthersThenSettingsThenHomeAgain_SendingTheGlobalSwitchOnce()
 		{
-			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "show", "click OptionButton", "show", "click HomeButton", "show");
+			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "show", "click OptionButton", "click GlobalSwitch", "click OkButton", "show", "click HomeButton", "show",
+				"click OkButton", "click ForgeButton", "click HomeButton");
 
 			Assert.Matches("LaunchpadPopupPanel(.|\n)*Page\n *SettingPanel(.|\n)*Page\n *MainPanel", output);
+			// The settings' GlobalSwitch is sent as privacy once, when the main page opens after it.
+			Assert.Contains("ランキングの公開設定を変更しました。", PlayerRun.LastScreen(output));
+			Assert.Equal(output.IndexOf("api/privacy"), output.LastIndexOf("api/privacy"));
 		}
 
 		[Fact]

@@ -74,6 +74,7 @@ namespace Telreto.Tests
 			Assert.Contains("successLabel \"成功! カギ1個\"", shows[shows.Length - 2]);
 			Assert.Contains("Cleared\n            Label \"クリア済み\"", shows[shows.Length - 1]);
 			Assert.DoesNotContain("lockIcon", shows[shows.Length - 1]);
+			Assert.Matches("apGetTimerLabel \"\\d+:\\d\\d\"", shows[shows.Length - 1]);
 		}
 
 		[Fact]
