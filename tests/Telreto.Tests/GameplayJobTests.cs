@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Text.Json;
 using Xunit;
 
 namespace Telreto.Tests
@@ -71,19 +72,30 @@ namespace Telreto.Tests
 			Assert.NotEqual(Distance(shown[1]), Distance(shown[2]));
 		}
 
-		[Fact]
-		public void AttacksThenPauseAndMain_ReportTheRunsScoreAsTheUsersEnd()
+		/// <summary>The slime killed drops a ruby (5) beside the two on the tiles (10); a ruby fever (x2) drops it twice.
+		/// The kills quest, one kill short, is completed: its toast.</summary>
+		[Theory]
+		[InlineData(false, 15)]
+		[InlineData(true, 20)]
+		public void AttacksThenPauseAndMain_ReportTheRunsScoreAsTheUsersEnd(bool rubyFever, int rubies)
 		{
 			List<string> commands = new List<string> { ToReady[0], ToReady[1], "click GetSetButton" };
 			for (int i = 0; i < 12; i++) commands.AddRange(new[] { "touch right", "frames 5" });
 			commands.AddRange(new[] { "show", "click PauseButton", "click MainButton", "show", "click SkipButton", "click CloseButton", "show" });
-			string output = new PlayerRun().PlayFromMainPage(commands.ToArray());
+			PlayerRun run = new PlayerRun();
+			string data = Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data");
+			run.Answers["login"] = File.ReadAllText(Path.Combine(data, "login.json")).Replace("\"value\": 15", "\"value\": 29");
+			if (rubyFever) run.Answers["fever"] = File.ReadAllText(Path.Combine(data, "fever.json")).Replace("\"start_time\": 1900000000", "\"start_time\": 0");
+			string output = run.PlayFromMainPage(commands.ToArray());
 
 			string gameEnd = output.Substring(output.IndexOf("api/game_end"));
-			Assert.Contains("scoreLabel \"150\"", output.Substring(output.IndexOf("scene InGame\n")));
-			Assert.Contains("gemCountLabel \"10\"", output.Substring(output.IndexOf("scene InGame\n")));
+			string running = output.Substring(output.IndexOf("scene InGame\n"));
+			Assert.Contains("scoreLabel \"150\"", running);
+			Assert.Contains("gemCountLabel \"" + rubies + "\"", running);
+			Assert.Contains("toast\n      label \"" + Text("Ingame.Quest.ObjectType.Kills") + " " + Text("Ingame.Quest.Completed") + "\"", running);
 			Assert.Contains("\"score\":150", gameEnd);
-			Assert.Contains("\"got_money\":10", gameEnd);
+			Assert.Contains("\"got_money\":" + rubies, gameEnd);
+			Assert.Contains("\"Destroyed_Slime\":1", gameEnd);
 			Assert.Contains("\"game_id\":5001", gameEnd);
 			Assert.Contains("die_reason\":\"USER_END\"", output);
 			Assert.Contains("ResultStatPanel", gameEnd.Substring(gameEnd.IndexOf("scene OutGame\n")));
@@ -159,6 +171,15 @@ namespace Telreto.Tests
 		{
 			int at = request.IndexOf("\"" + name + "\":");
 			return request.Substring(at, request.IndexOfAny(new[] { ',', '}' }, at) - at);
+		}
+
+		/// <summary>The ja_JP table's text of the key, or the key where the table has none (as TextManager answers).</summary>
+		static string Text(string key)
+		{
+			JsonElement node = JsonDocument.Parse(File.ReadAllText(Path.Combine(PlayerRun.Repository, "Resources", "Texts", "ja_JP", "texts.json"))).RootElement;
+			foreach (string part in key.Split('.'))
+				if (!node.TryGetProperty(part, out node)) return key;
+			return node.GetString();
 		}
 
 		static string Distance(string shown)

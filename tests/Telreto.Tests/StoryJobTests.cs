@@ -59,13 +59,15 @@ namespace Telreto.Tests
 		public void StoryRun_EndsWithStoryEnd_ShowsTheResult_AndTheListThenShowsItCleared()
 		{
 			PlayerRun run = new PlayerRun();
-			string output = run.PlayFromMainPage(ToStoryRun[0], ToStoryRun[1], ToStoryRun[2], "frames 150", "show", ToStoryRun[3], "show", "click Box1", "click RetryButton", "show");
+			string output = run.PlayFromMainPage(ToStoryRun[0], ToStoryRun[1], ToStoryRun[2], "frames 150", "touch left", "frames 60", "touch left", "show", ToStoryRun[3], "show",
+				"click Box1", "click RetryButton", "show");
 
 			string running = output.Substring(output.IndexOf("scene InGame\n"));
 			Assert.Matches("clearLabel \"Run [1-9][0-9]{2} m\"", running.Substring(0, running.IndexOf("scene OutGame")));
-			Assert.Contains("penaltyLabel \"Jump 20 times: failed\"", running);
+			Assert.Contains("penaltyLabel \"Jump 18 times: failed\"", running);
 			Assert.Contains("\"Distance\":1000.", output.Substring(output.IndexOf("api/story_end")));
 			string storyEnd = output.Substring(output.IndexOf("api/story_end"));
+			Assert.Contains("\"Jumped\":2", storyEnd);
 			Assert.Contains("\"story_id\":\"story_001\"", storyEnd);
 			Assert.Contains("\"clear\":{", storyEnd);
 			string[] shows = output.Split("scene OutGame\n");
