@@ -115,12 +115,13 @@ namespace Telreto.Tests
 		[InlineData("BlitzButton", "BlitzGetSetButton", 2, "hellScoreLabel \"Lv.0\"")]
 		public void OtherModes_StartWithTheirGameMode_AndEndAtTheirTimeLimit(string mode, string getSet, int gameMode, string hudLabel)
 		{
-			string output = new PlayerRun().PlayFromMainPage(ToReady[0], "click " + mode, "click " + getSet, "show", "frames 1900", "show");
+			string output = new PlayerRun().PlayFromMainPage(ToReady[0], "show", "click " + mode, "click " + getSet, "show", "frames 1900", "show");
 
 			Assert.Contains("\"game_mode\":" + gameMode, output.Substring(output.IndexOf("api/game_start")));
 			Assert.Contains(hudLabel, output.Substring(output.IndexOf("scene InGame\n")));
 			Assert.Contains("\"game_mode\":" + gameMode, output.Substring(output.IndexOf("api/game_end")));
 			Assert.Contains("ResultStatPanel", output.Substring(output.LastIndexOf("scene OutGame\n")));
+			Assert.DoesNotContain("レベルが上がると遊べます", output);
 		}
 
 		[Fact]

@@ -11,11 +11,14 @@ namespace Telreto.Tests
 		[Fact]
 		public void Equip_PutsTheChosenCharacterInTheSlot()
 		{
-			string output = new PlayerRun().PlayFromMainPage("click Slot1/CharacterButton", "click InventoryItem(Clone)", "click EquipButton", "show");
+			string output = new PlayerRun().PlayFromMainPage("click Slot1/CharacterButton", "click InventoryItem(Clone)", "click EquipButton", "show", "click Slot1/CharacterButton", "show");
 
 			Assert.Contains("\"item_type\":\"character\"", output.Substring(output.IndexOf("api/equip")));
-			Assert.Contains("Slot1\n            Name \"剣士\"", PlayerRun.LastScreen(output));
-			Assert.DoesNotContain("InventoryPopupPanel", PlayerRun.LastScreen(output));
+			string[] shown = output.Split("scene OutGame\n");
+			Assert.Contains("Slot1\n            Name \"剣士\"", shown[shown.Length - 2]);
+			Assert.DoesNotContain("InventoryPopupPanel", shown[shown.Length - 2]);
+			// The slot numbers follow the equip: the chosen one in slot 2, the one it replaced in none.
+			Assert.Matches("\"Lv.5 剣士\"\n *type \"\"\n *slot\n *slotNumber \"2\"(.|\n)*\"Lv.1 弓使い\"\n *type \"\"\n *background", shown[shown.Length - 1]);
 		}
 
 		[Fact]

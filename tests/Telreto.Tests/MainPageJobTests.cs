@@ -40,11 +40,24 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void RankingBoard_RankedSixth_ShowsThePlayersOwnRow()
+		{
+			PlayerRun run = new PlayerRun();
+			string shipped = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "global_ranking.json"));
+			string rival = Regex.Match(shipped, "\\{ \"user_id\".*\\}").Value, rivals = "";
+			foreach (int score in new[] { 9100, 8000, 7000, 6000, 5500, 4000, 3000 }) rivals += "," + rival.Replace("rival1", "r" + score).Replace("9100", score.ToString());
+			run.Answers["global_ranking"] = shipped.Replace(rival, rivals.Substring(1));
+
+			Assert.Matches("userName \"Usagi\"\n *rank \"6\"", PlayerRun.LastScreen(run.PlayFromMainPage("show")));
+		}
+
+		[Fact]
 		public void LevelPlate_OpensTheLevelInfoWithLevelExperienceAndReward()
 		{
 			string shown = PlayerRun.LastScreen(new PlayerRun().PlayFromMainPage("click LevelPlateButton", "show"));
 
 			Assert.Matches("LevelInfoPopupPanel\n(.|\n)*Amount \"500\"(.|\n)*levelLabel \"Lv.2\"\n *expRatioLabel \"14%\"", shown);
+			Assert.DoesNotContain("ヘルモードはまだ遊べません", shown);
 		}
 
 		[Fact]
@@ -53,13 +66,16 @@ namespace Telreto.Tests
 			PlayerRun run = new PlayerRun();
 			string login = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "login.json"));
 			run.Answers["login"] = login.Replace("\"ap\": 5,", "\"ap\": 3,").Replace("\"ap_get_timer\": -1,", "\"ap_get_timer\": 125,");
-			MatchCollection timers = Regex.Matches(run.PlayFromMainPage("show", "frames 300", "show", "frames 3900", "show"), "apGetTimerLabel \"(\\d+):(\\d\\d)\"");
+			string output = run.PlayFromMainPage("show", "frames 300", "show", "frames 3900", "show");
+			MatchCollection timers = Regex.Matches(output, "apGetTimerLabel \"(\\d+):(\\d\\d)\"");
 
 			int[] seconds = new int[3];
 			for (int i = 0; i < 3; i++) seconds[i] = int.Parse(timers[i].Groups[1].Value) * 60 + int.Parse(timers[i].Groups[2].Value);
 			// The label follows the timer by whole seconds, so it may lag by one.
 			Assert.InRange(seconds[1], seconds[0] - 11, seconds[0] - 9);
 			Assert.InRange(seconds[2], seconds[0] - 141 + 600, seconds[0] - 139 + 600);
+			Assert.Matches("Ap2\n *On \\[ap_on\\]\n *Ap3\n *Off \\[ap_off\\]", output);
+			Assert.Matches("Ap3\n *On \\[ap_on\\]\n *Ap4\n *Off \\[ap_off\\]", PlayerRun.LastScreen(output));
 		}
 
 		[Fact]
@@ -67,7 +83,8 @@ namespace Telreto.Tests
 		{
 			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "show", "click OptionButton", "show", "click HomeButton", "show");
 
-			Assert.Matches("LaunchpadPopupPanel(.|\n)*Page\n *SettingPanel(.|\n)*Page\n *MainPanel", output);
+			Assert.Matches("LaunchpadPopupPanel(.|\n)*Page\n *SettingPanel(.|\n)*InPage(.|\n)*SubLabel \"設定\"(.|\n)*Page\n *MainPanel", output);
+			Assert.DoesNotContain("SubLabel \"設定\"", PlayerRun.LastScreen(output));
 		}
 
 		[Fact]
