@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Text.Json;
 using Xunit;
 
 namespace Telreto.Tests
@@ -92,7 +91,7 @@ namespace Telreto.Tests
 			string running = output.Substring(output.IndexOf("scene InGame\n"));
 			Assert.Contains("scoreLabel \"150\"", running);
 			Assert.Contains("gemCountLabel \"" + rubies + "\"", running);
-			Assert.Contains("toast\n      label \"" + Text("Ingame.Quest.ObjectType.Kills") + " " + Text("Ingame.Quest.Completed") + "\"", running);
+			Assert.Contains("toast\n      label \"撃破 達成!\"", running);
 			Assert.Contains("\"score\":150", gameEnd);
 			Assert.Contains("\"got_money\":" + rubies, gameEnd);
 			Assert.Contains("\"Destroyed_Slime\":1", gameEnd);
@@ -175,14 +174,6 @@ namespace Telreto.Tests
 		}
 
 		/// <summary>The ja_JP table's text of the key, or the key where the table has none (as TextManager answers).</summary>
-		static string Text(string key)
-		{
-			JsonElement node = JsonDocument.Parse(File.ReadAllText(Path.Combine(PlayerRun.Repository, "Resources", "Texts", "ja_JP", "texts.json"))).RootElement;
-			foreach (string part in key.Split('.'))
-				if (!node.TryGetProperty(part, out node)) return key;
-			return node.GetString();
-		}
-
 		static string Distance(string shown)
 		{
 			int at = shown.IndexOf("distanceLabel \"");
