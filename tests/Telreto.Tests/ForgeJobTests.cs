@@ -20,6 +20,7 @@ namespace Telreto.Tests
 			Assert.Contains("TargetLevel \"2\"", PlayerRun.LastScreen(output));
 			Assert.Contains("itemName \"Lv.2 剣士\"", PlayerRun.LastScreen(output));
 			Assert.Contains("actorCountLabel \"3/50\"", PlayerRun.LastScreen(output));
+			Assert.DoesNotContain("Quote", PlayerRun.LastScreen(output));
 		}
 
 		[Fact]
@@ -31,6 +32,7 @@ namespace Telreto.Tests
 			Assert.Contains("name \"ランクアップの証\"", output);
 			Assert.Contains("\"inven_key\":5", output.Substring(output.IndexOf("api/training/rankup/character")));
 			Assert.Contains("rankName \"B\"", PlayerRun.LastScreen(output));
+			Assert.DoesNotContain("Quote", PlayerRun.LastScreen(output));
 		}
 
 		[Fact]

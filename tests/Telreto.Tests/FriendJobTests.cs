@@ -23,6 +23,18 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void FriendInfo_ShowsTheFriendsPartyOfThree_AndCloses()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click FriendButton", "click Nickname", "show", "click CloseButton", "show");
+
+			string[] shown = output.Split("scene OutGame\n");
+			Assert.Contains("ActorInfo \"Lv.5 弓使い\"", shown[shown.Length - 2]);
+			Assert.Contains("ActorInfo \"Lv.3 魔法使い\"", shown[shown.Length - 2]);
+			Assert.DoesNotContain("ArgumentOutOfRangeException", output);
+			Assert.DoesNotContain("FriendInfoPopupPanel", shown[shown.Length - 1]);
+		}
+
+		[Fact]
 		public void SearchByCode_FindsTheUserAndSendsARequest()
 		{
 			string output = new PlayerRun().PlayFromMainPage("click FriendButton", "click SearchTab", "input Code NEKO01", "click SearchButton", "show", "click AddButton", "show");

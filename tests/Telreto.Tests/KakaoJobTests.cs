@@ -61,6 +61,20 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void AppleQa_GuestButton_JoinsTheGuestAccountAndOpensTheMainPage()
+		{
+			PlayerRun run = Korean();
+			string config = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "config.json"));
+			run.Answers["config"] = config.Replace("\"config_ui\": {", "\"config_ui\": { \"apple_qa\": \"Y\",");
+			string output = run.Play("click TopCheckBox", "click BottomCheckBox", "click OkButton", "show", "click GuestButton", "click OkButton", "show");
+
+			Assert.Contains("GuestButton\n            Label \"게스트로 플레이\"", output);
+			Assert.Contains("api/join_telreto", output);
+			Assert.DoesNotContain("api/join\n", output);
+			Assert.Contains("MainPanel", PlayerRun.LastScreen(output));
+		}
+
+		[Fact]
 		public void Invite_AKakaoFriend_SendsInviteAndCountsIt()
 		{
 			string output = PlayKakao(Korean(), "click FriendButton", "show", "click InviteButton", "click OkButton", "click OkButton", "show");
@@ -100,9 +114,13 @@ namespace Telreto.Tests
 		[Fact]
 		public void Boast_AfterANewScore_SendsBoastPointForAPassedFriend()
 		{
-			string output = PlayKakao(Korean(), "click NormalStartButton", "click NormalButton", "click GetSetButton", "frames 30", "click PauseButton", "click MainButton",
+			string output = PlayKakao(Korean(), "click NormalStartButton", "click NormalButton", "show", "click GetSetButton", "frames 30", "click PauseButton", "click MainButton",
 				"click SkipButton", "click CloseButton", "show", "click BoastButton", "click BoastButton", "click OkButton");
 
+			string ready = output.Split("scene OutGame\n")[1];
+			Assert.Contains("friendname \"Yeou\"", ready);
+			Assert.Contains("friendname \"Gom\"", ready);
+			Assert.DoesNotContain("NullReferenceException", output);
 			string passed = output.Substring(output.LastIndexOf("ResultRankingPopupPanel"));
 			Assert.Contains("Nickname \"Yeou\"", passed);
 			Assert.DoesNotContain("Nickname \"Gom\"", passed);

@@ -31,6 +31,7 @@ namespace Telreto.Tests
 			string shown = output.Substring(output.LastIndexOf("scene OutGame\n"));
 			Assert.Contains("AlertPopupPanel", shown);
 			Assert.Contains("ニックネームは1～8文字で入力してください。", shown);
+			Assert.DoesNotContain("ゲストでプレイ", shown);
 			Assert.DoesNotContain("api/join_telreto", output);
 		}
 

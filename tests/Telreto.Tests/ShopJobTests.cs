@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace Telreto.Tests
@@ -48,15 +49,23 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
-		public void HotDeals_AreListedWithTheExpiredOneMarkedAndStayHiddenAfterARestart()
+		public void HotDeals_AreAllListedWithTheExpiredOneMarked_ABonusOpensItsInfo_AndStayHiddenAfterARestart()
 		{
 			PlayerRun run = new PlayerRun();
-			string output = run.PlayFromMainPage("show", "click HiddenBox", "click HotDealCloseButton");
+			string package = "{ \"product_id\": \"package_{0}\", \"market_id\": \"telreto.package_{0}\", \"award_type\": \"cash\", \"amount\": {0}00, \"bonus_amount\": 0, \"order\": {0}, "
+				+ "\"purchased_count\": 0, \"purchasable_count\": 1, \"mod_date\": 1, \"end_date\": 4102444800, \"bonus_items\": [] }, ";
+			run.Answers["shop_info"] = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "shop_info.json"))
+				.Replace("\"shop_hotdeal\": [", "\"shop_hotdeal\": [" + package.Replace("{0}", "3") + package.Replace("{0}", "4"));
+			string output = run.PlayFromMainPage("click Bonus0", "show", "click HiddenBox", "click HotDealCloseButton");
 
 			string shown = PlayerRun.LastScreen(output);
 			Assert.Contains("HotDealPopupPanel", shown);
 			Assert.Contains("amountLabel \"50\"", shown);
+			Assert.Contains("amountLabel \"300\"", shown);
+			Assert.Contains("amountLabel \"400\"", shown);
 			Assert.Contains("stateLabel \"期間終了\"", shown);
+			Assert.Contains("Bonus0\n                normalBG []\n                rankIcon [rank_c]", shown);
+			Assert.Contains("InfoPopupPanel", shown);
 			shown = PlayerRun.LastScreen(run.PlayFromMainPage("show"));
 			Assert.Contains("MainPanel", shown);
 			Assert.DoesNotContain("HotDealPopupPanel", shown);

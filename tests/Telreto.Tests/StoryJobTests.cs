@@ -28,9 +28,10 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
-		public void Skip_PaysCrystals_ClearsTheStory_AndUnlocksTheNext()
+		public void Skip_PaysCrystals_ClearsTheStory_AndUnlocksTheNext_WhichTheSecondRowSelectsAndStarts()
 		{
-			string output = new PlayerRun().PlayFromMainPage(OpenStory, "click SkipButton", "show", "click Double/OkButton", "show");
+			string output = new PlayerRun().PlayFromMainPage(OpenStory, "click SkipButton", "show", "click Double/OkButton", "show",
+				"click StoryPopupListItem(Clone)#2", "click GameStartButton", "click StoryGetSetButton");
 
 			Assert.Contains("クリスタル10個を使ってこのストーリーをクリアしますか?", output);
 			string shown = PlayerRun.LastScreen(output);
@@ -39,6 +40,8 @@ namespace Telreto.Tests
 			Assert.Contains("crystalLabel \"20\"", shown);
 			Assert.DoesNotContain("lockIcon", shown);
 			Assert.DoesNotContain("SkipButton", shown);
+			Assert.Contains("\"story_id\":\"story_002\"", output.Substring(output.IndexOf("api/story_start")));
+			Assert.Contains("scene InGame loaded", output);
 		}
 
 		[Fact]
