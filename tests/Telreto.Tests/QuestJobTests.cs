@@ -13,14 +13,16 @@ namespace Telreto.Tests
 		[Fact]
 		public void CompletingAFinishedQuest_GivesItsReward()
 		{
-			string output = new PlayerRun().PlayFromMainPage("show", "click QuestButton", "click SucceedButton", "show");
+			string output = new PlayerRun().PlayFromMainPage("show", "click QuestButton", "click SucceedButton", "show", "click HomeButton", "show");
 
 			string main = output.Substring(output.IndexOf("scene OutGame\n"));
 			Assert.Contains("QuestBadge\n            Label \"1\"", main);
-			string after = output.Substring(output.LastIndexOf("scene OutGame\n"));
-			Assert.Contains("api/quest_complete", output);
+			string after = output.Substring(output.IndexOf("scene OutGame\n", output.IndexOf("api/quest_complete")));
 			Assert.Contains("Amount \"1/2\"", after);
 			Assert.Contains("rubyLabel \"1300\"", after);
+			// The bottom bar's quest notice goes with the quest page.
+			Assert.Contains("SubLabel \"クエストを達成して報酬を受け取ろう\"", after);
+			Assert.DoesNotContain("クエストを達成して報酬を受け取ろう", PlayerRun.LastScreen(output));
 		}
 
 		[Fact]
