@@ -1201,13 +1201,11 @@ namespace Telreto.FxR
 			if(CommonUtil.IsActiveRecommandFriend()) {
 				// Nothing is chosen while recommendations are switched off, but the ids above are
 				// still cleared.
-				for (int i = 0; i < Mathf.Min(3, recommendList.Count); i++)
+				int count = Mathf.Min(3, recommendList.Count);
+				for (int i = 0; i < count; i++)
 				{
 					// Picks without replacement. Removing the chosen entry shrinks the range for
-					// the next draw. The loop bound Mathf.Min(3, Count) is read again each pass
-					// against the shrinking list. With 5 candidates this gives i<3, i<3, i<3 and
-					// three picks. With 4 candidates it becomes i<3, i<3, i<2, which stops after
-					// two picks.
+					// the next draw.
 					int r		= UnityEngine.Random.Range(0, recommendList.Count);
 					SelectedRecommendFriends.Add(recommendList[r]);
 

@@ -506,7 +506,7 @@ namespace Telreto.FxR
 					{ QuestObjectiveType.Score_kill,			scoreModel.Score.ToString() },						// raw score - 점수 연산되기 전
 					{ QuestObjectiveType.Kills,					scoreModel.Kills.ToString() },						// 처치 수
 					{ QuestObjectiveType.Combo,					scoreModel.MaxCombo.ToString() },					// 최대 콤보
-					{ QuestObjectiveType.Distance,				scoreModel.Distance.ToString() },					// 이동거리
+					{ QuestObjectiveType.Distance,				((long)scoreModel.Distance).ToString() },					// 이동거리
 					{ QuestObjectiveType.Used_ruby,				scoreModel.MoneyUse.ToString() },					// 소모 ruby
 					{ QuestObjectiveType.Used_berserk,			scoreModel.BerserkUse.ToString() },					// 소모 berserk
 					{ QuestObjectiveType.Used_revival,			scoreModel.RevivalUse.ToString() },					// 소모 revival

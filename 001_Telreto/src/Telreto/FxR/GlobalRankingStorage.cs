@@ -141,7 +141,7 @@ namespace Telreto.FxR
 
         /// <summary>
         /// Counts down the weekly and list timers using wall-clock seconds, skipped in game and for
-        /// players whose privacy is not Self.
+        /// players whose privacy is not Everyone.
         /// </summary>
         private void Update()
         {
@@ -167,7 +167,7 @@ namespace Telreto.FxR
             var deltaTime = currentTime - _lastUpdatedTime;
             _lastUpdatedTime = currentTime;
 
-            if (ModelManager.Instance.UserDataStorage.Privacy_type == UserDataStorage.PrivacyType.Self)
+            if (ModelManager.Instance.UserDataStorage.Privacy_type == UserDataStorage.PrivacyType.Everyone)
             {
                 ResetGlobalRanking(deltaTime);
                 RefreshRankingListInfo(deltaTime);

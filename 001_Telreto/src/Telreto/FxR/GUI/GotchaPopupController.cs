@@ -67,9 +67,9 @@ namespace Telreto.FxR.GUI
 			{
 				targetWeapon = metaData.Weapon;
 				gotcha = GotchaType.WEAPON;
-				// Weapon and Slot draw their own view only for GOTCHA, UPGRADE and RANK_UP; INFO
-				// and GOTCHA_COMPOSE leave the drawing to the Gotcha branch.
-				if(popupType == GotchaPopupType.GOTCHA || popupType == GotchaPopupType.UPGRADE  || popupType == GotchaPopupType.RANK_UP) 
+				// Weapon and Slot draw their own view only for GOTCHA, UPGRADE, RANK_UP and INFO;
+				// GOTCHA_COMPOSE leaves the drawing to the Gotcha branch.
+				if(popupType == GotchaPopupType.GOTCHA || popupType == GotchaPopupType.UPGRADE  || popupType == GotchaPopupType.RANK_UP || popupType == GotchaPopupType.INFO) 
 				{
                     SetPopupType(targetWeapon);
 				}
@@ -79,7 +79,7 @@ namespace Telreto.FxR.GUI
 			{
 				targetSlot = metaData.Slot;
 				gotcha = GotchaType.ACTOR;
-				if(popupType == GotchaPopupType.GOTCHA || popupType == GotchaPopupType.UPGRADE  || popupType == GotchaPopupType.RANK_UP) 
+				if(popupType == GotchaPopupType.GOTCHA || popupType == GotchaPopupType.UPGRADE  || popupType == GotchaPopupType.RANK_UP || popupType == GotchaPopupType.INFO) 
                 {
                     SetPopupType(targetSlot);
 				}
@@ -290,7 +290,7 @@ namespace Telreto.FxR.GUI
 		}
 
 		/// <summary>
-		/// Shows an owned hero with its real level; used for GOTCHA, UPGRADE and RANK_UP.
+		/// Shows an owned hero with its real level; used for GOTCHA, UPGRADE, RANK_UP and INFO.
 		/// </summary>
 		private void SetPopupType(SlotModel slotModel)
 		{

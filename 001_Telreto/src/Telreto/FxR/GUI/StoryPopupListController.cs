@@ -117,9 +117,7 @@ namespace Telreto.FxR.GUI
                 }
 
                 centerSystem.SetCenter(firstNormalIndex);
-                // The first list entry is selected even when the list is centred on the first
-                // DEFAULT story.
-                ModelManager.Instance.StoryStorage.SetSelectdStoryModelById(cachedStoryModels[0].Id);
+                ModelManager.Instance.StoryStorage.SetSelectdStoryModelById(cachedStoryModels[firstNormalIndex].Id);
             }
             else
             {

@@ -157,9 +157,7 @@ namespace Telreto.FxR.Util
 
 				if(gameInfo.ContainsKey("apple_qa"))
 				{
-					// This returns true for any value other than "Y", including a non-string
-					// value.
-					if(gameInfo["apple_qa"] as string != "Y")
+					if(gameInfo["apple_qa"] as string == "Y")
 					{
 						return true;
 					}
