@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Telreto.Tests
@@ -47,6 +48,19 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void ThreeOfFourRivals_AreTheRecommendedMercenaries()
+		{
+			PlayerRun run = new PlayerRun();
+			string rivals = "";
+			for (int i = 2; i <= 4; i++) rivals += "{\"user_id\": \"rival" + i + "\", \"score\": 900" + i + ", \"nickname\": \"Rival" + i + "\", \"leader\": {\"character\": {\"id\": \"Hero_002\", \"lv\": 1, \"rank\": \"C\"}, \"weapon\": {\"id\": \"Weapon_002\", \"lv\": 1, \"rank\": \"C\"}}}, ";
+			run.Answers["global_ranking"] = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "global_ranking.json")).Replace("\"rivals\": [ ", "\"rivals\": [ " + rivals).Replace("\"Kuma\"", "\"Rival1\"");
+			// The rows show the pick left of the centred NPC; each click on the leftmost row brings the one before it.
+			string shown = PlayerRun.LastScreen(run.PlayFromMainPage(ToReady[0], ToReady[1], "click Row(Clone)", "click Row(Clone)#4", "show"));
+
+			Assert.Equal(3, Regex.Matches(shown, "friendname \"Rival").Count);
+		}
+
+		[Fact]
 		public void ALockedMercenary_IsUnlockedWithUnlockFriend_ThenGoesToGameStart()
 		{
 			PlayerRun run = new PlayerRun();
@@ -77,9 +91,14 @@ namespace Telreto.Tests
 			List<string> commands = new List<string> { ToReady[0], ToReady[1], "click GetSetButton" };
 			for (int i = 0; i < 12; i++) commands.AddRange(new[] { "touch right", "frames 5" });
 			commands.AddRange(new[] { "show", "click PauseButton", "click MainButton", "show", "click SkipButton", "click CloseButton", "show" });
-			string output = new PlayerRun().PlayFromMainPage(commands.ToArray());
+			PlayerRun run = new PlayerRun();
+			string login = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "login.json"));
+			run.Answers["login"] = login.Replace("\"value\": 1000 } }, \"progress\": { \"Distance\": { \"value\": 1000 }", "\"value\": 10 } }, \"progress\": { \"Distance\": { \"value\": 0 }");
+			string output = run.PlayFromMainPage(commands.ToArray());
 
 			string gameEnd = output.Substring(output.IndexOf("api/game_end"));
+			// The 10m quest (1000m走る's objective lowered) is done by the run's whole metres and sent.
+			Assert.Contains("\"q_run\":{" + Field(gameEnd, "distance") + "}", output.Substring(output.IndexOf("api/quest_progress_update")));
 			Assert.Contains("scoreLabel \"150\"", output.Substring(output.IndexOf("scene InGame\n")));
 			Assert.Contains("gemCountLabel \"10\"", output.Substring(output.IndexOf("scene InGame\n")));
 			Assert.Contains("\"score\":150", gameEnd);

@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace Telreto.Tests
@@ -14,8 +15,12 @@ namespace Telreto.Tests
 		[Fact]
 		public void Join_LoadsTheUserAndOpensTheMainPage()
 		{
-			string output = new PlayerRun().PlayFromMainPage("show");
+			PlayerRun run = new PlayerRun();
+			run.Answers["config"] = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "config.json")).Replace("\"config_ui\": {", "\"config_ui\": { \"apple_qa\": \"N\",");
+			string output = run.Play(Terms, Join, "input Nickname Hana", "click SubmitButton", "click OkButton", "show", "click OkButton", "show");
 
+			// With apple_qa "N" the game is not in QA mode: the server's notice is shown.
+			Assert.Contains("Message \"New stories have been added. Have a good run!\"", output.Substring(output.IndexOf("scene OutGame\n")));
 			string shown = output.Substring(output.LastIndexOf("scene OutGame\n"));
 			Assert.Contains("MainPanel", shown);
 			Assert.Contains("userName \"Usagi\"", shown);

@@ -40,6 +40,18 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void GlobalBoard_OfAPublicPlayer_CountsDownTheWeek_AndAsksForTheNextAtZero()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["global_ranking"] = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "global_ranking.json")).Replace("302400", "125");
+			string output = run.PlayFromMainPage("show", "frames 300", "show", "frames 3600");
+
+			MatchCollection times = Regex.Matches(output, "remainingTime \"[^\"]*\"");
+			Assert.NotEqual(times[0].Value, times[1].Value);
+			Assert.True(output.LastIndexOf("api/global_ranking") > times[1].Index);
+		}
+
+		[Fact]
 		public void LevelPlate_OpensTheLevelInfoWithLevelExperienceAndReward()
 		{
 			string shown = PlayerRun.LastScreen(new PlayerRun().PlayFromMainPage("click LevelPlateButton", "show"));
