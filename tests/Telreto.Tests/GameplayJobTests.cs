@@ -54,7 +54,7 @@ namespace Telreto.Tests
 			string rivals = "";
 			for (int i = 2; i <= 4; i++) rivals += "{\"user_id\": \"rival" + i + "\", \"score\": 900" + i + ", \"nickname\": \"Rival" + i + "\", \"leader\": {\"character\": {\"id\": \"Hero_002\", \"lv\": 1, \"rank\": \"C\"}, \"weapon\": {\"id\": \"Weapon_002\", \"lv\": 1, \"rank\": \"C\"}}}, ";
 			run.Answers["global_ranking"] = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "global_ranking.json")).Replace("\"rivals\": [ ", "\"rivals\": [ " + rivals).Replace("\"Kuma\"", "\"Rival1\"");
-			// The rows show the pick left of the centred NPC; each click on the leftmost row brings the one before it.
+			// The list centres on the NPC after the picks; a selected row is centred, which brings the row before it into view.
 			string shown = PlayerRun.LastScreen(run.PlayFromMainPage(ToReady[0], ToReady[1], "click Row(Clone)", "click Row(Clone)#4", "show"));
 
 			Assert.Equal(3, Regex.Matches(shown, "friendname \"Rival").Count);
