@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Telreto.Tests
@@ -47,6 +48,19 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void ThreeOfFourRivals_AreTheRecommendedMercenaries()
+		{
+			PlayerRun run = new PlayerRun();
+			string rivals = "";
+			for (int i = 2; i <= 4; i++) rivals += "{\"user_id\": \"rival" + i + "\", \"score\": 900" + i + ", \"nickname\": \"Rival" + i + "\", \"leader\": {\"character\": {\"id\": \"Hero_002\", \"lv\": 1, \"rank\": \"C\"}, \"weapon\": {\"id\": \"Weapon_002\", \"lv\": 1, \"rank\": \"C\"}}}, ";
+			run.Answers["global_ranking"] = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "global_ranking.json")).Replace("\"rivals\": [ ", "\"rivals\": [ " + rivals).Replace("\"Kuma\"", "\"Rival1\"");
+			// The list centres on the NPC after the picks; a selected row is centred, which brings the row before it into view.
+			string shown = PlayerRun.LastScreen(run.PlayFromMainPage(ToReady[0], ToReady[1], "click Row(Clone)", "click Row(Clone)#4", "show"));
+
+			Assert.Equal(3, Regex.Matches(shown, "friendname \"Rival").Count);
+		}
+
+		[Fact]
 		public void ALockedMercenary_IsUnlockedWithUnlockFriend_ThenGoesToGameStart()
 		{
 			PlayerRun run = new PlayerRun();
@@ -83,11 +97,14 @@ namespace Telreto.Tests
 			commands.AddRange(new[] { "show", "click PauseButton", "click MainButton", "show", "click SkipButton", "click CloseButton", "show" });
 			PlayerRun run = new PlayerRun();
 			string data = Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data");
-			run.Answers["login"] = File.ReadAllText(Path.Combine(data, "login.json")).Replace("\"value\": 15", "\"value\": 29");
+			run.Answers["login"] = File.ReadAllText(Path.Combine(data, "login.json")).Replace("\"value\": 15", "\"value\": 29")
+				.Replace("\"value\": 1000 } }, \"progress\": { \"Distance\": { \"value\": 1000 }", "\"value\": 10 } }, \"progress\": { \"Distance\": { \"value\": 0 }");
 			if (rubyFever) run.Answers["fever"] = File.ReadAllText(Path.Combine(data, "fever.json")).Replace("\"start_time\": 1900000000", "\"start_time\": 0");
 			string output = run.PlayFromMainPage(commands.ToArray());
 
 			string gameEnd = output.Substring(output.IndexOf("api/game_end"));
+			// The 10m quest (1000m走る's objective lowered) is done by the run's whole metres and sent.
+			Assert.Contains("\"q_run\":{" + Field(gameEnd, "distance") + "}", output.Substring(output.IndexOf("api/quest_progress_update")));
 			string running = output.Substring(output.IndexOf("scene InGame\n"));
 			Assert.Contains("scoreLabel \"150\"", running);
 			Assert.Contains("gemCountLabel \"" + rubies + "\"", running);
