@@ -98,12 +98,12 @@ namespace Telreto.Tests
 			PlayerRun run = new PlayerRun();
 			string data = Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data");
 			run.Answers["login"] = File.ReadAllText(Path.Combine(data, "login.json")).Replace("\"value\": 15", "\"value\": 29")
-				.Replace("\"value\": 1000 } }, \"progress\": { \"Distance\": { \"value\": 1000 }", "\"value\": 10 } }, \"progress\": { \"Distance\": { \"value\": 0 }");
+				.Replace("\"value\": 1000 } }, \"progress\": { \"Distance\": { \"value\": 1000 }", "\"value\": 1000, \"increasing\": true } }, \"progress\": { \"Distance\": { \"value\": 0 }");
 			if (rubyFever) run.Answers["fever"] = File.ReadAllText(Path.Combine(data, "fever.json")).Replace("\"start_time\": 1900000000", "\"start_time\": 0");
 			string output = run.PlayFromMainPage(commands.ToArray());
 
 			string gameEnd = output.Substring(output.IndexOf("api/game_end"));
-			// The 10m quest (1000m走る's objective lowered) is done by the run's whole metres and sent.
+			// 1000m走る, kept across runs from 0, takes the run's whole metres and is sent.
 			Assert.Contains("\"q_run\":{" + Field(gameEnd, "distance") + "}", output.Substring(output.IndexOf("api/quest_progress_update")));
 			string running = output.Substring(output.IndexOf("scene InGame\n"));
 			Assert.Contains("scoreLabel \"150\"", running);
