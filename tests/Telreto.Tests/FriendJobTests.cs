@@ -25,13 +25,15 @@ namespace Telreto.Tests
 		[Fact]
 		public void FriendInfo_ShowsTheFriendsPartyOfThree_AndCloses()
 		{
-			string output = new PlayerRun().PlayFromMainPage("click FriendButton", "click Nickname", "show", "click CloseButton", "show");
+			string output = new PlayerRun().PlayFromMainPage("click FriendButton", "click Nickname", "show", "click CloseButton", "show", "click HomeButton", "show");
 
 			string[] shown = output.Split("scene OutGame\n");
-			Assert.Contains("ActorInfo \"Lv.5 弓使い\"", shown[shown.Length - 2]);
-			Assert.Contains("ActorInfo \"Lv.3 魔法使い\"", shown[shown.Length - 2]);
+			Assert.Contains("ActorInfo \"Lv.5 弓使い\"", shown[shown.Length - 3]);
+			Assert.Contains("ActorInfo \"Lv.3 魔法使い\"", shown[shown.Length - 3]);
 			Assert.DoesNotContain("ArgumentOutOfRangeException", output);
-			Assert.DoesNotContain("FriendInfoPopupPanel", shown[shown.Length - 1]);
+			Assert.DoesNotContain("FriendInfoPopupPanel", shown[shown.Length - 2]);
+			// The friend page shows the bars, and the bottom bar's HomeButton leads back.
+			Assert.Contains("MainPanel", shown[shown.Length - 1]);
 		}
 
 		[Fact]
