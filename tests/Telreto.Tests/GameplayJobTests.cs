@@ -112,6 +112,7 @@ namespace Telreto.Tests
 			Assert.Contains("\"score\":150", gameEnd);
 			Assert.Contains("\"got_money\":" + rubies, gameEnd);
 			Assert.Contains("\"Destroyed_Slime\":1", gameEnd);
+			Assert.Contains("\"kill\":1,", gameEnd);
 			Assert.Contains("\"game_id\":5001", gameEnd);
 			Assert.Contains("die_reason\":\"USER_END\"", output);
 			Assert.Contains("ResultStatPanel", gameEnd.Substring(gameEnd.IndexOf("scene OutGame\n")));
