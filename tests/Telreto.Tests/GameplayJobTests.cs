@@ -112,7 +112,7 @@ namespace Telreto.Tests
 			Assert.Contains("\"score\":150", gameEnd);
 			Assert.Contains("\"got_money\":" + rubies, gameEnd);
 			Assert.Contains("\"Destroyed_Slime\":1", gameEnd);
-			Assert.Contains("\"kill\":1,", gameEnd);
+			Assert.Equal("\"kill\":1", Field(gameEnd, "kill"));
 			Assert.Contains("\"game_id\":5001", gameEnd);
 			Assert.Contains("die_reason\":\"USER_END\"", output);
 			Assert.Contains("ResultStatPanel", gameEnd.Substring(gameEnd.IndexOf("scene OutGame\n")));
@@ -166,6 +166,26 @@ namespace Telreto.Tests
 			Assert.Contains("teleportPriceLabel \"200\"", shown[2]);
 			Assert.Contains("\"used_money\":100", output.Substring(output.IndexOf("api/game_end")));
 			Assert.Contains("\"die_reason\":\"DIE_FALL\"", output);
+		}
+
+		/// <summary>Teleported to stage 2 at once, the heroes fall: the revival offer. Used, the run goes on and its
+		/// game_end sends the revival; declined, game_end at once with the fall and the result page.</summary>
+		[Fact]
+		public void TheRevivalOffer_UsedTheRunGoesOn_DeclinedTheRunEnds()
+		{
+			string used = new PlayerRun().PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "click TeleportButton", "frames 100", "show",
+				"click UseButton", "show", "click PauseButton", "click MainButton");
+			string declined = new PlayerRun().PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "click TeleportButton", "frames 100", "click ExitButton", "show");
+
+			string[] shown = used.Split("scene InGame\n");
+			Assert.Contains("Offer\n        situationTitle \"ゲームオーバー\"", shown[1]);
+			Assert.DoesNotContain("Offer", shown[2]);
+			Assert.True(int.Parse(Distance(shown[2]).Split('"')[1]) > int.Parse(Distance(shown[1]).Split('"')[1]));
+			Assert.Contains("\"revival\":1", used.Substring(used.IndexOf("api/game_end")));
+			string ended = declined.Substring(declined.IndexOf("api/game_end"));
+			Assert.Contains("\"revival\":0", ended);
+			Assert.Contains("\"die_reason\":\"DIE_FALL\"", ended);
+			Assert.Contains("ResultStatPanel", PlayerRun.LastScreen(declined));
 		}
 
 		[Fact]
