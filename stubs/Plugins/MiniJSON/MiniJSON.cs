@@ -1,8 +1,9 @@
 // Stand-in for the MiniJSON plug-in (a small JSON reader and writer): a real JSON parser and writer.
-// Objects decode to Hashtable, arrays to ArrayList, every number to double (the callers unbox
-// decoded numbers as double), strings to string, true/false to bool and null to null.
+// Objects decode to Hashtable (listing its entries in the text's order), arrays to ArrayList, every number
+// to double (the callers unbox decoded numbers as double), strings to string, true/false to bool and null to null.
 using System;
 using System.Collections;
+using System.Collections.Specialized;
 using System.Globalization;
 using System.Text;
 
@@ -94,7 +95,7 @@ public static class MiniJSON
 
 	static Hashtable ParseObject(string json, ref int index, ref bool success)
 	{
-		Hashtable table = new Hashtable();
+		Hashtable table = new JsonObject();
 		index++;
 		SkipWhitespace(json, ref index);
 		if (index < json.Length && json[index] == '}')
@@ -363,4 +364,34 @@ public static class MiniJSON
 		}
 		builder.Append('"');
 	}
+}
+
+/// <summary>
+/// A decoded object: a Hashtable that lists its entries in the text's order, not in an order that changes
+/// with each start (.NET's string hashes do); the game fills drop-downs from text tables and takes an
+/// entry's place for its key.
+/// </summary>
+sealed class JsonObject : Hashtable, IEnumerable
+{
+	readonly OrderedDictionary entries = new OrderedDictionary();
+
+	public override object this[object key]
+	{
+		get { return base[key]; }
+		set { base[key] = value; entries[key] = value; }
+	}
+
+	public override ICollection Keys { get { return entries.Keys; } }
+
+	public override ICollection Values { get { return entries.Values; } }
+
+	public override void Add(object key, object value) { base.Add(key, value); entries.Add(key, value); }
+
+	public override void Remove(object key) { base.Remove(key); entries.Remove(key); }
+
+	public override void Clear() { base.Clear(); entries.Clear(); }
+
+	public override IDictionaryEnumerator GetEnumerator() { return entries.GetEnumerator(); }
+
+	IEnumerator IEnumerable.GetEnumerator() { return entries.GetEnumerator(); }
 }
