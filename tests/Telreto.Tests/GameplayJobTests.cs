@@ -61,6 +61,18 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void MercenariesSortedByScore_AfterTheRecommendations_AndTheChoiceIsKept()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["game_friends"] = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "game_friends.json")).Replace("\"game_friends\": [", "\"game_friends\": [{\"user_id\": \"1004\", \"nickname\": \"Aoi\", "
+				+ "\"last_game_time\": 1767225600, \"score\": 9500, \"message_allow\": true, \"leader\": {\"character\": {\"id\": \"Hero_003\", \"lv\": 1, \"rank\": \"C\"}, \"weapon\": {\"id\": \"Weapon_003\", \"lv\": 1, \"rank\": \"C\"}}},");
+			string shown = PlayerRun.LastScreen(run.PlayFromMainPage(ToReady[0], ToReady[1], "click SortPopup", "click Entry1", "click ModeChangeButton", "click NormalButton", "show"));
+
+			// The recommended rival Kuma (9100) first, then the game friends Aoi (9500) and Kuma (9100), then the NPC.
+			Assert.Matches("(?s)friendname \"Kuma\".*friendname \"Aoi\".*friendname \"Kuma\".*friendname \"助っ人\".*Label \"スコア順\"", shown);
+		}
+
+		[Fact]
 		public void ALockedMercenary_IsUnlockedWithUnlockFriend_ThenGoesToGameStart()
 		{
 			PlayerRun run = new PlayerRun();

@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace Telreto.Tests
@@ -19,6 +20,21 @@ namespace Telreto.Tests
 			Assert.DoesNotContain("InventoryPopupPanel", shown[shown.Length - 2]);
 			// The slot numbers follow the equip: the chosen one in slot 2, the one it replaced in none.
 			Assert.Matches("\"Lv.5 剣士\"\n *type \"\"\n *slot\n *slotNumber \"2\"(.|\n)*\"Lv.1 弓使い\"\n *type \"\"\n *background", shown[shown.Length - 1]);
+		}
+
+		[Fact]
+		public void SortedByRank_TheRowsFollowTheRanks_AndTheChoiceIsKeptOnReopening()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["login"] = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "login.json"))
+				.Replace("\"Hero_002\", \"lv\": 1, \"rank\": \"C\"", "\"Hero_002\", \"lv\": 1, \"rank\": \"B\"").Replace("\"Hero_003\", \"lv\": 1, \"rank\": \"C\"", "\"Hero_003\", \"lv\": 1, \"rank\": \"A\"");
+			string output = run.PlayFromMainPage("click Slot0/CharacterButton", "click SortPopup", "click Entry4", "show", "click CloseButton", "click Slot0/CharacterButton", "show");
+
+			// Rank A, B, then the Cs by id and level (before the pick the newest came first).
+			string ranked = "(?s)\"Lv.1 魔法使い\".*\"Lv.1 弓使い\".*\"Lv.2 弓使い\".*\"Lv.5 剣士\".*\"Lv.1 剣士\".*SortPopup\n *Label \"ランク順\"";
+			string[] shown = output.Split("scene OutGame\n");
+			Assert.Matches(ranked, shown[shown.Length - 2]);
+			Assert.Matches(ranked, shown[shown.Length - 1]);
 		}
 
 		[Fact]
