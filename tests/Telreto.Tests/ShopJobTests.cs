@@ -75,7 +75,7 @@ namespace Telreto.Tests
 		[Fact]
 		public void GachaDraw_ShowsTheWonCharacterAndAddsItToTheInventory()
 		{
-			string output = new PlayerRun().PlayFromMainPage("click GotchaButton", "click PremiumGotchaButton", "click OkButton", "show", "click RandomInfoButton");
+			string output = new PlayerRun().PlayFromMainPage("click GotchaButton", "click PremiumGotchaButton", "click OkButton", "click RandomInfoButton", "click InfoButton", "show");
 
 			string shown = PlayerRun.LastScreen(output);
 			Assert.Contains("InfoEffectPopupPanel", shown);
@@ -83,6 +83,7 @@ namespace Telreto.Tests
 			Assert.Contains("actorCountLabel \"5/50\"", shown);
 			Assert.Contains("crystalLabel \"15\"", shown);
 			Assert.Contains("OpenURL: http://policy.example/telreto/gotcha_rates", output);
+			Assert.Contains("itemName \"Lv.1 弓使い\"", shown);
 		}
 
 		[Fact]
@@ -111,8 +112,8 @@ namespace Telreto.Tests
 		[Fact]
 		public void BoardDrawAndRefresh_ShowTheWonCharacterThenTheRenewedBoards()
 		{
-			string output = new PlayerRun().PlayFromMainPage("click GotchaButton", "click NormalGotchaButton", "click BoardGotchaButton", "show", "click OkButton",
-				"click GotchaRefreshButton", "click OkButton", "show");
+			string output = new PlayerRun().PlayFromMainPage("click GotchaButton", "click NormalGotchaButton", "click BoardGotchaButton", "show", "click CloseButton",
+				"click GotchaRefreshButton", "click OkButton", "click GuidebookButton", "show");
 
 			string drawn = output.Substring(output.IndexOf("/api/gotcha\n"));
 			Assert.Contains("itemName \"弓使い\"", drawn);
@@ -121,13 +122,25 @@ namespace Telreto.Tests
 			string shown = PlayerRun.LastScreen(output);
 			Assert.Contains("rankSprite [gotcha_base_s]", shown);
 			Assert.Contains("crystalLabel \"25\"", shown);
+			Assert.Contains("GuidebookPopupPanel", shown);
+		}
+
+		[Fact]
+		public void BoardDrawResult_DrawsAgain_SellsTheWonCharacter_AndLeadsToTheMainPage()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click GotchaButton", "click NormalGotchaButton", "click BoardGotchaButton", "click ReGotchaButton",
+				"click SellButton", "click OkButton", "click BoardGotchaButton", "click MainButton", "show");
+
+			Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(output, "/api/gotcha\n").Count);
+			Assert.Contains("\"inven_key\":\"5\"", output.Substring(output.IndexOf("api/inventory_sell")));
+			Assert.Contains("MainPanel", PlayerRun.LastScreen(output));
 		}
 
 		[Fact]
 		public void Mileage_ShowsTheGaugeAndTheReachedRewardsAndMovesAfterADraw()
 		{
 			string output = new PlayerRun().PlayFromMainPage("click GotchaButton", "click NormalGotchaButton", "click MileageGauge", "show", "click MileageCloseButton",
-				"click BoardGotchaButton", "click OkButton", "click MileageGauge", "show");
+				"click BoardGotchaButton", "click CloseButton", "click MileageGauge", "show");
 
 			string before = output.Substring(output.IndexOf("MileagePopupPanel"));
 			before = before.Substring(0, before.IndexOf("valueLabel \"20/100\""));
