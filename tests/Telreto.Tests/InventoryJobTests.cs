@@ -56,9 +56,14 @@ namespace Telreto.Tests
 		[Fact]
 		public void TheSlotsCharacter_ShowsItsSkillInfo_AndCannotBeSoldWhileEquipped()
 		{
-			string output = new PlayerRun().PlayFromMainPage("click Slot0/CharacterButton", "click SkillButton", "show", "click SellButton", "show");
+			string output = new PlayerRun().PlayFromMainPage("click Slot0/CharacterButton", "click SkillButton", "show", "click PreviewButton", "click ActorPanel(Clone)/SkillButton", "show",
+				"click SellButton", "show");
 
 			Assert.Contains("mainTitle \"クリティカル Lv1\"", output);
+			string[] shown = output.Split("scene OutGame\n");
+			string info = shown[2].Substring(shown[2].IndexOf("InfoPopupPanel"));
+			Assert.Contains("itemName \"Lv.1 剣士\"", info);
+			Assert.Contains("SummaryPopup", info.Substring(info.IndexOf("itemName")));
 			Assert.Contains("装備中のため売却できません。", PlayerRun.LastScreen(output));
 			Assert.DoesNotContain("api/inventory_sell", output);
 		}
