@@ -65,7 +65,7 @@ namespace Player
 				return Settle();
 			case "input":
 				if (words.Length != 3 || target.GetComponent<UIInput2>() == null) break;
-				target.GetComponent<UIInput2>().text = words[2];
+				target.GetComponent<UIInput2>().Submit(words[2]);
 				return Settle();
 			case "touch":
 				if (words.Length != 2 || words[1] != "left" && words[1] != "right") break;

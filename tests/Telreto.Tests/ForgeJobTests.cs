@@ -12,7 +12,7 @@ namespace Telreto.Tests
 		public void LevelUp_RaisesTheTargetsLevel_AndUsesUpTheIngredient()
 		{
 			string output = new PlayerRun().PlayFromMainPage("click ForgeButton", "click LevelUp/TargetButton", "click ForgeListItem(Clone)", "click ConfirmButton",
-				"click SourceButton", "click ForgeSourceListItem(Clone)", "click ConfirmButton", "click LevelUpButton", "show");
+				"click SourceButton", "click LockButton", "show", "click CloseButton", "click SourceButton", "click ForgeSourceListItem(Clone)", "click ConfirmButton", "click LevelUpButton", "show");
 
 			string call = output.Substring(output.IndexOf("api/training/levelup/character"));
 			Assert.Contains("\"ingredients\":[{", call);
@@ -21,6 +21,20 @@ namespace Telreto.Tests
 			Assert.Contains("itemName \"Lv.2 剣士\"", PlayerRun.LastScreen(output));
 			Assert.Contains("actorCountLabel \"3/50\"", PlayerRun.LastScreen(output));
 			Assert.DoesNotContain("Quote", PlayerRun.LastScreen(output));
+			Assert.Contains("ForgeLockListPopupPanel", output.Split("scene OutGame\n")[1]);
+		}
+
+		[Fact]
+		public void LevelUp_WithAStackOfTrophies_UsesTheCountChosen()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click ForgeButton", "click LevelUp/TargetButton", "click ForgeListItem(Clone)", "click ConfirmButton",
+				"click SourceButton", "click TrophyTab", "click ForgeSourceListItem(Clone)", "click PlusButton", "click PlusButton", "click PlusButton", "click MinusButton", "show",
+				"input UseCount/Value 9", "click LevelUpSourceDivPopupPanel/ConfirmButton", "click ConfirmButton", "click LevelUpButton");
+
+			string chosen = output.Substring(output.IndexOf("LevelUpSourceDivPopupPanel"));
+			Assert.Contains("Name \"経験の結晶\"", chosen);
+			Assert.Matches("Value \"3\"(.|\n)*Value input \"2\"", chosen);
+			Assert.Matches("\"ingredients\":\\[\\{[^}]*\"amount\":3[^}]*\\}\\]", output.Substring(output.IndexOf("api/training/levelup/character")));
 		}
 
 		[Fact]
