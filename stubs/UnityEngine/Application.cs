@@ -21,7 +21,7 @@ namespace UnityEngine
 		/// </summary>
 		public static RuntimePlatform platform = RuntimePlatform.WindowsEditor;
 
-		public static SystemLanguage systemLanguage = SystemLanguage.English;
+		public static SystemLanguage systemLanguage = SystemLanguage.Japanese;
 
 		public static int targetFrameRate { get; set; }
 

@@ -40,6 +40,17 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void TermsDetail_ShowsTheTermsTitleAndWholeText_UntilClosed()
+		{
+			string output = Korean().Play("click TopDetail", "show", "click CloseButton", "click BottomDetail", "show");
+
+			string[] shown = output.Split("scene OutGame\n");
+			Assert.Contains("ScrollPopupPanel\n          Title \"서비스 이용약관\"\n          Message \"서비스 이용약관", shown[1]);
+			Assert.Contains("ScrollPopupPanel\n          Title \"개인정보 수집 및 이용\"\n          Message \"개인정보 수집 및 이용 안내", shown[2]);
+			Assert.DoesNotContain("Title \"서비스 이용약관\"", shown[2]);
+		}
+
+		[Fact]
 		public void KakaoLogin_NotJoined_Joins()
 		{
 			PlayerRun run = Korean();
