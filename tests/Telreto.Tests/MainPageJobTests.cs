@@ -66,9 +66,10 @@ namespace Telreto.Tests
 		[Fact]
 		public void LevelPlate_OpensTheLevelInfoWithLevelExperienceAndReward()
 		{
-			string shown = PlayerRun.LastScreen(new PlayerRun().PlayFromMainPage("click LevelPlateButton", "show"));
+			string shown = PlayerRun.LastScreen(new PlayerRun().PlayFromMainPage("click LevelPlateButton", "click LevelPlate", "show"));
 
 			Assert.Matches("LevelInfoPopupPanel\n(.|\n)*Amount \"500\"(.|\n)*levelLabel \"Lv.2\"\n *expRatioLabel \"14%\"", shown);
+			Assert.Matches("SummaryPopup\n(.|\n)*mainTitle \"ノーマル\"(.|\n)*mainTitle \"ヘル\"", shown);
 			Assert.DoesNotContain("ヘルモードはまだ遊べません", shown);
 		}
 
