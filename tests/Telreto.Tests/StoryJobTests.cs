@@ -13,13 +13,14 @@ namespace Telreto.Tests
 		public void StoryList_ShowsTheStories_AndTheNextStartTakesItFromTheCache()
 		{
 			PlayerRun run = new PlayerRun();
-			string shown = PlayerRun.LastScreen(run.PlayFromMainPage(OpenStory, "show"));
+			string shown = PlayerRun.LastScreen(run.PlayFromMainPage(OpenStory, "click StoryPopupRewardItem(Clone)", "show"));
 
 			Assert.Contains("StoryPopupPanel", shown);
 			Assert.Contains("Title \"The First Road\"", shown);
 			Assert.Contains("clearLabel \"Run 1000 m\"", shown);
 			Assert.Contains("titleLabel \"Slime Hunt\"\n", shown.Substring(shown.IndexOf("lockIcon")));
 			Assert.Contains("stateLabel \"3日\"", shown);
+			Assert.Contains("mainTitle \"ショートボウ\"\n              subTitle \"軽くて引きやすい弓\"", shown);
 
 			string again = run.Play("click OkButton", "show");
 			Assert.Contains("api/story_info", again);
