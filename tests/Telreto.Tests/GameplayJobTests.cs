@@ -31,12 +31,13 @@ namespace Telreto.Tests
 		{
 			PlayerRun run = new PlayerRun();
 			run.Answers["shop_purchase"] = "{\"money\": 900, \"items\": {\"berserk\": 2, \"revival\": 1, \"shield\": 0, \"rubyplus\": 0, \"magnet\": 0}}";
-			string output = run.PlayFromMainPage(ToReady[0], ToReady[1], "click BuyButton", "show");
+			string output = run.PlayFromMainPage(ToReady[0], ToReady[1], "click BuyButton", "click ReadyPopupPanel/RubyButton", "show");
 
 			Assert.Contains("\"product_id\":\"berserk\"", output.Substring(output.IndexOf("api/shop_purchase")));
 			string shown = output.Substring(output.LastIndexOf("scene OutGame\n"));
 			Assert.Contains("berserkAmount \"2\"", shown);
 			Assert.Contains("rubyLabel \"900\"", shown);
+			Assert.Matches("ShopPopupPanel\n(.|\n)*sellitem \\[common_ruby\\]", shown);
 		}
 
 		[Fact]
@@ -55,9 +56,10 @@ namespace Telreto.Tests
 			for (int i = 2; i <= 4; i++) rivals += "{\"user_id\": \"rival" + i + "\", \"score\": 900" + i + ", \"nickname\": \"Rival" + i + "\", \"leader\": {\"character\": {\"id\": \"Hero_002\", \"lv\": 1, \"rank\": \"C\"}, \"weapon\": {\"id\": \"Weapon_002\", \"lv\": 1, \"rank\": \"C\"}}}, ";
 			run.Answers["global_ranking"] = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "global_ranking.json")).Replace("\"rivals\": [ ", "\"rivals\": [ " + rivals).Replace("\"Kuma\"", "\"Rival1\"");
 			// The list centres on the NPC after the picks; a selected row is centred, which brings the row before it into view.
-			string shown = PlayerRun.LastScreen(run.PlayFromMainPage(ToReady[0], ToReady[1], "click Row(Clone)", "click Row(Clone)#4", "show"));
+			string shown = PlayerRun.LastScreen(run.PlayFromMainPage(ToReady[0], ToReady[1], "click Row(Clone)", "click Row(Clone)#4", "click PartyInfoButton", "show"));
 
 			Assert.Equal(3, Regex.Matches(shown, "friendname \"Rival").Count);
+			Assert.Matches("GuidebookPopupPanel\n(.|\n)*PartyName \"はじまりの三人\"", shown);
 		}
 
 		[Fact]
