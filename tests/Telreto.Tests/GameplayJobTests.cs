@@ -123,6 +123,18 @@ namespace Telreto.Tests
 			Assert.Contains("rubyLabel \"1350\"", main);
 		}
 
+		/// <summary>The result page's retry opens the main page with the ready popup of the run's mode: hell's start button.</summary>
+		[Fact]
+		public void Retry_OnTheResultPage_OpensTheReadyPopupInTheSameMode()
+		{
+			string output = new PlayerRun().PlayFromMainPage(ToReady[0], "click HellButton", "click HellGetSetButton", "click PauseButton", "click MainButton",
+				"click SkipButton", "click RetryButton", "click HellGetSetButton");
+
+			string[] starts = output.Split("api/game_start\n");
+			Assert.Equal(3, starts.Length);
+			Assert.Contains("\"game_mode\":1", starts[2]);
+		}
+
 		[Fact]
 		public void ANewBest_ShowsTheLevelUp_ThenTheRankingOfPassedFriends_ThenTheMainPageWithTheNewScore()
 		{
