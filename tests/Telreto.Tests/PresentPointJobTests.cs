@@ -49,7 +49,7 @@ namespace Telreto.Tests
 			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "click CouponButton", "input Code SPRING2026", "click SubmitButton", "show");
 			PlayerRun run = new PlayerRun();
 			run.Answers["input_coupon"] = "{\"common\":{\"status\":-25}}";
-			string refused = run.PlayFromMainPage("click OthersButton", "click CouponButton", "click SubmitButton", "show");
+			string refused = run.PlayFromMainPage("click RubyButton", "click CouponButton", "click SubmitButton", "show");
 
 			Assert.Contains("\"coupon\":\"SPRING2026\"", output);
 			Assert.Contains("クーポンを使いました。", output.Substring(output.LastIndexOf("scene OutGame\n")));
