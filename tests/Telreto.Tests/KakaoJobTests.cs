@@ -112,12 +112,14 @@ namespace Telreto.Tests
 			PlayerRun run = Korean();
 			string first = PlayKakao(run);
 			string prefs = File.ReadAllText(Path.Combine(run.Prefs, "PlayerPrefs.json"));
-			string second = run.Play("click KakaoLoginButton", "click OkButton", "click OthersButton", "click OptionButton", "click UnregisterButton", "click OkButton");
+			string second = run.Play("click KakaoLoginButton", "click OkButton", "click OthersButton", "click OptionButton", "click GRBButton", "show", "click CloseButton",
+				"click UnregisterButton", "click OkButton");
 
 			Assert.Contains("\"token\":\"\"", Request(first, "gateway"));
 			Assert.Contains("accessToken", prefs);
 			Assert.DoesNotContain("kakao-test-token", prefs);
 			Assert.Contains("\"token\":\"kakao-test-token\"", Request(second, "gateway"));
+			Assert.Matches("GRBButton \"게임물 등급분류\"\n          UnregisterButton \"카카오 연결 해제\"\n(.|\n)*ImagePopupPanel", second);
 			Assert.Contains("scene Intro loaded", second.Substring(second.IndexOf("api/unregister")));
 			Assert.Contains("\"accessToken\":\"\"", File.ReadAllText(Path.Combine(run.Prefs, "PlayerPrefs.json")));
 		}
