@@ -33,12 +33,13 @@ namespace Telreto.Tests
 		{
 			PlayerRun run = new PlayerRun();
 			run.Answers["tutorial_info"] = "{\"tutorial_clear\":[]}";
-			string output = run.PlayFromMainPage("show", "click SkipButton", "frames 300", "show", "touch left", "frames 150", "show",
+			string output = run.PlayFromMainPage("click ImageItem(Clone)", "show", "click SkipButton", "frames 300", "show", "touch left", "frames 150", "show",
 				"touch right", "frames 300", "click PauseButton", "click MainButton", "click CloseButton", "show");
 
 			string[] shows = Regex.Split(output, "\nscene \\w+\n");
 			Assert.Contains("OpeningPanel", shows[shows.Length - 4]);
 			Assert.Contains("ImagePopupPanel\n          SkipButton\n            Label \"次へ\"", shows[shows.Length - 4]);
+			Assert.DoesNotContain("no active object 'ImageItem(Clone)'", output);
 			Assert.Contains("Dialogue\n      Label \"画面の左側をタッチしてジャンプ!\"", shows[shows.Length - 3]);
 			Assert.Contains("Dialogue\n      Label \"画面の右側をタッチして攻撃!\"", shows[shows.Length - 2]);
 			Assert.Contains("\"tutorial_ids\":[\"Ingame_Common\"]", output.Substring(output.IndexOf("api/game_end")));
