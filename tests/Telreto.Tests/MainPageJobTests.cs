@@ -74,6 +74,19 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void BlitzModeOpened_IsAnnouncedOnce()
+		{
+			PlayerRun run = new PlayerRun();
+			string level = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "adventure_level_info.json"));
+			run.Answers["adventure_level_info"] = level.Replace("\"blitz_enter\": 0", "\"blitz_enter\": 1");
+			string output = run.PlayFromMainPage("click HotDealCloseButton", "show", "click OkButton", "click ForgeButton", "click HomeButton", "show");
+
+			string[] shown = output.Split("scene OutGame\n");
+			Assert.Contains("UnlockSkillPopup\n          Title \"ブリッツモード\"\n          Message \"ブリッツモードが遊べるようになりました!\"", shown[1]);
+			Assert.DoesNotContain("UnlockSkillPopup", shown[2]);
+		}
+
+		[Fact]
 		public void ApTimer_CountsDownWithTheFramesAndRefillsAPointAtZero()
 		{
 			PlayerRun run = new PlayerRun();
