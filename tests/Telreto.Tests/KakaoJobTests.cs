@@ -40,6 +40,17 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void TermsDetail_ShowsTheTermsTitleAndWholeText_UntilClosed()
+		{
+			string output = Korean().Play("click TopDetail", "show", "click CloseButton", "click BottomDetail", "show");
+
+			string[] shown = output.Split("scene OutGame\n");
+			Assert.Contains("ScrollPopupPanel\n          Title \"서비스 이용약관\"\n          Message \"서비스 이용약관", shown[1]);
+			Assert.Contains("ScrollPopupPanel\n          Title \"개인정보 수집 및 이용\"\n          Message \"개인정보 수집 및 이용 안내", shown[2]);
+			Assert.DoesNotContain("Title \"서비스 이용약관\"", shown[2]);
+		}
+
+		[Fact]
 		public void KakaoLogin_NotJoined_Joins()
 		{
 			PlayerRun run = Korean();
@@ -101,12 +112,14 @@ namespace Telreto.Tests
 			PlayerRun run = Korean();
 			string first = PlayKakao(run);
 			string prefs = File.ReadAllText(Path.Combine(run.Prefs, "PlayerPrefs.json"));
-			string second = run.Play("click KakaoLoginButton", "click OkButton", "click OthersButton", "click OptionButton", "click UnregisterButton", "click OkButton");
+			string second = run.Play("click KakaoLoginButton", "click OkButton", "click OthersButton", "click OptionButton", "click GRBButton", "show", "click CloseButton",
+				"click UnregisterButton", "click OkButton");
 
 			Assert.Contains("\"token\":\"\"", Request(first, "gateway"));
 			Assert.Contains("accessToken", prefs);
 			Assert.DoesNotContain("kakao-test-token", prefs);
 			Assert.Contains("\"token\":\"kakao-test-token\"", Request(second, "gateway"));
+			Assert.Matches("GRBButton \"게임물 등급분류\"\n          UnregisterButton \"카카오 연결 해제\"\n(.|\n)*ImagePopupPanel", second);
 			Assert.Contains("scene Intro loaded", second.Substring(second.IndexOf("api/unregister")));
 			Assert.Contains("\"accessToken\":\"\"", File.ReadAllText(Path.Combine(run.Prefs, "PlayerPrefs.json")));
 		}

@@ -66,10 +66,24 @@ namespace Telreto.Tests
 		[Fact]
 		public void LevelPlate_OpensTheLevelInfoWithLevelExperienceAndReward()
 		{
-			string shown = PlayerRun.LastScreen(new PlayerRun().PlayFromMainPage("click LevelPlateButton", "show"));
+			string shown = PlayerRun.LastScreen(new PlayerRun().PlayFromMainPage("click LevelPlateButton", "click LevelPlate", "show"));
 
 			Assert.Matches("LevelInfoPopupPanel\n(.|\n)*Amount \"500\"(.|\n)*levelLabel \"Lv.2\"\n *expRatioLabel \"14%\"", shown);
+			Assert.Matches("SummaryPopup\n(.|\n)*mainTitle \"ノーマル\"(.|\n)*mainTitle \"ヘル\"", shown);
 			Assert.DoesNotContain("ヘルモードはまだ遊べません", shown);
+		}
+
+		[Fact]
+		public void BlitzModeOpened_IsAnnouncedOnce()
+		{
+			PlayerRun run = new PlayerRun();
+			string level = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "adventure_level_info.json"));
+			run.Answers["adventure_level_info"] = level.Replace("\"blitz_enter\": 0", "\"blitz_enter\": 1");
+			string output = run.PlayFromMainPage("click HotDealCloseButton", "show", "click OkButton", "click ForgeButton", "click HomeButton", "show");
+
+			string[] shown = output.Split("scene OutGame\n");
+			Assert.Contains("UnlockSkillPopup\n          Title \"ブリッツモード\"\n          Message \"ブリッツモードが遊べるようになりました!\"", shown[1]);
+			Assert.DoesNotContain("UnlockSkillPopup", shown[2]);
 		}
 
 		[Fact]
