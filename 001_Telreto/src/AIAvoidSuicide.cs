@@ -165,7 +165,8 @@ public class AIAvoidSuicide : AIBase
 
 			// Zeroing XSpeed keeps the enemy still during the spawn freeze or while unavailable.
 			// The timer only advances here, so it stops counting once the freeze has passed.
-			physics.XSpeed = 0;
+			if (physics != null)
+				physics.XSpeed = 0;
 		}
 	}
 
