@@ -116,10 +116,9 @@ public class ActionAddActor : ActionBase
         {
             if (actionDie != null)
             {
-                // Stops at the first ActionDie not named "Die Automatically", so the rest of the
-                // loop and the follow-target setup are skipped.
+                // Skips any ActionDie not named "Die Automatically".
                 if (actionDie.name != "Die Automatically")
-                    return;
+                    continue;
                 // -1 means no lifetime. Otherwise the die action is restarted with life as its
                 // delay, so the spawned actor expires after that time.
                 if (life != -1f)
