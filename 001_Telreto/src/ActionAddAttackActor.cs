@@ -257,6 +257,7 @@ public class ActionAddAttackActor : ActionAddActor
         if (targetPrefabName == "Attack_Near")
         {
             forceOptionPenetration = true;
+            isPenetrating = true;
         }
 
         foreach (string option in optionNameList)
@@ -468,10 +469,7 @@ public class ActionAddAttackActor : ActionAddActor
             multishotAmount = multishotOverrideWhenFirstPosition.Value;
             burstAmount = burstOverrideWhenFirstPosition.Value;
             // Vanguard needs more than one active hero, and it is recomputed on every fire.
-            if (checkVanguard && HeroController.Instance.ActiveHeroCount > 1)
-            {
-                isVanguard = true;
-            }
+            isVanguard = checkVanguard && HeroController.Instance.ActiveHeroCount > 1;
         }
         else
         {
