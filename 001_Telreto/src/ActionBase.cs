@@ -295,11 +295,8 @@ public class ActionBase : MonoBehaviour {
 
 
 
-        // Set before the position checks, so a target that fails them leaves the action stuck in
-        // applying until AbortApplying or a reset.
-        isApplying = true;
-        isCooling = false;
-
+        // The applying state is set in ProcessApplyingAfter, so a target that fails the position
+        // checks leaves the action ready.
         if(target == null) {
             ProcessApplyingAfter(delayBeforeApplying);
         } else {
@@ -367,6 +364,8 @@ public class ActionBase : MonoBehaviour {
     }
 
     void ProcessApplyingAfter(float after) {
+        isApplying = true;
+        isCooling = false;
         if(after == 0) {
             // The gate skips the effect when the setting is false, or true when checkSettingIfNot
             // is set; timing and cooldown still run.
@@ -416,9 +415,9 @@ public class ActionBase : MonoBehaviour {
 
     IEnumerator StopApplyingAfterCoroutine(float after) {
         timeSinceStopped = 0f;
+        timeSinceApplying = 0f;
 
-        // Counts up from timeSinceApplying; it is reset only in Reset, so values left from an
-        // earlier run shorten this one.
+        // Counts up from timeSinceApplying, which starts from zero on every run.
         while(timeSinceApplying < applyingTime) {
             timeSinceApplying += Time.deltaTime;
             yield return 1;
