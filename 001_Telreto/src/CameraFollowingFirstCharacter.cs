@@ -100,9 +100,9 @@ public class CameraFollowingFirstCharacter : MonoBehaviour
 	{
 		// 基本スピードより遅い時の進行率はゼロにしている
 		if(SpeedController.Instance.ResultSpeedIndependant < SpeedController.Instance.BaseSpeed) return 0.0f;
-		// Zero at base speed; the divisor is MaxSpeed minus current speed, so the value grows past
-		// 1 before max speed and divides by zero at it, and Lerp then clamps to the full offset.
-		return (SpeedController.Instance.ResultSpeedIndependant - SpeedController.Instance.BaseSpeed) / (SpeedController.Instance.MaxSpeed - SpeedController.Instance.ResultSpeedIndependant);
+		// Zero at base speed and 1 at max speed; beyond max speed the value grows past 1 and
+		// Lerp then clamps to the full offset.
+		return (SpeedController.Instance.ResultSpeedIndependant - SpeedController.Instance.BaseSpeed) / (SpeedController.Instance.MaxSpeed - SpeedController.Instance.BaseSpeed);
 	}
 	
 	void OnDestroy()
