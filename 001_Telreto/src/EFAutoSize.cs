@@ -33,8 +33,8 @@ public class EFAutoSize : MonoBehaviour {
 			
 			// The font size is scaled by the ratio of the limit to the measured width. For size
 			// 40, width 1400 and limit 700 the result is 20. Empty text gives a width of 0, and
-			// the division then keeps the current size.
-			easyFontText.FontSize = Mathf.Min(easyFontText.FontSize, (int)(easyFontText.FontSize / totalWidth * originalLineSize));
+			// the current size is then kept.
+			easyFontText.FontSize = totalWidth > 0.0f ? Mathf.Min(easyFontText.FontSize, (int)(easyFontText.FontSize / totalWidth * originalLineSize)) : easyFontText.FontSize;
 			easyFontText.Size = easyFontText.FontSize;
 		}
 	}
