@@ -29,10 +29,11 @@ public class EasyFontIntCache : MonoBehaviour
 		}
 		set
 		{
-			// The !isInited check makes the first assignment draw even when it equals the
+			// The !hasSet check makes the first assignment draw even when it equals the
 			// serialized starting value, because nothing has been shown yet.
-			if(previousValue != value || !isInited)
+			if(previousValue != value || !hasSet)
 			{
+				hasSet = true;
 				previousValue = value;
 				SetText(previousValue);
 			}
@@ -47,8 +48,9 @@ public class EasyFontIntCache : MonoBehaviour
 		}
 		set
 		{
-			if(previousLongValue != value || !isInited)
+			if(previousLongValue != value || !hasSet)
 			{
+				hasSet = true;
 				previousLongValue = value;
 				SetText(previousLongValue);
 			}
