@@ -178,6 +178,7 @@ public class HeroController : MonoBehaviour
 	float attemptBufferPassedForAttack;
 	float attemptBufferPassedForJump;
 	ObjectActorInteractive[] jumpingTargetList = null;
+	private Coroutine tryJumpCoroutine;
 		
 	[SerializeField]
 	private CameraFollowingFirstCharacter cameraFollower;
@@ -370,7 +371,7 @@ public class HeroController : MonoBehaviour
 		}
 
 		// Must run before currentMaxHeroesCount is reassigned below, because the array is
-		// allocated only on its first call.
+		// sized from it when first allocated.
 		SetJumpingTargetList ();
 		BroadcastEffect (EventTypeForAction.RESURRECT);
 		BroadcastEffect (EventTypeForAction.EAT_RESURRECT_ITEM);
@@ -575,18 +576,26 @@ public class HeroController : MonoBehaviour
 		
 		if(isRandom)
 		{
+			int slotOffset = heroInfoList.Count - currentActiveHeroList.Count;
+			List<ObjectActorInteractive> heroesBefore = new List<ObjectActorInteractive>(currentActiveHeroList);
+			List<SlotModel> slotsBefore = heroInfoList.GetRange(slotOffset, currentActiveHeroList.Count);
 			currentActiveHeroList.Shuffle();
+			// Each slot model follows its hero to the hero's new party position.
+			for(int i = 0; i < currentActiveHeroList.Count; i++)
+			{
+				heroInfoList[slotOffset + i] = slotsBefore[heroesBefore.IndexOf(currentActiveHeroList[i])];
+			}
 		}else{
 			ObjectActorInteractive temp = currentActiveHeroList[0];
 			currentActiveHeroList[0] = currentActiveHeroList[1];
 			currentActiveHeroList[1] = temp;
-		}
 		
-		// Swaps the two slot models that back the first two party positions. The first active
-		// hero's slot sits at index Count - ActiveHeroCount.
-		SlotModel temps = heroInfoList[heroInfoList.Count - currentActiveHeroList.Count];
-		heroInfoList[heroInfoList.Count - currentActiveHeroList.Count] = heroInfoList[heroInfoList.Count - currentActiveHeroList.Count + 1];
-		heroInfoList[heroInfoList.Count - currentActiveHeroList.Count + 1] = temps;
+			// Swaps the two slot models that back the first two party positions. The first active
+			// hero's slot sits at index Count - ActiveHeroCount.
+			SlotModel temps = heroInfoList[heroInfoList.Count - currentActiveHeroList.Count];
+			heroInfoList[heroInfoList.Count - currentActiveHeroList.Count] = heroInfoList[heroInfoList.Count - currentActiveHeroList.Count + 1];
+			heroInfoList[heroInfoList.Count - currentActiveHeroList.Count + 1] = temps;
+		}
 		
 		for(int i = 0; i < ActiveHeroCount; i++)
 		{
@@ -885,16 +894,20 @@ public class HeroController : MonoBehaviour
 			}
 			if(merc != null)
 			{
-				mercSlot.Id = merc.Slot.Id;
-				mercSlot.WeaponModel = merc.Slot.WeaponModel;
-				mercSlot.ActorModel = merc.Slot.ActorModel;
+				if(merc.Slot != null){
+					mercSlot.Id = merc.Slot.Id;
+					mercSlot.WeaponModel = merc.Slot.WeaponModel;
+					mercSlot.ActorModel = merc.Slot.ActorModel;
+				}
 			}else{
 				var validFriends = ModelManager.Instance.FriendsStorage.AppFriends.Where(n => n.IsValid == true);
 				if(validFriends.Count() != 0) // if there is valid friends
 				{
 					merc = validFriends.ElementAt(UnityEngine.Random.Range(0, validFriends.Count()));
-					if(merc != null){
-						mercSlot = merc.Slot;
+					if(merc != null && merc.Slot != null){
+						mercSlot.Id = merc.Slot.Id;
+						mercSlot.WeaponModel = merc.Slot.WeaponModel;
+						mercSlot.ActorModel = merc.Slot.ActorModel;
 					}
 				}
 			}
@@ -1010,8 +1023,8 @@ public class HeroController : MonoBehaviour
 	
 	private void TryJump(int target)
 	{
-		StopCoroutine("TryJumpCoroutine");
-		StartCoroutine(TryJumpCoroutine(target));
+		if(tryJumpCoroutine != null) { StopCoroutine(tryJumpCoroutine); }
+		tryJumpCoroutine = StartCoroutine(TryJumpCoroutine(target));
 	}
 	
 	/// <summary>
@@ -1061,7 +1074,7 @@ public class HeroController : MonoBehaviour
 	/// </summary>
 	private void SetJumpingTargetList()
 	{
-		if(jumpingTargetList == null)
+		if(jumpingTargetList == null || jumpingTargetList.Length < ActiveHeroCount - 1)
 		{
 			jumpingTargetList = new ObjectActorInteractive[currentMaxHeroesCount - 1];
 		}
