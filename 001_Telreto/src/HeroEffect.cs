@@ -961,7 +961,7 @@ public class HeroEffect : MonoBehaviour
             }
             
             // Party bonuses are applied only when the actor has a SlotToActor. Here they are
-            // looked up by the bare key, without the "Option_" prefix.
+            // looked up by key with the "Option_" prefix.
             LoadPartyBonusToGlobalSettings();
         }
     }
@@ -1125,7 +1125,7 @@ public class HeroEffect : MonoBehaviour
 
                 if (string.IsNullOrEmpty(key) == false)
                 {
-                    var cur = SettingController.Instance.GetBoolCarrierWithName(key);
+                    var cur = SettingController.Instance.GetBoolCarrierWithName("Option_" + key);
                     if (cur != null)
                     {
 						if (ModelManager.Instance.SettingStorage.StoryModeActive) {

@@ -120,10 +120,10 @@ namespace Telreto.Tests
 			// 1000m走る, kept across runs from 0, takes the run's whole metres and is sent.
 			Assert.Contains("\"q_run\":{" + Field(gameEnd, "distance") + "}", output.Substring(output.IndexOf("api/quest_progress_update")));
 			string running = output.Substring(output.IndexOf("scene InGame\n"));
-			Assert.Contains("scoreLabel \"150\"", running);
+			Assert.Contains("scoreLabel \"165\"", running);
 			Assert.Contains("gemCountLabel \"" + rubies + "\"", running);
 			Assert.Contains("toast\n      label \"撃破 達成!\"", running);
-			Assert.Contains("\"score\":150", gameEnd);
+			Assert.Contains("\"score\":165", gameEnd);
 			Assert.Contains("\"got_money\":" + rubies, gameEnd);
 			Assert.Contains("\"Destroyed_Slime\":1", gameEnd);
 			Assert.Equal("\"kill\":1", Field(gameEnd, "kill"));
