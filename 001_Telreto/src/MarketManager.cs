@@ -15,7 +15,7 @@ public class MarketManager : MonoBehaviour
 			// The first lookup result is cached even when it is null, so the scene is searched
 			// only once.
 			if (_instance == null && !_didFindBefore) {
-			    _instance = GameObject.Find(LookupName).GetComponent<MarketManager>();
+			    _instance = GameObject.Find(LookupName)?.GetComponent<MarketManager>();
                 if (_instance == null) {
                     Debug.Log("Couldn't find GameObject: " + LookupName);
                 }
