@@ -51,7 +51,7 @@ public class ObjectAlphaSizeAnimation : ObjectSpriteSequenceAnimation
 	
 	public override void StartAnimation ()
 	{
-		StartCoroutine(ReallyStartAnimationAfterDelay());
+		StartCoroutine("ReallyStartAnimationAfterDelay");
 	}
 	
 	private IEnumerator ReallyStartAnimationAfterDelay()
@@ -94,6 +94,7 @@ public class ObjectAlphaSizeAnimation : ObjectSpriteSequenceAnimation
 	
 	public override void StopAnimation ()
 	{
+		StopCoroutine("ReallyStartAnimationAfterDelay");
 		base.StopAnimation ();
 		
 		// Leaves the sprite transparent and flat, which is the state the next start expects.
