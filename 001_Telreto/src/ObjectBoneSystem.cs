@@ -159,9 +159,9 @@ public class ObjectBoneSystem : MonoBehaviour
 				if (!shouldIgnorePivotSettings)
 				{
 					tmpString = slotToActor.GetDictionaryString("Actor/Pivot");
-					// A null pivot string would throw here, so every slot must define Actor/Pivot
-					// unless pivot settings are ignored.
-					if (tmpString.Equals("Knee"))
+					// A slot without Actor/Pivot keeps the default pivot, as any value other
+					// than Knee does.
+					if (tmpString != null && tmpString.Equals("Knee"))
 					{
 						shouldChangePivotToKnee = true;
 					}
