@@ -380,7 +380,7 @@ public class ObjectPhysics : MonoBehaviour
 			isRightOnGround = true;
 		}
 
-		// A right hit also marks the left side as grounded, so the left ray is skipped.
+		// A right hit keeps the right correction; the left ray then only sets the left flag.
 		if (isRightOnGround == false)		
 		{
 			hitInfo = Physics2D.Raycast(leftGroundRayOrigin, Vector2.up * -1f, height + yEpsilon, layerMask);
@@ -392,7 +392,7 @@ public class ObjectPhysics : MonoBehaviour
 		}
 		else
 		{
-			isLeftOnGround = true;
+			isLeftOnGround = Physics2D.Raycast(leftGroundRayOrigin, Vector2.up * -1f, height + yEpsilon, layerMask).transform != null;
 		}
 
 
@@ -538,7 +538,10 @@ public class ObjectPhysics : MonoBehaviour
 		// Landing fires only on the transition from air to ground, not on every grounded check.
 		if (isOnWall == false && originalOnGround !=  isOnGround && isOnGround == true)
 		{
-			actor.OnLanding();
+			if (actor != null)
+			{
+				actor.OnLanding();
+			}
 
 			// ↑ 방향 중력이면, 강제 가속도를 생성하여 다시 올려보낸다.
 			if (ySpeed > 0)	
