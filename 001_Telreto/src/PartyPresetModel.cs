@@ -130,7 +130,7 @@ public class PartyPresetModel : ModelBase {
         // 슬롯정보
         if (info.ContainsKey("SlotList")) {
             var slotsList = info["SlotList"] as ArrayList;
-            var slotCount = 0;
+            var slotCount = this.slotsList.Count;
 
             foreach (Hashtable slot in slotsList) {
                 var actorKey  = slot["ActorSlot"] as string;
