@@ -66,6 +66,7 @@ public class PushManager : MonoBehaviour {
 	    GCM.Initialize ();
 	    if (ModelManager.Instance.SettingStorage == null) {
 			Debug.Log ("PushManager => Register");
+			return;
 		}
 		if (ModelManager.Instance.SettingStorage.Push)
 		{
