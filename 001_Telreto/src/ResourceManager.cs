@@ -21,7 +21,7 @@ public class ResourceManager : MonoBehaviour {
   public static ResourceManager Instance {
     get {
       if (instance == null && !didFindBefore) {
-          instance = GameObject.Find(lookupName).GetComponent<ResourceManager>();
+          instance = GameObject.Find(lookupName)?.GetComponent<ResourceManager>();
           if (instance == null) Debug.Log("Couldn't find GameObject: "+lookupName);
           didFindBefore = true;
           return instance;
@@ -238,8 +238,8 @@ public class ResourceManager : MonoBehaviour {
   }
 
   /// <summary>
-  /// With useOverrideFile the text is read straight from a .txt file beside the build, bypassing
-  /// both the bundle and Resources.
+  /// With useOverrideFile the text is read straight from a .txt file beside the build (on other
+  /// platforms than the Windows or macOS player or Windows editor, from Resources), bypassing the bundle.
   /// </summary>
   public string LoadDataTextResource(string valueTextName, bool useOverrideFile) {
     Init();
@@ -294,6 +294,11 @@ public class ResourceManager : MonoBehaviour {
 
   private string LoadTileTextFromPath(string tileTextName) {
     string path = BasePath (tileTextName);
+    if (Application.platform != RuntimePlatform.WindowsPlayer &&
+        Application.platform != RuntimePlatform.WindowsEditor &&
+        Application.platform != RuntimePlatform.OSXPlayer) {
+      return path;
+    }
     string textAsset = System.IO.File.ReadAllText (path);
     Debug.Log ("Use Override: " + path);
     return textAsset;
@@ -320,7 +325,7 @@ public class ResourceManager : MonoBehaviour {
       removeCount = 2; // remove two folder back
     } else {
       // On other platforms this returns the asset text itself, not a path.
-      return (Resources.Load("Texts" + LocalizationManager.Instance.GetDataPath() + "/" + tileTextName)as TextAsset).text;
+      return (Resources.Load("Texts/" + LocalizationManager.Instance.GetDataPath() + "/" + tileTextName)as TextAsset).text;
     }
 
     containFolderPath = splittedPath [0];
