@@ -346,10 +346,12 @@ public class ScoreController : MonoBehaviour {
 	
 	public void ReportForStage() {
 		this.scoreModel.totalPlayTime += stagePlayTime;
+		stagePlayTime = 0;
 	}
 	
 	public void ReportForInGame() {
 		this.scoreModel.totalPlayTime += stagePlayTime;
+		stagePlayTime = 0;
 	}
 	
 	public void AddCombo() {
