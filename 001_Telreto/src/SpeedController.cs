@@ -42,6 +42,9 @@ public class SpeedController : MonoBehaviour {
 	
 	private bool isInited;
 	
+	private Coroutine berserkRoutine;
+	private Coroutine dashRoutine;
+	
 	#endregion
 	
 	#region getter
@@ -166,7 +169,9 @@ public class SpeedController : MonoBehaviour {
 		
 		
 		isBerserkerMode = true;
-		StartCoroutine(ProcessStopBerseker(time));
+		if (berserkRoutine != null)
+			StopCoroutine(berserkRoutine);
+		berserkRoutine = StartCoroutine(ProcessStopBerseker(time));
 	}
 	/// <summary>
 	/// The berserk timer does not end an infinite berserk.
@@ -182,13 +187,18 @@ public class SpeedController : MonoBehaviour {
 	public void ProcessStopBerserkNow() {
 		isBerserkerMode = false;
 		
-		// Stops every coroutine, including a pending dash timer, so dash may then never end.
-		StopAllCoroutines();
+		// Stops only the pending berserk timer; a dash timer keeps running.
+		if (berserkRoutine != null) {
+			StopCoroutine(berserkRoutine);
+			berserkRoutine = null;
+		}
 	}
 	
 	public void ProcessDash(float time) {
 		isDashMode = true;
-		StartCoroutine(ProcessStopDash(time));
+		if (dashRoutine != null)
+			StopCoroutine(dashRoutine);
+		dashRoutine = StartCoroutine(ProcessStopDash(time));
 	}
 	private IEnumerator ProcessStopDash(float time) {
 			
