@@ -131,8 +131,8 @@ namespace Telreto.FxR
         }
 
 		/// <summary>
-		/// Experience is handled before the reward and level data keys, so LevelChanged subscribers
-		/// run while rewards and level data still hold their previous values.
+		/// Experience is handled before the reward and level data keys, and LevelChanged is raised
+		/// only after all keys in the batch have been applied.
 		/// </summary>
 		void OnLevelChanged(Hashtable previous, Hashtable changed)
 		{
@@ -145,7 +145,6 @@ namespace Telreto.FxR
 				// A level-up is inferred from level-up rewards arriving in the same batch as the
 				// experience change.
 				this.isLevelUp = (changed.ContainsKey("adventure_level_up_rewards"));
-				if (LevelChanged != null) LevelChanged();
 			}
 			if (changed.ContainsKey("adventure_level_up_rewards"))
 			{
@@ -185,6 +184,7 @@ namespace Telreto.FxR
                 prevLevelData.SetLevelData(curLevelData);
 				curLevelData.SetLevelData(table);
 			}
+			if (changed.ContainsKey("adventure_level_cur_exp") && LevelChanged != null) LevelChanged();
 		}
 
         public void CallLevelInfoApi(System.Action onSuccess, System.Action onFailed, bool showOverlay)
