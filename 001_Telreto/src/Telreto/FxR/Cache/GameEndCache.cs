@@ -58,7 +58,7 @@ namespace Telreto.FxR.Cache
 				else
 				{
 					// Only game_id gets a default; other missing fields stay out of the
-					// dictionary, and GetCache would throw on them.
+					// dictionary, and GetCache returns null when any is missing.
 					if (GameEndCache._LIST[i] == "game_id")
 					{
 						this._CACHE.Add(GameEndCache._LIST[i], GameEndCache.NULL_GAMEID);
@@ -91,6 +91,10 @@ namespace Telreto.FxR.Cache
 			Hashtable hashtable = new Hashtable();
 			for (int i = 0; i < GameEndCache._LIST.Length; i++)
 			{
+				if (!this._CACHE.ContainsKey(GameEndCache._LIST[i]))
+				{
+					return null;
+				}
 				hashtable[GameEndCache._LIST[i]] = this._CACHE[GameEndCache._LIST[i]];
 			}
 			return hashtable;
