@@ -62,7 +62,7 @@ namespace Telreto.FxR.Common
 			var firstComp = keyPathComps.First();
 
 			if (_previousData.Contains(firstComp) == false) {
-				_previousData[firstComp] = this.GetData<object>(firstComp);
+				_previousData[firstComp] = DeepCopy(this.GetData<object>(firstComp));
 				_changedData[firstComp] = this.GetData<object>(firstComp);
 			}
 			
@@ -84,6 +84,22 @@ namespace Telreto.FxR.Common
 			{
 				updateFunc(current);
 			}
+
+			_changedData[firstComp] = this.GetData<object>(firstComp);
+		}
+
+		private static object DeepCopy(object value)
+		{
+			var table = value as Hashtable;
+			if (table == null) {
+				return value;
+			}
+
+			var copy = new Hashtable();
+			foreach (DictionaryEntry entry in table) {
+				copy[entry.Key] = DeepCopy(entry.Value);
+			}
+			return copy;
 		}
 
 		public void Apply(Hashtable data, Hashtable update, ArrayList delete)
