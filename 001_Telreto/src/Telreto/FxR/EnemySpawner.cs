@@ -268,13 +268,19 @@ namespace Telreto.FxR
         }
         
         /// <summary>
-        /// Re-rolls a random skin for every enemy spawned so far, including ones that may already
-        /// be destroyed.
+        /// Re-rolls a random skin for every enemy spawned so far that still exists; destroyed
+        /// ones are dropped from both lists.
         /// </summary>
         public void RefreshModelForEnemies()
         {
-            for (int i = 0; i < listOfEnemies.Count; i++)
+            for (int i = listOfEnemies.Count - 1; i >= 0; i--)
             {
+                if (listOfEnemies[i] == null)
+                {
+                    listOfEnemies.RemoveAt(i);
+                    listOfTypesForEnemies.RemoveAt(i);
+                    continue;
+                }
                 ApplyModel(listOfTypesForEnemies[i], listOfEnemies[i]);
             }
         }
