@@ -73,11 +73,13 @@ public class FeverManager : MonoBehaviour {
 			return _isFeverActive;
 		}
 	}
-	//only return first fever data
+	//only return first active fever data
 	public FeverData CurrentFeverData{
 		get{
-			if(IsFeverActive){
-				return _feverDataList[0];
+			foreach(FeverData feverData in _feverDataList){
+				if(feverData.StartTime < TimeUtil.UnixTimeNow() && TimeUtil.UnixTimeNow() < feverData.EndTime){
+					return feverData;
+				}
 			}
 			return null;
 		}
