@@ -29,7 +29,8 @@ namespace Telreto.FxR.GUI
         {
             if(target < subPanelPathList.Count)
             {
-               GameObject subPrefab = ((Component)ResourceManager.Instance.LoadGUIResource("OutGame/" + subPanelPathList[target])).gameObject;
+               Component subResource = (Component)ResourceManager.Instance.LoadGUIResource("OutGame/" + subPanelPathList[target]);
+                GameObject subPrefab = subResource == null ? null : subResource.gameObject;
                 if (subPrefab == null)
                     return;
 
