@@ -24,6 +24,7 @@ namespace Telreto.FxR.GUI
         public void Clear()
         {
             boards.Clear();
+            isSorted = false;
         }
 
         public int Count
