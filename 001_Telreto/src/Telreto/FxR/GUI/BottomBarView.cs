@@ -141,7 +141,7 @@ namespace Telreto.FxR.GUI
 			{
 				// A zero count hides both badge label and its backing sprite; any other count
 				// shows them.
-				if(ModelManager.Instance.PresentStorage.Present_count != 0)
+				if(ModelManager.Instance.PresentStorage != null && ModelManager.Instance.PresentStorage.Present_count != 0)
 				{
 					this.badgeLabel.text = ModelManager.Instance.PresentStorage.Present_count.ToString();
 					this.badgeLabel.gameObject.SetActive(true);
@@ -161,13 +161,14 @@ namespace Telreto.FxR.GUI
 		}
 
 		/// <summary>
-		/// The quest layout is not hidden here, so switching from quest to a sub menu leaves it
-		/// active.
+		/// The quest layout is hidden here too, so switching from quest to a sub menu does not
+		/// leave it active.
 		/// </summary>
 		public void ToSubMenu (string subTitle)
 		{
 			this.inPage.SetActive (true);
 			this.inMain.SetActive (false);
+			this.questInPage.SetActive (false);
 			this.pageSubLabel.text = subTitle;
 			barFeverIcon.SwitchFeverIcon();
 		}
