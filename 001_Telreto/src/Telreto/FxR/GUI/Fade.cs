@@ -65,8 +65,8 @@ namespace Telreto.FxR.GUI
 			{
 				fadeWhite.alpha = 0f;
 
-				// The white card stays at zero alpha during inTime; only the wait counts it, with
-				// no fade-in tween.
+				// The white card fades in to full white during inTime.
+				HOTween.To(fadeWhite, inTime, new TweenParms().Prop("alpha", 1f));
 				if (inTime + stayingTime > 0)
 					yield return new WaitForSeconds(inTime + stayingTime);
 
@@ -119,9 +119,9 @@ namespace Telreto.FxR.GUI
 			else
 			{
 				fadeBlack.alpha = 0f;
-				// Fades in to the given alpha, then HideBlackCard resets to 1 and fades to the
-				// same alpha again.
-				HOTween.To(fadeBlack, inTime, new TweenParms().Prop("alpha", alpha));
+				// Fades in to full black, then HideBlackCard resets to 1 and fades to the
+				// given alpha.
+				HOTween.To(fadeBlack, inTime, new TweenParms().Prop("alpha", 1f));
 
 				if (inTime + stayingTime > 0)
 					yield return new WaitForSeconds(inTime + stayingTime);
