@@ -20,11 +20,14 @@ namespace Telreto.FxR.GUI {
 		public override void Init (EntityMetaData metaData) {
 			base.Init (metaData);
 
-			// Cleared so a repeated Init does not duplicate keys. The model lists are not cleared
-			// here, so a second Init appends every item again.
+			// Cleared so a repeated Init does not duplicate keys. The model lists are cleared
+			// too, so a second Init does not append every item again.
 			lockedActorInvenKeys.Clear();
 			lockedWeaponInvenKeys.Clear();
 			lockedTrophyInvenKeys.Clear();
+			actors.Clear();
+			weapons.Clear();
+			trophys.Clear();
 			
 			if (ModelManager.Instance != null) {
 				var invenStorage = ModelManager.Instance.InventoryStorage;
