@@ -150,11 +150,10 @@ namespace Telreto.FxR.GUI {
 		public void OnSelectionChange() {
 			savedId = popup.selectedId;
 			
-			// Rows are refreshed before the sort runs, so the new order shows only on a later
-			// redraw.
-			UiList.RefreshAll();
-			
+			// The list is sorted before the rows are refreshed, so the new order shows at once.
 			SortList();
+			
+			UiList.RefreshAll();
 		}
 
 		public void SortList() {
@@ -273,10 +272,9 @@ namespace Telreto.FxR.GUI {
 					popup.items.Clear();
 
 					Hashtable ht = TextManager.Instance.GetValue<Hashtable> ("LevelUp.DropdownList");
-					// Items follow the Hashtable's enumeration order, which is not guaranteed to
-					// match the SortBy indices.
-					foreach (DictionaryEntry de in ht) {
-						popup.items.Add (de.Value as string);
+					// Items are added by index so that they match the SortBy indices.
+					for (int i = 0; i < ht.Count; i++) {
+						popup.items.Add (TextManager.Instance["LevelUp.DropdownList." + i]);
 					}
 				}
 			}
