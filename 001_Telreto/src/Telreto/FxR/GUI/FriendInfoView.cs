@@ -275,12 +275,12 @@ namespace Telreto.FxR.GUI
             RankDataStorage rankStorage = ModelManager.Instance.RankDataStorage;
             heroList[index].ActorRank.spriteName = actor != null ? rankStorage.GetIconName(actor.Rank) : string.Empty;
             heroList[index].WeaponRank.spriteName = weapon != null ? rankStorage.GetIconName(weapon.Rank) : string.Empty;
-            // Unlike the lines above, names and levels dereference weapon and actor directly, so
-            // both must be present.
-            string weaponName = TextManager.Instance["Weapon." + weapon.Id + ".Name"];
-            string actorName = TextManager.Instance["Hero." + actor.Id + ".Name"];
-            heroList[index].WeaponInfo.text = "Lv." + weapon.Level.ToString() + " " + weaponName;
-            heroList[index].ActorInfo.text = "Lv." + actor.Level.ToString() + " " + actorName;
+            // Names and levels are shown only for a weapon or actor that is present; a missing
+            // one leaves its label empty.
+            string weaponName = weapon != null ? TextManager.Instance["Weapon." + weapon.Id + ".Name"] : string.Empty;
+            string actorName = actor != null ? TextManager.Instance["Hero." + actor.Id + ".Name"] : string.Empty;
+            heroList[index].WeaponInfo.text = weapon != null ? "Lv." + weapon.Level.ToString() + " " + weaponName : string.Empty;
+            heroList[index].ActorInfo.text = actor != null ? "Lv." + actor.Level.ToString() + " " + actorName : string.Empty;
 
             ShowHero(heroList[index].SlotToUse, heroList[index].HeroPosition);
         }
