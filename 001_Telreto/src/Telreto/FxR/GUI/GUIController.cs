@@ -231,10 +231,10 @@ namespace Telreto.FxR.GUI
 		private void DestroyAllChildren(GameObject gameObject)
 		{
 			Transform transforms = gameObject.transform;
-			foreach (Transform transform in transforms)
+			for (int i = transforms.childCount - 1; i >= 0; i--)
 			{
-				// Destroys while enumerating the transform.
-				DestroyImmediate(transform.gameObject);
+				// Destroys from the last child so the remaining indices stay valid.
+				DestroyImmediate(transforms.GetChild(i).gameObject);
 			}
 		}
 
@@ -470,9 +470,12 @@ namespace Telreto.FxR.GUI
 			{
 				return;
 			}
-			// Last with a predicate throws InvalidOperationException when every open popup is a
-			// tooltip.
-			this.CloseEntityPopup(this._popupPanelList.Last(n => !this._tooltipPanelList.Contains(n)));
+			// Does nothing when every open popup is a tooltip.
+			GameObject target = this._popupPanelList.LastOrDefault(n => !this._tooltipPanelList.Contains(n));
+			if (target != null)
+			{
+				this.CloseEntityPopup(target);
+			}
 		}
 
 		public void CloseEntityTooltip()
