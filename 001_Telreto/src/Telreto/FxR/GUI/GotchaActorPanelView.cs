@@ -137,6 +137,8 @@ namespace Telreto.FxR.GUI
 				{
 					optionIcons[i].spriteName = os.GetInfo(target.OptionList[i]).IconSpriteName;
 					optionLabels[i].text = os.GetInfo(target.OptionList[i]).Name;
+					optionIcons[i].enabled = true;
+					optionLabels[i].enabled = true;
 					// attributeColors needs at least eight entries, with index 7 used for any
 					// option not listed.
 					switch(target.OptionList[i])
