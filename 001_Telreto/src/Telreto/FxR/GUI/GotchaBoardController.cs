@@ -60,8 +60,8 @@ namespace Telreto.FxR.GUI
 
         public void MakePlatforms()
         {
-            // Platforms are created only once. Later calls only re-apply the base and models to
-            // the platforms that already exist.
+            // Platforms are created once, and again after ClearItem. Later calls only re-apply the
+            // base and models to the platforms that already exist.
             if (!didAlreadyMakePlatforms)
             {
                 for (int i = 0; i < itemVectors.Count; ++i)
@@ -155,6 +155,8 @@ namespace Telreto.FxR.GUI
                 selected.parent = null;
                 Destroy(selected.gameObject);
             }
+            gotchaPlatformList.Clear();
+            didAlreadyMakePlatforms = false;
         }
 
         public void SetBling(bool enable)
