@@ -203,22 +203,25 @@ namespace Telreto.FxR.GUI
 		}
 
 		/// <summary>
-		/// Only one preview is removed, checked in the order actor, weapon, item; references are
-		/// not cleared afterwards.
+		/// Only one preview is removed, checked in the order actor, weapon, item; the removed
+		/// reference is cleared afterwards.
 		/// </summary>
 		public void RemovePlatformItem()
 		{
 			if (actorGUI != null)
 			{
 				GUIController.Instance.ActorWeaponPanel.HideHero(actorGUI);
+				actorGUI = null;
 			}
 			else if (weaponGUI != null)
 			{
 				GUIController.Instance.ActorWeaponPanel.HideWeapon(weaponGUI);
+				weaponGUI = null;
 			}
 			else if (itemGUI != null)
 			{
 				GUIController.Instance.ActorWeaponPanel.HideShopItem(itemGUI);
+				itemGUI = null;
 			}
 		}
 
