@@ -103,7 +103,7 @@ namespace Telreto.FxR.GUI
 
 			// Stops any level-up or rank-up tween still driving upgradeLabel's transform after the
 			// popup is gone.
-			HOTween.Kill (upgradeLabel);
+			if(upgradeLabel != null) HOTween.Kill (upgradeLabel.transform);
 		}
 
 		public void setCloseButtonLabel()
@@ -424,7 +424,7 @@ namespace Telreto.FxR.GUI
 		{
 			HOTween.To(upgradeLabel.transform, 0.3f, new TweenParms()
 				.Prop("localPosition", new Vector3(upgradeLabel.transform.localPosition.x, -25, upgradeLabel.transform.localPosition.z))
-				.Loops(-5, LoopType.Yoyo)
+				.Loops(5, LoopType.Yoyo)
 				.OnComplete(()=>{
 				upgradeLabel.transform.localPosition = new Vector3(upgradeLabel.transform.localPosition.x, -35, upgradeLabel.transform.localPosition.z);
 			}));
