@@ -87,6 +87,8 @@ namespace Telreto.FxR.GUI
 				{
 					optionIcons[i].spriteName = optionStorage.GetInfo(target.OptionList[i]).IconSpriteName;
 					optionLabels[i].text = optionStorage.GetInfo(target.OptionList[i]).Name;
+					optionIcons[i].enabled = true;
+					optionLabels[i].enabled = true;
                     switch(target.OptionList[i])
                     {
                         case "Fire":       optionLabels[i].color = attributeColors[0]; break;
@@ -106,8 +108,7 @@ namespace Telreto.FxR.GUI
 				}
 			}
 			
-			// Unused option slots are disabled, but slots that were filled are never re-enabled
-			// here, so a reused panel keeps earlier hidden slots hidden.
+			// Unused option slots are disabled; filled slots are re-enabled above.
 			for(int i = count; i < optionIcons.Count && i < optionLabels.Count; i++)
 			{
 				optionIcons[i].enabled = false;
