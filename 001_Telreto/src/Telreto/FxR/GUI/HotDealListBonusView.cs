@@ -92,7 +92,7 @@ namespace Telreto.FxR.GUI
 
 		private void SetInfo( string skinName, string rankName, int amount, bool isLimit, float texHeight )
 		{
-			emptyBG.gameObject.SetActive( false );
+			if ( emptyBG != null ) emptyBG.gameObject.SetActive( false );
 			if ( itemTexture != null )
 			{
 				itemTexture.gameObject.SetActive(true);
