@@ -53,7 +53,7 @@ namespace Telreto.FxR.GUI
 			{
 				Hashtable temp = cache[configData] as Hashtable;
 				
-				if(temp[imageUrl] != null)
+				if(imageUrl != null && temp[imageUrl] != null)
 				{
 					string url = temp[imageUrl] as string;
 					imageButtonPopupView.SetBannerImage(url);
