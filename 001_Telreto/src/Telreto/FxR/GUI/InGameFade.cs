@@ -62,9 +62,11 @@ namespace Telreto.FxR.GUI
 			}
 			else
 			{
-				// With an in time the white card is set transparent and simply waits; no fade-in
-				// tween is started for it.
+				// With an in time the white card is set transparent and tweened up to opaque.
 				this.fadeWhite.alpha = 0.0f;
+				Color targetColor = this.fadeWhite.color;
+				targetColor.a = 1.0f;
+				HOTween.To(this.fadeWhite, inTime, new TweenParms().Prop("color", targetColor));
 				if(inTime + stayingTime > 0.0f)
 				{
 					yield return new WaitForSeconds(inTime + stayingTime);
