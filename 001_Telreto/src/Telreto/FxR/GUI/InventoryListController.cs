@@ -154,6 +154,7 @@ namespace Telreto.FxR.GUI
             // Cleared before the storage checks, so a missing storage leaves an empty list, and
             // the early return also skips the RefreshAll below.
             _itemModels.Clear(); // show another type. so clear list.
+            _centeredIdx = -1;
 
             InventoryStorage storage = ModelManager.Instance.InventoryStorage;
 
