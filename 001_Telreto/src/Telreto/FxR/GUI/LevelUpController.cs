@@ -430,7 +430,9 @@ namespace Telreto.FxR.GUI
         /// </summary>
         private void SetSourceItems(List<IngredientModel> items)
         {
-            // Cleared first; a null argument leaves no ingredients.
+            if (items != null)
+                items = new List<IngredientModel>(items);
+            // Cleared after the argument is copied; a null argument leaves no ingredients.
             levelUpSourceModels.Clear();
 
             if (items != null)
