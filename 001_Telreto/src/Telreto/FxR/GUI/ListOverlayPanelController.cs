@@ -119,8 +119,8 @@ namespace Telreto.FxR.GUI
         /// <summary>リストが変更されたイベント.</summary>
         public void OnSelectionChange()
         {
-            // The popup index is taken directly as a SortBy value, so the dropdown table order
-            // must match the enum order.
+            // The popup index is taken directly as a SortBy value; the items are filled in key
+            // order, so the dropdown table's keys must match the enum values.
             this.savedId = this.popup.selectedId;
 
             this.SortList();
@@ -201,7 +201,13 @@ namespace Telreto.FxR.GUI
 
             Hashtable sortTabel = TextManager.Instance.GetValue<Hashtable>("Inventory.ListOverlayPanel.DropdownList" + equipType);
 
+            SortedList orderedTabel = new SortedList();
             foreach (DictionaryEntry sortData in sortTabel)
+            {
+                orderedTabel.Add(System.Convert.ToInt32(sortData.Key as string), sortData.Value);
+            }
+
+            foreach (DictionaryEntry sortData in orderedTabel)
             {
                 this.popup.items.Add(sortData.Value as string);
             }
