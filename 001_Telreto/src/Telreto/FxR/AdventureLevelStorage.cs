@@ -214,9 +214,8 @@ namespace Telreto.FxR
                                        GUIController.Instance.CloseEntityAllOverlayPanels();
                                    }
                                    // The overlay is closed before the error handler runs so any
-                                   // error popup is not hidden behind it.
-                                   ErrorHandleUtil.HandleApiError(code, err, param, () => { });
-                                   if (onFailed != null) onFailed();
+                                   // error popup is not hidden behind it; its OK runs onFailed.
+                                   ErrorHandleUtil.HandleApiError(code, err, param, () => { if (onFailed != null) onFailed(); });
                                });
             }
             else

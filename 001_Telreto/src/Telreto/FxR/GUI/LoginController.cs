@@ -1093,6 +1093,7 @@ namespace Telreto.FxR.GUI
                 },
                 ()=> 
                 {
+                    _phaseStatus = PhaseStatus.Wait;
                 }
                 ,false);
         }
@@ -1138,6 +1139,7 @@ namespace Telreto.FxR.GUI
             StatisticsManager.Instance.LogEventWithParameters("raw_join", new Dictionary<string, string>(){{"join_time", StatisticsManager.GetNowForLog()}});
             StatisticsManager.Instance.LogEventWithParameters("join", new Dictionary<string, string>(){{"join_time", StatisticsManager.GetNowForRangedLog()}});
 
+            _phase = Phase.LoadingUserInfo;
             CallUserInfoApi();
         }
 
