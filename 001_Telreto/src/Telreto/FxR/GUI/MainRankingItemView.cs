@@ -126,13 +126,16 @@ namespace Telreto.FxR.GUI {
                 return;
             }
 
-            // Only the self-subscriptions are removed here. A friend subscription left from an
-            // earlier SetItemInfo stays hooked.
+            // Unhook whatever this row was bound to before, including a friend subscription left
+            // from an earlier SetItemInfo.
             if (this.isMine) {
                 manager.UserDataStorage.UserDataChangedEvent -=
                     this.OnMyModelChanged;
                 manager.InventoryStorage.SlotChanged -=
                     this.OnMyModelChanged;
+            } else if (this.userId != null &&
+                       manager.FriendsStorage.Contains(this.userId)) {
+                manager.FriendsStorage[this.userId].FriendModelChanged -= this.OnFriendModelChanged;
             }
 
             this.ranking.SetActive(true);
@@ -169,6 +172,9 @@ namespace Telreto.FxR.GUI {
                     this.OnMyModelChanged;
                 manager.InventoryStorage.SlotChanged -=
                     this.OnMyModelChanged;
+            } else if (this.userId != null &&
+                       manager.FriendsStorage.Contains(this.userId)) {
+                manager.FriendsStorage[this.userId].FriendModelChanged -= this.OnFriendModelChanged;
             }
 
             this.ranking.SetActive(true);
