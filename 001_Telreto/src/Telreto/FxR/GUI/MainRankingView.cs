@@ -72,9 +72,15 @@ namespace Telreto.FxR.GUI {
             // and 1 second.
             if (ModelManager.Instance.SettingStorage.LastOpenedWindow.FocusToGlobalRanking == true) {
                 var globalStorage = ModelManager.Instance.GlobalRankingStorage;
+                if (globalStorage == null) {
+                    return;
+                }
                 time = TimeSpan.FromSeconds(globalStorage.RestOfIteration);
             } else {
                 var hellStorage = ModelManager.Instance.HellRankingStorage;
+                if (hellStorage == null) {
+                    return;
+                }
                 time = TimeSpan.FromSeconds(hellStorage.RestOfIteration);
             }
 
