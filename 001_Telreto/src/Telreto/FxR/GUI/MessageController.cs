@@ -167,12 +167,21 @@ namespace Telreto.FxR.GUI
                     // 트로피 획득 로깅
                     var questStorage = ModelManager.Instance.QuestStorage;
                     if (questStorage != null) {
+                        // Trophies still in the mailbox after the call were not received and are
+                        // not credited.
+                        if (datas.ContainsKey("presents")) {
+                            foreach (var present in ModelManager.Instance.PresentStorage.Presents) {
+                                if (present.AwardType == AwardTypeEnum.Trophy && trophyList.ContainsKey(present.Item_id)) {
+                                    trophyList[present.Item_id] = trophyList[present.Item_id] - present.Amount;
+                                }
+                            }
+                        }
                         foreach (KeyValuePair<string, int> trophyInfo in trophyList) {
                             // Trophy ids look like "Trophy_<n>". Ids whose remainder is not an
-                            // integer are not reported.
+                            // integer, and trophies none of which were received, are not reported.
                             string trophyIdFormat = trophyInfo.Key.Replace("Trophy_", string.Empty);
                             int trophyId = 0;
-                            if (int.TryParse(trophyIdFormat, out trophyId)) {
+                            if (trophyInfo.Value > 0 && int.TryParse(trophyIdFormat, out trophyId)) {
                                 questStorage.StoreQuestObject(QuestObjectiveType.Collect_Trophy, trophyInfo.Value, 
                                     QuestObjectiveType.Trophy, trophyId);
                             }
