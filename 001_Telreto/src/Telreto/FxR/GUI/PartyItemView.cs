@@ -226,8 +226,8 @@ namespace Telreto.FxR.GUI
 		private void FriendNameCut(string friendName)
 		{
 			// Drops two characters per pass and appends "..." until the name and score fit within
-			// a width of 11.
-			if((friendname.relativeSize.x + score.relativeSize.x) > 11f)
+			// a width of 11, or fewer than two characters of the name remain.
+			if((friendname.relativeSize.x + score.relativeSize.x) > 11f && friendName.Length >= 2)
 			{
 				friendName = friendName.Remove((friendName.Length - 2), 2);
 				friendname.text = string.Format("{0}...", friendName);
