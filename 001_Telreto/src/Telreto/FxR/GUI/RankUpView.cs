@@ -261,6 +261,11 @@ namespace Telreto.FxR.GUI
         /// </summary>
         private void SetFeverBannerIcon()
         {
+            if (feverInfoLabel == null)
+            {
+                return;
+            }
+
             bool isTrainingFever = FeverManager.Instance.CheckFeverState(FeverType.TRAINING);
 
             feverInfoLabel.SetMainLabel(TextManager.Instance["Fever.LevelUp.InfoLabel.Title"]);
