@@ -317,7 +317,8 @@ namespace Telreto.FxR.GUI
       ModelManager.Instance.SettingStorage.StoryModeActive = false;
       FriendModel prvSelectedFriend = ModelManager.Instance.FriendsStorage[prvSelectedFriendId];
 
-      // Unlike the story-mode path, CenteredFriend is not null-checked here.
+      // As in the story-mode path, the tap does nothing when no friend is centered.
+      if (inventoryListController.CenteredFriend == null) { return; }
       if (inventoryListController.CenteredFriend != prvSelectedFriend
           && !inventoryListController.CenteredFriend.Equals("InAppNPC"))
       {
@@ -360,6 +361,7 @@ namespace Telreto.FxR.GUI
       ModelManager.Instance.SettingStorage.BlitzModeActive = false;
       ModelManager.Instance.SettingStorage.StoryModeActive = false;
       FriendModel prvSelectedFriend = ModelManager.Instance.FriendsStorage[prvSelectedFriendId];
+      if (inventoryListController.CenteredFriend == null) { return; }
       if (inventoryListController.CenteredFriend != prvSelectedFriend &&
           !inventoryListController.CenteredFriend.Equals("InAppNPC"))
       {
@@ -402,6 +404,7 @@ namespace Telreto.FxR.GUI
       ModelManager.Instance.SettingStorage.BlitzModeActive = false;
       ModelManager.Instance.SettingStorage.StoryModeActive = false;
       FriendModel prvSelectedFriend = ModelManager.Instance.FriendsStorage[prvSelectedFriendId];
+      if (inventoryListController.CenteredFriend == null) { return; }
       if (inventoryListController.CenteredFriend != prvSelectedFriend &&
           !inventoryListController.CenteredFriend.Equals("InAppNPC"))
       {
