@@ -285,6 +285,9 @@ namespace Telreto.FxR.GUI
 
 			if(ModelManager.Instance != null && ModelManager.Instance.ItemStorage != null)
 				ModelManager.Instance.ItemStorage.ItemChanged -= OnItemsChanged;
+
+			if(ModelManager.Instance != null && ModelManager.Instance.UserDataStorage != null)
+				ModelManager.Instance.UserDataStorage.UserDataChangedEvent -= OnMoneyRetrieved;
 			
 			// Unlike the check just above, ModelManager.Instance is not checked for null here.
 			InventoryStorage inventoryStorage = ModelManager.Instance.InventoryStorage;
