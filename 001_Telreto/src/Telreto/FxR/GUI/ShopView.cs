@@ -56,8 +56,11 @@ namespace Telreto.FxR.GUI
             }
 
             OnShopInfoChanged();
-            // Runs once even without events, so ItemStorage must exist here or this throws.
-            OnItemsChanged();
+            // Runs once even without events, when ItemStorage exists.
+            if (itemStorage != null)
+            {
+                OnItemsChanged();
+            }
         }
 
         private void OnShopInfoChanged()
