@@ -500,7 +500,7 @@ namespace Telreto.FxR.GUI
 									
 									// Error codes -18, -23 and -19 show their own popups and
 									// continue the flow. Other errors go through the generic
-									// handler, which does not continue the flow.
+									// handler, whose popup continues the flow.
 									if (code == -18)
 									{
 										PopupUtil.ShowAlertPopupTextKey("Error.GameFriendFull", onCompletePresentPoint);
@@ -515,7 +515,7 @@ namespace Telreto.FxR.GUI
 									}
 									else
 									{
-										ErrorHandleUtil.HandleApiError(code, message, param);
+										ErrorHandleUtil.HandleApiError(code, message, param, onCompletePresentPoint);
 									}
 							});
 						}, onCompletePresentPoint);					
