@@ -523,9 +523,9 @@ namespace Telreto.FxR.GUI
 
         public void PlayLevelInfo(int startLevel, int endLevel, float startExp, float endExp, int getExp, System.Action onComplete)
         {
-            // The getExp argument is not passed on; the plate always receives 0 for gained
+            // The getExp argument is passed on to the plate as the gained
             // experience.
-            levelPlate.PlayExpInfo(startLevel, endLevel, startExp, endExp, 0, onComplete);
+            levelPlate.PlayExpInfo(startLevel, endLevel, startExp, endExp, getExp, onComplete);
         }
     }
 
