@@ -15,6 +15,8 @@ namespace Telreto.FxR.GUI {
 		/// this many.
 		/// </summary>
 		private static int MAXSLOT = 6;
+
+		private string currentTab;
 		
 		[SerializeField]
 		private GameObject tabs;
@@ -46,6 +48,7 @@ namespace Telreto.FxR.GUI {
 			ShopSlotController[] slotlist = slots.GetComponentsInChildren<ShopSlotController>();
 			ShopStorage shopStorage = ModelManager.Instance.ShopStorage;
 			Dictionary<string, ShopStorage.ProductInfo> products = null;
+			currentTab = productType;
 			
 			
 			// An empty product list triggers a load and fills slots in the callback; products
@@ -53,6 +56,7 @@ namespace Telreto.FxR.GUI {
 			if (productType == "coin") {
 				 if (shopStorage.ApProducts.Count == 0){
 					Action callback = delegate() {
+						if (currentTab != productType) return;
 						products = shopStorage.ApProducts;
 						MakeTabSlots(slotlist, products, productType);
 					};
@@ -65,6 +69,7 @@ namespace Telreto.FxR.GUI {
 			} else if (productType == "ruby2") {
 				if (shopStorage.MoneyProducts.Count == 0) {
 				Action callback = delegate() {
+						if (currentTab != productType) return;
 						products = shopStorage.MoneyProducts;
 						MakeTabSlots(slotlist, products, productType);
 					};
@@ -77,6 +82,7 @@ namespace Telreto.FxR.GUI {
 			} else if (productType == "crystal") {
 				if (shopStorage.CashProducts.Count == 0) {
 					Action callback = delegate () {
+						if (currentTab != productType) return;
 						products = shopStorage.CashProducts;
 						MakeTabSlots(slotlist, products, productType);
 					};
@@ -89,6 +95,7 @@ namespace Telreto.FxR.GUI {
 			} else {
 				if (shopStorage.GotchaProducts.Count == 0) {
 					Action callback = delegate () {
+						if (currentTab != productType) return;
 						products = shopStorage.GotchaProducts;
 						MakeTabSlots(slotlist, products, productType);
 					};
