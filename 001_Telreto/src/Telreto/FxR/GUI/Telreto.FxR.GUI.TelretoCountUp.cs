@@ -258,7 +258,10 @@ namespace Telreto.FxR.GUI
 				// The handler is unsubscribed around the assignment so that setting the final text
 				// does not trigger a new animation.
 				this.animationTarget.textChanged -= new UILabel2.OnTextChanged(this.OnTextChanged);
-				this.animationTarget.text = this.resultText;
+				if (this.resultText != null)
+				{
+					this.animationTarget.text = this.resultText;
+				}
 				this.animationTarget.textChanged += new UILabel2.OnTextChanged(this.OnTextChanged);
 			}
 		}
