@@ -81,8 +81,8 @@ namespace Telreto.FxR.GUI
 
         void OnItemListChanged()
         {
-            // Every rebuild appends friends to rankingItems without clearing it, so each change
-            // event adds them again.
+            // Friend entries are removed before each rebuild; only the player's own entry is kept.
+            rankingItems.RemoveAll(i => !i.IsMine);
             MakeFriendList();
             UiList.RefreshAll();
         }
