@@ -317,9 +317,11 @@ namespace Telreto.FxR
 						// game_id expired
 						} else if (code == -1000) {
 							GameEndCache.RemoveCache();
+							WrapCallbackAction(failedAction)();
 							ErrorHandleUtil.HandleApiError(code, message, param);
 						} else {
-							// For any other code the cache is kept and isWorking is not cleared.
+							// For any other code the cache is kept.
+							WrapCallbackAction(failedAction)();
 							ErrorHandleUtil.HandleApiError(code, message, param);
 						}
 					});
