@@ -118,7 +118,7 @@ namespace Telreto.FxR
         {
             base.Init();
             MemoryKeyValueCache cache = ApiManager.Instance.Cache;
-            cache.Register(this.OnSessionChanged, new string[] { "rivals", "global_ranking_iteration" ,"league_main_grade","league_sub_grade"});
+            cache.Register(this.OnSessionChanged, new string[] { "rivals", "global_ranking_iteration", "rest_of_global_ranking_iteration" ,"league_main_grade","league_sub_grade"});
             cache.Register(this.OnRankingDataChanged, new string[] { "global_ranking_dirty","score" });
             cache.Register(this.OnWeeklyRankingRewardChanged, new string[] { "weekly_global_ranking", "old_rivals" });
             cache.Register(this.OnPrivacyTypeChanged, new string[] { "privacy_type" });
@@ -247,9 +247,6 @@ namespace Telreto.FxR
                 }
                 RefreshUserLeagueRanking();
             }
-            // Registration lists global_ranking_iteration, but this reads
-            // rest_of_global_ranking_iteration; it applies only when that key is present in the
-            // changed set.
             if (changed.ContainsKey("rest_of_global_ranking_iteration"))
             {
                 _global_ranking_iteration = (double)changed["rest_of_global_ranking_iteration"];
@@ -401,12 +398,14 @@ namespace Telreto.FxR
                 ApiManager.Instance.CallApi("global_ranking", form,
                     (datas) =>
                     {
-                        // The flag clears only on success; the error callback leaves it set, so no
-                        // further ranking request is sent after a failure.
+                        // The flag clears on success and on error, so a later ranking request can
+                        // be sent after a failure.
                         _isApiCalling = false;
                     },
                     (code, msg, param) =>
                     {
+                        _isApiCalling = false;
+                        Debug.LogWarning("GlobalRankingStorage => global_ranking failed: " + code + " " + msg);
                     });
             }
         }
@@ -448,6 +447,7 @@ namespace Telreto.FxR
                     },
                     (code, msg, param) =>
                     {
+                        _isApiCalling = false;
                         GUIController.Instance.CloseEntityAllPopups();
                         ErrorHandleUtil.HandleApiError(code, msg, param);
                     });
