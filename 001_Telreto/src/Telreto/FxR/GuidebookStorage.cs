@@ -270,6 +270,7 @@ namespace Telreto.FxR
                             // back as double.
                             newHashtable.Attack = (int)(double)outerTable["attack"];
                             newHashtable.Cooltime = (float)(double)outerTable["cooltime"];
+                            newHashtable.Critical = (double)outerTable["critical"];
                             newHashtable.OptionList = outerTable["options"] as ArrayList;
                             newHashtable.Rank = outerTable["rank"] as string;
                             newHashtable.Collected = (bool)outerTable["collect"];
