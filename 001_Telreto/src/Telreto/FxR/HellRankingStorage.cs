@@ -141,13 +141,13 @@ namespace Telreto.FxR
             // register data cache
             MemoryKeyValueCache cache = ApiManager.Instance.Cache;
             // Key names must match the server payload. RefreshRankingData reads
-            // "rest_of_hell_ranking_iteration" and "check_sleeped", which are not in this list, so
-            // those two are applied only when they arrive in the same change set as a listed key,
-            // or from the cached reward table.
+            // "check_sleeped", which is not in this list, so it is applied only when it
+            // arrives in the same change set as a listed key, or from the cached reward table.
             cache.Register(OnSessionChanged, new[]
             {
                 "hell_rivals"
                 , "hell_ranking_iteration"
+                , "rest_of_hell_ranking_iteration"
                 , "hell_league_main_grade"
                 , "hell_league_sub_grade"
             });
