@@ -108,6 +108,10 @@ namespace Telreto.FxR
 
         public void OnDestroy()
         {
+            if (this.effector != null)
+            {
+                Destroy(this.effector.gameObject);
+            }
             if(this.targetLabel != null){
                 // Clears every textChanged subscriber, not only the one added in Awake.
                 this.targetLabel.textChanged = null;
