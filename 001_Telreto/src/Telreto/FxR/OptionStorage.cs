@@ -143,9 +143,9 @@ namespace Telreto.FxR
 								}
 							}
 							else {
-								// The actor option is dropped only when the types match. When the
-								// types differ, the stronger weapon option is already excluded by
-								// the condition, and the actor option is kept.
+								// The actor option is dropped here when the types match. When the
+								// types differ, it is dropped only if the condition kept the
+								// stronger weapon option.
 								if(actorOptionIdList.Contains(actorOptionId)) {
 									actorOptionIdList.Remove(actorOptionId);
 								}
@@ -160,6 +160,9 @@ namespace Telreto.FxR
 								if(weaponOptionIdList.Contains(weaponOptionId)) {
 									weaponOptionIdList.Remove(weaponOptionId);
 								}
+							}
+							else if(weaponOptionIdList.Contains(weaponOptionId)) {
+								actorOptionIdList.Remove(actorOptionId);
 							}
 						}
 					}
