@@ -263,8 +263,8 @@ namespace Telreto.FxR
                         }
                     }
                     
-                    // partynames is read without a null check, so a size with bonus data but no
-                    // name list throws here.
+                    // A size with bonus data but no name list keeps its entries without names.
+                    if (partynames != null)
                     foreach (var block in partynames)
                     {
                         foreach (var partyId in (block as Hashtable).Keys)
