@@ -37,7 +37,7 @@ namespace Telreto.FxR
             // under presentsParent.
             foreach (PresentModel model in this.presents)
             {
-                UnityEngine.Object.DestroyImmediate(model);
+                UnityEngine.Object.DestroyImmediate(model.gameObject);
             }
             this.presents.Clear();
         }
