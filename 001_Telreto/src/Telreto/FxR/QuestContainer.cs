@@ -353,9 +353,9 @@ namespace Telreto.FxR
                         }
                     }
 
-                    // Unknown objective names all map to Unknown, so a second unknown key makes
-                    // Add throw.
-                    questObjects.Add(EnumParser.Parse(objectKey, QuestObjectiveType.Unknown), new QuestObjective(order, value, isContinuity));
+                    // Unknown objective names all map to Unknown, so a later unknown key replaces
+                    // the earlier one.
+                    questObjects[EnumParser.Parse(objectKey, QuestObjectiveType.Unknown)] = new QuestObjective(order, value, isContinuity);
                 }
 
                 return questObjects;
@@ -401,8 +401,8 @@ namespace Telreto.FxR
 
 
         /// <summary>
-        /// Narrows the stage window from the extra Stage condition. With end 5: Equal 3 gives start
-        /// 5 and end 3, More 3 gives 5..5, Less 3 gives 0..3. Returns false and 0..end when there
+        /// Narrows the stage window from the extra Stage condition. With end 5: Equal 3 gives
+        /// 3..3, More 3 gives 3..5, Less 3 gives 0..3. Returns false and 0..end when there
         /// is no stage condition.
         /// </summary>
         public bool GetStageRange(int end, out int startStage, out int endStage)
@@ -418,12 +418,12 @@ namespace Telreto.FxR
                 switch (stage_additional.order_type)
                 {
                     case QuestObjectOrder.Equal:
-                        startStage = (stageValue > end) ? stageValue : end;
+                        startStage = stageValue;
                         endStage = (stageValue > end) ? end : stageValue;
                         break;
 
                     case QuestObjectOrder.More:
-                        startStage = (stageValue > end) ? stageValue : end;
+                        startStage = stageValue;
                         endStage = end;
                         break;
 
