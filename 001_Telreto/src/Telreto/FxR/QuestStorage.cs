@@ -457,6 +457,10 @@ namespace Telreto.FxR
                 Hashtable req = hashtable2;
                 foreach (string str in this.call_server)
                 {
+                    if (!this.questStorage.ContainsKey(str))
+                    {
+                        continue;
+                    }
                     // Quest keys and objective names are sent in lower case.
                     string str2 = str.ToLower();
                     Hashtable hash = new Hashtable();
