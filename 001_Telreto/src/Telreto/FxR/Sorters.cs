@@ -278,10 +278,9 @@ namespace Telreto.FxR
             /// </summary>
             public static int SortByAttack(FriendModel a, FriendModel b)
             {
-                // Descending by weighted attack. The int subtraction is unclamped and can overflow
-                // when one friend's weight is -MAXINT and the other's is MAXINT, flipping the
-                // sign.
-                return GetVal(GetTotalAttack(b.Slot), b) - GetVal(GetTotalAttack(a.Slot), a);
+                // Descending by weighted attack. The weighted values are long and compared, not
+                // subtracted, so opposite group weights cannot overflow and flip the sign.
+                return GetVal(GetTotalAttack(b.Slot), b).CompareTo(GetVal(GetTotalAttack(a.Slot), a));
             }
 
             /// <summary>
@@ -310,7 +309,7 @@ namespace Telreto.FxR
             /// </summary>
             public static int SortByRank(FriendModel a, FriendModel b)
             {
-                return ifZero(a, b, GetVal(RankToInt(b.Slot.ActorModel.Rank), b) - GetVal(RankToInt(a.Slot.ActorModel.Rank), a));
+                return ifZero(a, b, GetVal(RankToInt(b.Slot.ActorModel.Rank), b).CompareTo(GetVal(RankToInt(a.Slot.ActorModel.Rank), a)));
             }
 
             /// <summary>
@@ -329,14 +328,14 @@ namespace Telreto.FxR
             public static int SortByLastGamePlayTime(FriendModel a, FriendModel b)
             {
                 // LastGamePlayTime is truncated to int before weighting.
-                return ifZero(a, b, GetVal((int)b.FriendSocialPlatform.LastGamePlayTime, b) - GetVal((int)a.FriendSocialPlatform.LastGamePlayTime, a));
+                return ifZero(a, b, GetVal((int)b.FriendSocialPlatform.LastGamePlayTime, b).CompareTo(GetVal((int)a.FriendSocialPlatform.LastGamePlayTime, a)));
             }
 
 
             /// <summary>
             /// 그룹에 해당하는 가중치를 부여하여 sort시에 상위로 올라가도록 한다.
             /// </summary>
-            static int GetVal(int val, FriendModel a)
+            static long GetVal(long val, FriendModel a)
             {
                 // Friends with a receivable present get -MAXINT (+1073741814) and rise to the top
                 // of the descending sorts; friends who cannot be sent AP get MAXINT and sink. A
