@@ -158,8 +158,10 @@ namespace Telreto.FxR
 
         public void StopBGM()
         {
-            // Only bgm is stopped here; title and gameOver keep playing if they were active.
+            // All three music tracks are stopped here.
             bgm.Stop();
+            title.Stop();
+            gameOver.Stop();
             isPlayingBGM = false;
             currentBGMType = CurrentBGMType.NONE;
         }
