@@ -15,7 +15,8 @@ namespace Telreto.FxR {
     public static TestValueManager Instance {
       get {
           if (instance == null && !didFindBefore) {
-              instance = GameObject.Find(lookupName).GetComponent<TestValueManager>();
+              GameObject found = GameObject.Find(lookupName);
+              instance = found != null ? found.GetComponent<TestValueManager>() : null;
               if (instance == null) Debug.Log("Couldn't find GameObject: "+lookupName);
               didFindBefore = true;
               return instance;
