@@ -759,7 +759,7 @@ namespace Telreto.FxR
             // Login keys are handled apart from the other game data because they are written back
             // to player prefs.
             apiCache.Register(OnUserIdDataUpdate, "user_id", "token", "nickname", "social_code");
-            apiCache.Register(OnApiDataChanged, "message_allow", "money", "cash", "items", "gotcha_ticket", "max_score", "cur_score", "hell_max_score", "hell_cur_score", "world", "review", "present_point", "target_present_point", "privacy_type", "represent_slot_num");
+            apiCache.Register(OnApiDataChanged, "message_allow", "money", "cash", "items", "gotcha_ticket", "max_score", "score", "hell_max_score", "hell_score", "world", "review", "present_point", "target_present_point", "privacy_type", "represent_slot_num");
 
             UnityEngine.Debug.Log("UserDataStorage => Init)");
         }
