@@ -20,7 +20,7 @@ namespace Telreto.FxR.Util
 			{
 				_pausedTime = unixTime;
 			}
-			else if ( unixTime - _pausedTime > _invokeTime )
+			else if ( _pausedTime > 0 && unixTime - _pausedTime > _invokeTime )
 			{
 				_target.SendMessage( _methodName );
 			}
