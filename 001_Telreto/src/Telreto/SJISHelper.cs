@@ -36,9 +36,9 @@ namespace Telreto
 			byte hiByte, loByte;
 			loByte = textBytes[offset++];
 
-			// A byte without the high bit set stands alone. Any other byte is taken as the lead
-			// byte of a two-byte code, e.g. 0x82 0xA0 gives 0x82A0.
-			if ((loByte & 0x80) == 0)
+			// A byte without the high bit set, or a half-width katakana byte (0xA1-0xDF), stands alone.
+			// Any other byte is taken as the lead byte of a two-byte code, e.g. 0x82 0xA0 gives 0x82A0.
+			if ((loByte & 0x80) == 0 || (loByte >= 0xA1 && loByte <= 0xDF))
 			{
 				return loByte;
 			}
