@@ -339,7 +339,9 @@ public class TileGroupSelector : MonoBehaviour
                 int durationLevel = HeroController.Instance.HeroEffect.BerserkDurationLevel;
                 // This default pick runs before the level switch. A level whose list is empty
                 // keeps this Normal_1 pick.
-                berserkTileGroupName = berserkTileGroupNamesForNormal_1[Random.Range(0,berserkTileGroupNamesForNormal_1.Count)];
+                if(berserkTileGroupNamesForNormal_1.Count > 0){
+                    berserkTileGroupName = berserkTileGroupNamesForNormal_1[Random.Range(0,berserkTileGroupNamesForNormal_1.Count)];
+                }
                 switch(durationLevel){
                     case 0:
                         if(berserkTileGroupNamesForNormal_1.Count > 0){
