@@ -165,7 +165,8 @@ public class TutorialController : MonoBehaviour
 		
 		isTutorial = false;
 		InputController.Instance.PossibleInput = IngameInputCondition.ALL;
-        dialogueObject.SetActive(false);
+        if(dialogueObject != null)
+            dialogueObject.SetActive(false);
 		TileController.Instance.ResetAfterTutorial();
     }
 
