@@ -117,9 +117,12 @@ public class TutorialManager : MonoBehaviour
         TutorialContents contents = FindOpeningTutorialContents(entityName);
         if (contents != null)
         {
-            // PlayTutorialContents does not stop a coroutine that is already running, so calling
-            // this during playback can start a second run.
-            PlayTutorialContents(contents);
+            // PlayTutorialContents does not stop a coroutine that is already running, so nothing
+            // new starts during playback.
+            if (!IsPlayingTutorial)
+            {
+                PlayTutorialContents(contents);
+            }
         }
     }
 
