@@ -143,9 +143,9 @@ public class TutorialSequence : MonoBehaviour
             return false;
         }
 
-        // Returns true while passedTime is still within the duration. For example, with a duration
-        // of 3, a passedTime of 2 gives true and a passedTime of 4 gives false.
-        if(dialog.duration < passedTime)
+        // Returns true once passedTime has reached the duration. For example, with a duration
+        // of 3, a passedTime of 2 gives false and a passedTime of 4 gives true.
+        if(passedTime < dialog.duration)
         {
             return false;
         }
