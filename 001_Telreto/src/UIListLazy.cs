@@ -120,6 +120,7 @@ public class UIListLazy : MonoBehaviour {
 
         set {
             _bounds = value;
+            _isBoundsChanged = false;
         }
     }
 
