@@ -369,7 +369,7 @@ public class VisualizationController : MonoBehaviour
 
         if (Telreto.FxR.ModelManager.Instance.SettingStorage.BlitzModeActive)
         {
-            this.blitzTargetCarrier.SetActive(false);
+            this.blitzTargetCarrier.SetActive(true);
         }
         else
         {
