@@ -97,6 +97,9 @@ namespace Telreto.Tests
 			string[] shown = output.Split("scene InGame\n");
 			Assert.Equal(3, shown.Length);
 			Assert.NotEqual(Distance(shown[1]), Distance(shown[2]));
+			// The HUD's numbers show from the start, 0 before the first kill and ruby.
+			Assert.Contains("scoreLabel \"0\"", shown[1]);
+			Assert.Contains("gemCountLabel \"0\"", shown[1]);
 		}
 
 		/// <summary>The slime killed drops a ruby (5) beside the two on the tiles (10); a ruby fever (x2) drops it twice.
