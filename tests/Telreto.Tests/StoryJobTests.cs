@@ -83,6 +83,18 @@ namespace Telreto.Tests
 			Assert.Matches("apGetTimerLabel \"\\d+:\\d\\d\"", shows[shows.Length - 1]);
 		}
 
+		/// <summary>A jump and a double jump, then two touches while the leader is still in the air: it jumps once on landing.</summary>
+		[Fact]
+		public void TwoJumpTouchesInTheAir_JumpOnceOnLanding()
+		{
+			string output = new PlayerRun().PlayFromMainPage(ToStoryRun[0], ToStoryRun[1], ToStoryRun[2], "touch left", "touch left", "frames 3", "touch left", "touch left",
+				"frames 30", "click PauseButton", "click MainButton");
+
+			string storyEnd = output.Substring(output.IndexOf("api/story_end"));
+			Assert.Contains("\"Jumped\":2", storyEnd);
+			Assert.Contains("\"Double_jumped\":1", storyEnd);
+		}
+
 		[Fact]
 		public void StoryRun_RefusedForWantOfAp_ShowsTheGamesPopupAndStaysInTheMenus()
 		{
