@@ -28,8 +28,9 @@ public class UILabel2IntCache : MonoBehaviour {
         set
         {
             // The first assignment always writes the text, even if it equals the serialized value.
-            if (previousValue != value || !isInited)
+            if (previousValue != value || !hasSet)
             {
+                hasSet = true;
                 previousValue = value;
                 SetText(previousValue);
             }
