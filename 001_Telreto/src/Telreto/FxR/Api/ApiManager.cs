@@ -72,7 +72,7 @@ namespace Telreto.FxR.Api
 			{
 				if (instance == null && didFindBefore == false)
 				{
-					instance = GameObject.Find(lookupName).GetComponent<ApiManager>();
+					instance = GameObject.Find(lookupName)?.GetComponent<ApiManager>();
 					
 					if (instance == null)
 					{
