@@ -29,6 +29,16 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void MainPageOpenedAgainDuringItsTutorial_ShowsTheTooltipOnce()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["tutorial_info"] = "{\"tutorial_clear\":[\"Ingame_Common\"]}";
+			string output = run.PlayFromMainPage("click ForgeButton", "click HomeButton", "show");
+
+			Assert.Single(Regex.Matches(PlayerRun.LastScreen(output), "TutorialTooltip\n"));
+		}
+
+		[Fact]
 		public void Opening_ThenTheTutorialRun_WaitsForJumpAndAttack_SendsTutorialClear_AndReachesTheMainPage()
 		{
 			PlayerRun run = new PlayerRun();
