@@ -234,6 +234,22 @@ namespace Telreto.Tests
 			Assert.Contains("scene InGame loaded", resent);
 		}
 
+		/// <summary>A resend of the cached game_end that fails again (busy: the cache is kept; -1000, the game expired: it is
+		/// dropped) leaves the start free: the next Get Set sends the cache once more, or starts the game.</summary>
+		[Theory]
+		[InlineData(-4, "api/game_end\n")]
+		[InlineData(-1000, "api/game_start\n")]
+		public void AResentGameEndFailingAgain_LeavesTheNextGetSetFree(int status, string next)
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["game_end"] = "{\"common\":{\"status\":" + status + "}}";
+			string output = run.PlayFromMainPage(ToReady[0], ToReady[1], "click GetSetButton", "click PauseButton", "click MainButton", "click OkButton",
+				ToReady[0], ToReady[1], "click GetSetButton", "click OkButton", ToReady[0], ToReady[1], "click GetSetButton");
+
+			string resent = output.Substring(output.IndexOf("api/game_end\n", output.IndexOf("api/game_end\n") + 1) + 1);
+			Assert.Contains(next, resent);
+		}
+
 		static string Field(string request, string name)
 		{
 			int at = request.IndexOf("\"" + name + "\":");
