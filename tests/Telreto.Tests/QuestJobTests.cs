@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using Telreto.FxR;
 using Xunit;
 
@@ -36,6 +37,20 @@ namespace Telreto.Tests
 			string after = output.Substring(output.LastIndexOf("scene OutGame\n"));
 			Assert.Contains("ルビーが200足りません。", after);
 			Assert.Contains("Message \"敵を30体倒す\"", after);
+		}
+
+		/// <summary>A quest with two objectives this client does not know (a newer server's) still loads: the main page and the quest list.</summary>
+		[Fact]
+		public void AQuestWithTwoUnknownObjectives_StillLoads()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["login"] = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "login.json"))
+				.Replace("\"Distance\": { \"order\": \"More\", \"value\": 1000 } }", "\"Distance\": { \"order\": \"More\", \"value\": 1000 }, \"Jumped_far\": { \"order\": \"More\", \"value\": 3 }, \"Kicked\": { \"order\": \"More\", \"value\": 2 } }")
+				.Replace("\"Distance\": { \"value\": 1000 } }", "\"Distance\": { \"value\": 1000 }, \"Jumped_far\": { \"value\": 1 }, \"Kicked\": { \"value\": 0 } }");
+			string shown = PlayerRun.LastScreen(run.PlayFromMainPage("click QuestButton", "show"));
+
+			Assert.Contains("QuestPanel", shown);
+			Assert.Contains("Message \"1000m走る\"", shown);
 		}
 
 		static Hashtable Quest(bool increasing, int progress)
