@@ -391,7 +391,7 @@ namespace Telreto.FxR.GUI
 		private void SetBadgeInfo()
 		{
 			// プレゼント数の表示
-			if (ModelManager.Instance.PresentStorage.Present_count != 0) {
+			if (ModelManager.Instance.PresentStorage != null && ModelManager.Instance.PresentStorage.Present_count != 0) {
 				this.messageBadgeLabel.text = ModelManager.Instance.PresentStorage.Present_count.ToString();
 				this.messageBadge.gameObject.SetActive(true);
 			} else {
