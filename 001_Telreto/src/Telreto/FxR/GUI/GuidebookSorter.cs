@@ -134,9 +134,9 @@ namespace Telreto.FxR.GUI
             // type.
             Hashtable sortTable = TextManager.Instance.GetValue<Hashtable>("Guidebook.ListOverlayPanel.DropdownList" + guidebookType.ToString());
 
-            foreach (DictionaryEntry sortItem in sortTable)
+            for (int i = 0; i < sortTable.Count; i++)
             {
-                popup.items.Add(sortItem.Value as string);
+                popup.items.Add(sortTable[i.ToString()] as string);
             }
 
             if (guidebookType != GuidebookListController.GuidebookItemType.Party)
