@@ -96,9 +96,9 @@ namespace Telreto.FxR.GUI
 			popup.items.Clear();
 			// Dropdown entries come from a localized table keyed by the list type name.
 			var sortTable = TextManager.Instance.GetValue<Hashtable>("Guidebook.ListOverlayPanel.DropdownList" + guidebookType);
-			foreach (DictionaryEntry item in sortTable)
+			for (int i = 0; i < sortTable.Count; i++)
 			{
-				popup.items.Add(item.Value as string);                                
+				popup.items.Add(sortTable[i.ToString()] as string);                                
 			}            
 
 			if (guidebookType == GuidebookListController.GuidebookItemType.Party)
