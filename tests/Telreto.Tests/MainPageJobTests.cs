@@ -118,6 +118,15 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void BottomBar_FromTheQuestPageToTheSettings_DropsTheQuestNotice()
+		{
+			string shown = PlayerRun.LastScreen(new PlayerRun().PlayFromMainPage("click QuestButton", "click OthersButton", "click OptionButton", "show"));
+
+			Assert.Contains("SubLabel \"設定\"", shown);
+			Assert.DoesNotContain("クエストを達成して報酬を受け取ろう", shown);
+		}
+
+		[Fact]
 		public void Launchpad_CafeButtonOpensTheCafeUrlOfTheConfig()
 		{
 			string output = new PlayerRun().PlayFromMainPage("click OthersButton", "click CafeButton");
