@@ -251,6 +251,9 @@ namespace Telreto.FxR.GUI
 
 		void SetFeverBannerIcon()
 		{
+			if (feverInfoLabel == null)
+				return;
+
 			bool isFeverState = FeverManager.Instance.CheckFeverState(FeverType.TRAINING);
 			feverInfoLabel.SetMainLabel(TextManager.Instance["Fever.LevelUp.InfoLabel.Title"]);
 			feverInfoLabel.gameObject.SetActive(isFeverState);
