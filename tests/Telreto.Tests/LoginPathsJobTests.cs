@@ -117,5 +117,27 @@ namespace Telreto.Tests
 			Assert.Contains("バージョンエラー", PlayerRun.LastScreen(version));
 			Assert.Equal(1, Regex.Matches(version, "scene OutGame\n").Count);
 		}
+
+		[Fact]
+		public void LoginFailingAfterTheJoin_OkRetriesTheLogin_NotTheJoin()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["login"] = "{\"common\":{\"status\":-2,\"msg\":\"db\"}}";
+			string output = run.Play("click OkButton", "click JoinButton", "input Nickname Hana", "click SubmitButton", "click OkButton", "click OkButton");
+
+			Assert.Equal(1, Regex.Matches(output, "api/join_telreto\n").Count);
+			Assert.Equal(2, Regex.Matches(output, "api/login\n").Count);
+		}
+
+		[Fact]
+		public void AdventureLevelFailing_ShowsTheError_AndOkRetriesIt()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["adventure_level_info"] = "{\"common\":{\"status\":-2,\"msg\":\"db\"}}";
+			string output = run.Play("click OkButton", "click JoinButton", "input Nickname Hana", "click SubmitButton", "click OkButton", "show", "click OkButton");
+
+			Assert.Contains("AlertPopupPanel", PlayerRun.LastScreen(output));
+			Assert.Equal(2, Regex.Matches(output, "api/adventure_level_info\n").Count);
+		}
 	}
 }
