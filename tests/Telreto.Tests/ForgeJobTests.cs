@@ -25,6 +25,16 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void LevelUp_ANewTargetAfterTheIngredients_KeepsTheIngredients()
+		{
+			string output = new PlayerRun().PlayFromMainPage("click ForgeButton", "click LevelUp/TargetButton", "click ForgeListItem(Clone)", "click ConfirmButton",
+				"click SourceButton", "click ForgeSourceListItem(Clone)", "click ConfirmButton", "click LevelUp/TargetButton", "click ForgeListItem(Clone)#4", "click ConfirmButton", "click LevelUpButton");
+
+			Assert.Contains("api/training/levelup/character", output);
+			Assert.Matches("\"ingredients\":\\[\\{[^}]*\"inven_key\":4[^}]*\\}\\]", output.Substring(output.IndexOf("api/training/levelup/character")));
+		}
+
+		[Fact]
 		public void LevelUp_WithAStackOfTrophies_UsesTheCountChosen()
 		{
 			string output = new PlayerRun().PlayFromMainPage("click ForgeButton", "click LevelUp/TargetButton", "click ForgeListItem(Clone)", "click ConfirmButton",
