@@ -7,7 +7,7 @@ namespace Telreto.FxR
 		/// <summary>
 		/// Fisher-Yates shuffle of the list in place.
 		/// </summary>
-		public static void Shuffle<T>(IList<T> list)
+		public static void Shuffle<T>(this IList<T> list)
 		{
 			for (int i = list.Count - 1; i > 0; i--)
 			{
