@@ -10,7 +10,7 @@ public class ActionAddQuestCount : ActionBase {
     protected override void ProcessApplying() {
         // Holds the counter value after the increment so clear, penalty and toast all see the same
         // total.
-        int ColbtnForInstant = 0;
+        int total = 0;
 
         // In story mode counts are taken only during the running phase; outside story mode they
         // always count.
@@ -20,43 +20,43 @@ public class ActionAddQuestCount : ActionBase {
             switch(questToAdd) {
                 case QuestObjectiveType.Destroyed_Air:
                     ScoreController.Instance.ScoreModel.DestroyedAir += amount;
-                    ColbtnForInstant = ScoreController.Instance.ScoreModel.DestroyedAir;
+                    total = ScoreController.Instance.ScoreModel.DestroyedAir;
                     break;
                 case QuestObjectiveType.Destroyed_Bat:
                     ScoreController.Instance.ScoreModel.DestroyedBat += amount;
-                    ColbtnForInstant = ScoreController.Instance.ScoreModel.DestroyedBat;
+                    total = ScoreController.Instance.ScoreModel.DestroyedBat;
                     break;
                 case QuestObjectiveType.Destroyed_Barrier:
                     ScoreController.Instance.ScoreModel.DestroyedBarrier += amount;
-                    ColbtnForInstant = ScoreController.Instance.ScoreModel.DestroyedBarrier;
+                    total = ScoreController.Instance.ScoreModel.DestroyedBarrier;
                     break;
                 case QuestObjectiveType.Destroyed_Box:
                     ScoreController.Instance.ScoreModel.DestroyedBox += amount;
-                    ColbtnForInstant = ScoreController.Instance.ScoreModel.DestroyedBox;
+                    total = ScoreController.Instance.ScoreModel.DestroyedBox;
                     break;
                 case QuestObjectiveType.Destroyed_Champion:
                     ScoreController.Instance.ScoreModel.DestroyedChampion += amount;
-                    ColbtnForInstant = ScoreController.Instance.ScoreModel.DestroyedChampion;
+                    total = ScoreController.Instance.ScoreModel.DestroyedChampion;
                     break;
                 case QuestObjectiveType.Destroyed_Minion:
                     ScoreController.Instance.ScoreModel.DestroyedMinion += amount;
-                    ColbtnForInstant = ScoreController.Instance.ScoreModel.DestroyedMinion;
+                    total = ScoreController.Instance.ScoreModel.DestroyedMinion;
                     break;
                 case QuestObjectiveType.Destroyed_Multileg:
                     ScoreController.Instance.ScoreModel.DestroyedMultileg += amount;
-                    ColbtnForInstant = ScoreController.Instance.ScoreModel.DestroyedMultileg;
+                    total = ScoreController.Instance.ScoreModel.DestroyedMultileg;
                     break;
                 case QuestObjectiveType.Destroyed_Slime:
                     ScoreController.Instance.ScoreModel.DestroyedSlime += amount;
-                    ColbtnForInstant = ScoreController.Instance.ScoreModel.DestroyedSlime;
+                    total = ScoreController.Instance.ScoreModel.DestroyedSlime;
                     break;
                 case QuestObjectiveType.Jumped:
                     ScoreController.Instance.ScoreModel.Jumped += amount;
-                    ColbtnForInstant = ScoreController.Instance.ScoreModel.Jumped;
+                    total = ScoreController.Instance.ScoreModel.Jumped;
                     break;
                 case QuestObjectiveType.Double_jumped:
                     ScoreController.Instance.ScoreModel.DoubleJumped += amount;
-                    ColbtnForInstant = ScoreController.Instance.ScoreModel.DoubleJumped;
+                    total = ScoreController.Instance.ScoreModel.DoubleJumped;
                     break;
                 default:
                     // Unhandled types leave the count at 0 yet still reach the story and toast
@@ -66,11 +66,11 @@ public class ActionAddQuestCount : ActionBase {
             }
             // Clear and penalty checks are fed the cumulative total, not the amount just added.
             if(ModelManager.Instance.SettingStorage.StoryModeActive) {
-                StoryModeController.Instance.SetClearValue(questToAdd, ColbtnForInstant);
-                StoryModeController.Instance.SetPenaltyValue(questToAdd, ColbtnForInstant);
+                StoryModeController.Instance.SetClearValue(questToAdd, total);
+                StoryModeController.Instance.SetPenaltyValue(questToAdd, total);
             }
             // The toast is told 1 regardless of the amount added.
-            ToastVisualizationController.Instance.UpdateQuestInfo(questToAdd, false, ColbtnForInstant, 1);
+            ToastVisualizationController.Instance.UpdateQuestInfo(questToAdd, false, total, 1);
         }
         
         base.ProcessApplying();
