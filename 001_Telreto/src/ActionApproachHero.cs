@@ -31,7 +31,7 @@ public class ActionApproachHero : ActionBase {
             // passes and speed is always about gravityConstant.
             float distance = directionVector.sqrMagnitude;
             if(distance < maxRange) {
-                velocity = (Vector3)(gravityConstant / distance * (Vector2)directionVector);
+                velocity = (Vector3)(gravityConstant / distance * directionVector);
                 ownerActor.transform.position += velocity * Time.deltaTime;
             }
         }

@@ -271,12 +271,12 @@ public class ActionGiveDamage : ActionBase
 	{
 		// Each target is hit at most once until Reset clears the list; it is recorded before the
 		// layer and barrier checks, so a rejected actor is also skipped later.
-		if (actorAttackedPreviously.Contains((ObjectActor)targetActor))
+		if (actorAttackedPreviously.Contains(targetActor))
 		{
 			return;
 		}
 
-		actorAttackedPreviously.Add((ObjectActor)targetActor);
+		actorAttackedPreviously.Add(targetActor);
 
 		if (targetActor != null)
 		{			

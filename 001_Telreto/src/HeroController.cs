@@ -437,7 +437,7 @@ public class HeroController : MonoBehaviour
 		List<ObjectActor> heroActorList = new List<ObjectActor> ();
 		for(int i = 0; i < amount; i++)
 		{
-			ObjectActor actor = ObjectController.Instance.AddObjectActor("Hero") as ObjectActor;
+			ObjectActor actor = ObjectController.Instance.AddObjectActor("Hero");
 			heroActorList.Add (actor);
 			
 			

@@ -361,7 +361,7 @@ public class ObjectActorInteractive : ObjectActor
         // modifiers above.
         if (TutorialController.Instance != null && TutorialController.Instance.IsTutorial && ScoreController.Instance.ScoreModel.Kills < 2)
         {
-            damage = (float)100;
+            damage = 100;
         }
 
         // HP Decrease

@@ -68,7 +68,7 @@ public class ObjectHUDAnimation : MonoBehaviour
 			{
 				// Only the first hero shows its cooldown, clamped to 0..1; other actors show an
 				// empty gauge.
-				if (HeroController.Instance.FirstHero == (ObjectActor)ownerInteractive)
+				if (HeroController.Instance.FirstHero == ownerInteractive)
 				{
 					hudGauge.SetValue(Mathf.Clamp01(ownerAttackAction.CoolCompleted));
 				}

@@ -65,7 +65,7 @@ public class PluginManager : MonoBehaviour
         if (Telreto.FxR.LocalizationManager.Instance.UseFoxSdk())
         {
             // [안TOP 전장]결제
-            FoxPlugin.sendEventPurchase("PurchaseCrystal", null, null, null, null, productInfo.MarketId, (double)productInfo.Price, 1, "JPY");
+            FoxPlugin.sendEventPurchase("PurchaseCrystal", null, null, null, null, productInfo.MarketId, productInfo.Price, 1, "JPY");
             FoxPlugin.addParameter("_price", productInfo.Price.ToString());
             FoxPlugin.sendLtv(FOX_PURCHASE_LTV_ID);
         }

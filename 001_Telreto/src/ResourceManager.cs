@@ -467,7 +467,7 @@ public class ResourceManager : MonoBehaviour {
   public List<SlotModel> LoadStageEnemyModelList(string stageName) {
     List<SlotModel> slotModelList = new List<SlotModel>();
 
-    UnityEngine.Object[] loadedResources = Resources.LoadAll("Enemies/") as UnityEngine.Object[];
+    UnityEngine.Object[] loadedResources = Resources.LoadAll("Enemies/");
     foreach( UnityEngine.Object resource in loadedResources ) {
       if(resource.name.Contains(stageName) ) {
         //do stage overriding
@@ -579,7 +579,7 @@ public class ResourceManager : MonoBehaviour {
   public List<SlotModel> LoadTestHeroModelList() {
     List<SlotModel> slotModelList = new List<SlotModel>();
     
-    UnityEngine.Object[] loadedResources = Resources.LoadAll("Heroes/Default") as UnityEngine.Object[];
+    UnityEngine.Object[] loadedResources = Resources.LoadAll("Heroes/Default");
     foreach( UnityEngine.Object resource in loadedResources ) {
       GameObject actorObject = Instantiate(resource) as GameObject;
 

@@ -69,7 +69,7 @@ public class ScoreController : MonoBehaviour {
 				GameObject go = GameObject.Find(lookupName);
 				if (go == null) return null;
 				instance = go.GetComponent<ScoreController>();
-				return instance as ScoreController;
+				return instance;
 			}
 			return instance;
 		}

@@ -43,7 +43,7 @@ public class SoundController : MonoBehaviour {
 				GameObject go = GameObject.Find(lookupName);
 				if (go == null) return null;
 				instance = go.GetComponent<SoundController>();
-				return instance as SoundController;
+				return instance;
 			}
 			return instance;
 		}

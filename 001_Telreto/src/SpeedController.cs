@@ -54,7 +54,7 @@ public class SpeedController : MonoBehaviour {
 				GameObject go = GameObject.Find(lookupName);
 				if (go == null) return null;
 				instance = go.GetComponent<SpeedController>();
-				return instance as SpeedController;
+				return instance;
 			}
 			return instance;
 		}

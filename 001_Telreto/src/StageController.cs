@@ -34,7 +34,7 @@ public class StageController : MonoBehaviour {
 				GameObject go = GameObject.Find(lookupName);
 				if (go == null) return null;
 				instance = go.GetComponent<StageController>();
-				return instance as StageController;
+				return instance;
 			}
 			return instance;
 		}

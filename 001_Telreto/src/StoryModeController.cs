@@ -12,7 +12,7 @@ public class StoryModeController : MonoBehaviour
         {
             if(instance == null)
 			{
-				GameObject responseObject = GameObject.Find(lookupName) as GameObject;
+				GameObject responseObject = GameObject.Find(lookupName);
 				if(responseObject == null)
 					return null;
 				

@@ -18,7 +18,7 @@ public class StoryVisualizationController : MonoBehaviour
         {
             if(instance == null)
 			{
-				GameObject responseObject = GameObject.Find(lookupName) as GameObject;
+				GameObject responseObject = GameObject.Find(lookupName);
 				if(responseObject == null)
 					return null;
 				

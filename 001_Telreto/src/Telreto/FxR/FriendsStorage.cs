@@ -1247,7 +1247,7 @@ namespace Telreto.FxR
 				ArrayList friendsIdList = new ArrayList ();
 
 				foreach(FriendModel fm in matchedFriends) {
-					friendsIdList.Add ((object)fm.UserId);
+					friendsIdList.Add (fm.UserId);
 				}
 				return friendsIdList;
 			}

@@ -23,7 +23,7 @@ namespace Telreto.FxR.Common
 		{
 			get
 			{
-				return _currentData[(object)key];
+				return _currentData[key];
 			}
 		}
 

@@ -29,7 +29,7 @@ namespace Telreto.FxR.GUI
         {
             if(target < subPanelPathList.Count)
             {
-               Component subResource = (Component)ResourceManager.Instance.LoadGUIResource("OutGame/" + subPanelPathList[target]);
+               Component subResource = ResourceManager.Instance.LoadGUIResource("OutGame/" + subPanelPathList[target]);
                 GameObject subPrefab = subResource == null ? null : subResource.gameObject;
                 if (subPrefab == null)
                     return;

@@ -79,7 +79,7 @@ namespace Telreto.FxR.GUI {
 		}
 
 		public void SetActorItemInfo (ActorModel actorModel) {
-			string hName = TextManager.Instance["Hero." + actorModel.Id + ".Name"] as string;
+			string hName = TextManager.Instance["Hero." + actorModel.Id + ".Name"];
 			string skinName = actorModel.skinName;
 			string gradeAlphabet = actorModel.Rank;
 
@@ -115,7 +115,7 @@ namespace Telreto.FxR.GUI {
 		}
 
 		public void SetWeaponItemInfo (WeaponModel weaponModel) {
-			string wName = TextManager.Instance["Weapon." + weaponModel.Id + ".Name"] as string;
+			string wName = TextManager.Instance["Weapon." + weaponModel.Id + ".Name"];
 			string skinName = weaponModel.keyImageValue;
 			string gradeAlphabet = weaponModel.Rank;
 
@@ -146,7 +146,7 @@ namespace Telreto.FxR.GUI {
 		}
 
 		void SetTrophyItemInfo(TrophyModel trophyModel) {
-			string tName = TextManager.Instance[trophyModel.Id + ".Name"] as string;
+			string tName = TextManager.Instance[trophyModel.Id + ".Name"];
 			string skinName = trophyModel.SkinName;
 
 			bool isSelected = false;

@@ -78,7 +78,7 @@ namespace Telreto.FxR.GUI
 			// A string target_type picks the list type. target_id (an inventory key) wins over
 			// target_slot, and with neither the coroutine falls back to slot 0.
 			if ((metaData ["target_type"] is string)) {
-				InventoryItemType result = (InventoryItemType)(EnumParser.Parse<InventoryItemType> (metaData ["target_type"] as string, InventoryItemType.ACTOR));
+				InventoryItemType result = EnumParser.Parse<InventoryItemType> (metaData ["target_type"] as string, InventoryItemType.ACTOR);
 				inventoryPopupView.SetInventoryItemType (result);
 				if ((metaData ["target_id"] is string)) {
 					// InitBasedOnType runs right away, before the coroutine starts, so the view
@@ -385,7 +385,7 @@ namespace Telreto.FxR.GUI
 						Slot = virtualSlotModel,
 						SoundType = SoundType.LEVEL_UP_POPUP.ToString(),
 						Retrain = OnRetrainButton				
-					} as GotchaPopupEntityMetaData;
+					};
 					
 					GUIController.Instance.OpenEntityPopup(popupPath, gotchaMeta);
 					
@@ -405,7 +405,7 @@ namespace Telreto.FxR.GUI
 						Weapon = virtualSlotModel.WeaponModel,
 						SoundType = SoundType.LEVEL_UP_POPUP.ToString(),
 						Retrain = OnRetrainButton
-					} as GotchaPopupEntityMetaData;
+					};
 					
 					GUIController.Instance.OpenEntityPopup(popupPath, gotchaMeta);
 					target.PrevWeaponModel = null;
@@ -566,9 +566,9 @@ namespace Telreto.FxR.GUI
 		
 		private bool IsCurrentLocked(InventoryStorage.EquipType equipType){		
 			if(curInventoryType == InventoryStorage.EquipType.Actor){
-				return inventoryStorage.IsLocked(virtualSlotModel.ActorModel as IngredientModel);
+				return inventoryStorage.IsLocked(virtualSlotModel.ActorModel);
 			}else if(curInventoryType == InventoryStorage.EquipType.Weapon) {
-				return inventoryStorage.IsLocked(virtualSlotModel.WeaponModel as IngredientModel);
+				return inventoryStorage.IsLocked(virtualSlotModel.WeaponModel);
 			}else{
 				return false;
 			}
@@ -601,7 +601,7 @@ namespace Telreto.FxR.GUI
 						}else{
 							GUIController.Instance.OpenEntityPopup(trainPopupPath, new TrainPopupEntityMetaData{
 								PriceType = "ruby",
-								PriceValue = (inventoryStorage.GetActorByKey(inventoryKey) as ActorModel).Train_Price,
+								PriceValue = inventoryStorage.GetActorByKey(inventoryKey).Train_Price,
 								OkayAction = delegate() {
 									Train(InventoryStorage.EquipType.Actor, inventoryKey);
 								}, 
@@ -620,7 +620,7 @@ namespace Telreto.FxR.GUI
 						}else{
 							GUIController.Instance.OpenEntityPopup(trainPopupPath, new TrainPopupEntityMetaData{
 								PriceType = "ruby",
-								PriceValue = (inventoryStorage.GetWeaponByKey(inventoryKey) as WeaponModel).Train_Price,
+								PriceValue = inventoryStorage.GetWeaponByKey(inventoryKey).Train_Price,
 								OkayAction = delegate() {
 									Train(InventoryStorage.EquipType.Weapon, inventoryKey);
 								}, 
@@ -641,7 +641,7 @@ namespace Telreto.FxR.GUI
 					Popup = GotchaPopupType.INFO.ToString(),
 					Slot = virtualSlotModel,
 					SoundType = SoundType.NORMAL_POPUP.ToString()
-				} as GotchaPopupEntityMetaData;
+				};
 				
 				GUIController.Instance.OpenEntityPopup(popupPath, gotchaMeta);
 			}else{
@@ -651,7 +651,7 @@ namespace Telreto.FxR.GUI
 						Popup = GotchaPopupType.INFO.ToString(),
 						Weapon = virtualSlotModel.WeaponModel,
 						SoundType = SoundType.NORMAL_POPUP.ToString()
-					} as GotchaPopupEntityMetaData;
+					};
 					
 					GUIController.Instance.OpenEntityPopup(popupPath, gotchaMeta);
 				}
