@@ -317,7 +317,7 @@ namespace Telreto.FxR.GUI
 			// previousModelIndex was set in OnSellButtonPressed to the sold item's position. If
 			// the last entry was sold, the index now equals Count and is stepped back one. For
 			// example, selling index 4 of 5 leaves Count 4, so the preview moves to index 3.
-			if ((int)inventoryListController.InventoryTypeToUse == 0 && inventoryStorage.Actors.Count != 0) {
+			if (inventoryListController.InventoryTypeToUse == InventoryItemType.ACTOR && inventoryStorage.Actors.Count != 0) {
 				if (previousModelIndex == inventoryStorage.Actors.Count) {
 					previousModelIndex--;
 				}
@@ -374,7 +374,7 @@ namespace Telreto.FxR.GUI
 		private void OnTrainSucceed(Hashtable response, int prevMoney, string type){
 			GUIController.Instance.CloseEntityAllOverlayPanels();
 			if(inventoryStorage != null){
-				if((int)inventoryListController.InventoryTypeToUse == 0){
+				if(inventoryListController.InventoryTypeToUse == InventoryItemType.ACTOR){
 					ActorModel target = inventoryStorage.GetActorByKey(tracedTrainInventorykey);
 					virtualSlotModel.ActorModel = target;
 					inventoryPopupView.SetPreview(virtualSlotModel, null);
@@ -477,7 +477,7 @@ namespace Telreto.FxR.GUI
 			// The list is sorted before the rebuild, so the index from GetModelCount matches the
 			// new order.
 			listOverlayPanelController.SortList();
-			if((int)inventoryListController.InventoryTypeToUse == 0){
+			if(inventoryListController.InventoryTypeToUse == InventoryItemType.ACTOR){
 				int actorIndex = (virtualSlotModel.ActorModel != null) ? inventoryStorage.GetModelCount(virtualSlotModel.ActorModel) : 0;
 				inventoryListController.MakeList(InventoryItemType.ACTOR , actorIndex);
 				inventoryListController.SetCenterForList(virtualSlotModel.ActorModel);
@@ -592,7 +592,7 @@ namespace Telreto.FxR.GUI
 		
 		private void OpenTrainPopup(string inventoryKey){
 			if(inventoryStorage != null){				
-				if((int)inventoryListController.InventoryTypeToUse == 0){
+				if(inventoryListController.InventoryTypeToUse == InventoryItemType.ACTOR){
 					ActorModel model = inventoryStorage.GetActorByKey(inventoryKey);
 					if(model != null){
 						if(model.IsMaxLevel){
@@ -636,7 +636,7 @@ namespace Telreto.FxR.GUI
 
 
 		public void OnCharacterPressed(GameObject sender){
-			if((int)inventoryListController.InventoryTypeToUse == 0){
+			if(inventoryListController.InventoryTypeToUse == InventoryItemType.ACTOR){
 				GotchaPopupEntityMetaData gotchaMeta = new GotchaPopupEntityMetaData{
 					Popup = GotchaPopupType.INFO.ToString(),
 					Slot = virtualSlotModel,
@@ -693,7 +693,7 @@ namespace Telreto.FxR.GUI
 		/// </summary>
 		private void SlotPressed(InventoryItemType type, SlotModel targetSlotModel){
 			bool isListCountZero = false;
-			if((int)type == 0){
+			if(type == InventoryItemType.ACTOR){
 				curInventoryType = InventoryStorage.EquipType.Actor;
 				inventoryPopupView.SetFocusedSlot(curSlotNumber, InventoryStorage.EquipType.Actor);
 				int actorIndex = (targetSlotModel.ActorModel != null) ? inventoryStorage.GetModelCount(targetSlotModel.ActorModel) : 0;
@@ -716,13 +716,13 @@ namespace Telreto.FxR.GUI
 					if(targetSlotModel.WeaponModel != null && type == InventoryItemType.WEAPON){
 						inventoryListController.SetCenterForList(targetSlotModel.WeaponModel);
 						virtualSlotModel.WeaponModel = targetSlotModel.WeaponModel;
-					} else if(targetSlotModel.ActorModel != null && (int)type == 0) {
+					} else if(targetSlotModel.ActorModel != null && type == InventoryItemType.ACTOR) {
 						inventoryListController.SetCenterForList(targetSlotModel.ActorModel);
 						virtualSlotModel.ActorModel = targetSlotModel.ActorModel;
 						virtualSlotModel.WeaponModel = targetSlotModel.WeaponModel;
 					}
 				}else if(targetSlotModel.ActorModel == null){
-					if ((int)type == 0) {
+					if (type == InventoryItemType.ACTOR) {
 						if (inventoryStorage.Actors.Count != 0) {
 							inventoryListController.SetCenterForList (inventoryStorage.Actors [0]);
 							virtualSlotModel.ActorModel = inventoryStorage.Actors [0];
@@ -753,7 +753,7 @@ namespace Telreto.FxR.GUI
 						inventoryListController.SetCenterForList(targetSlotModel.WeaponModel);
 						virtualSlotModel.ActorModel = inventoryStorage.GetSlotWithIndex(curSlotNumber, inventoryStorage.SlotList).ActorModel;
 						virtualSlotModel.WeaponModel = targetSlotModel.WeaponModel;
-					} else if ((int)type == 0) {
+					} else if (type == InventoryItemType.ACTOR) {
 						inventoryListController.SetCenterForList(targetSlotModel.ActorModel);
 						virtualSlotModel.ActorModel = targetSlotModel.ActorModel;
 					}
@@ -822,7 +822,7 @@ namespace Telreto.FxR.GUI
 		
 		public void OnSellButtonPressed(GameObject sender){
 			string key = null;
-			if((int)inventoryListController.InventoryTypeToUse == 0){
+			if(inventoryListController.InventoryTypeToUse == InventoryItemType.ACTOR){
 				key = virtualSlotModel.ActorModel.InventoryKey;
 				// The position is saved before the sale, so OnSellSucceed can select the neighbor
 				// that moves into the sold item's place.
@@ -836,7 +836,7 @@ namespace Telreto.FxR.GUI
 		}
 		
 		public void OnTrainButtonPressed(){
-			if((int)inventoryListController.InventoryTypeToUse == 0){
+			if(inventoryListController.InventoryTypeToUse == InventoryItemType.ACTOR){
 				if(virtualSlotModel.ActorModel != null){
 					GUIController.Instance.CloseEntityAllPopups();
 					GUIController.Instance.OpenEntityPage("Page/Forge/ForgePanel",new EntityMetaData(){	{"selected_model_type","Actor"},
