@@ -274,7 +274,6 @@ public class ObjectController : MonoBehaviour
         Init();
         
         foreach (Transform actorTransform in actorPool) {
-            float originalY = actorTransform.transform.position.y;
             float relativeY = 0.0f;
             var objectPhysics = actorTransform.GetComponent<ObjectPhysics>();
             

@@ -18,7 +18,6 @@ namespace Telreto.FxR.GUI
 			if (view != null)
 				alertTextFieldPopupView = view as AlertTextFieldPopupView;
 			
-			PopupEntityMetaData popupEntityMetaData = metaData as PopupEntityMetaData;
 			if (metaData["sub_msg"] != null) {
 				alertTextFieldPopupView.SetSubMessage(metaData["sub_msg"] as string);
 			}

@@ -117,7 +117,6 @@ namespace Telreto.FxR.GUI {
 		public void SetWeaponItemInfo (WeaponModel weaponModel) {
 			string wName = TextManager.Instance["Weapon." + weaponModel.Id + ".Name"];
 			string skinName = weaponModel.keyImageValue;
-			string gradeAlphabet = weaponModel.Rank;
 
 			bool isSelected = false;
 			if (CachedPopupController.SelectedItems.Contains(weaponModel))

@@ -98,7 +98,6 @@ namespace Telreto.FxR.GUI
             textures = list;
 
             float imageHeight = 0;
-            float imageWidth = 0;
             float sumImagesHeight = 0;
             float clippedSize = 0;
 
