@@ -126,11 +126,11 @@ namespace Telreto.FxR.GUI
 			}
             
             // Passes imageHeight as the list width; when the list is empty every value is 0.
-            StartCoroutine(SetSomething(imageHeight, sumImagesHeight, clippedSize));
+            StartCoroutine(SetListBounds(imageHeight, sumImagesHeight, clippedSize));
             UiList.SetVisibleIdx(0, UIListLazy.Alignment.Front);
         }
 
-        private IEnumerator SetSomething(float listWidth, float listHeight, float clippedSize)
+        private IEnumerator SetListBounds(float listWidth, float listHeight, float clippedSize)
         {
             // Waits a frame so the list has laid out before the bounds are replaced manually.
             yield return 1f;
