@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using Telreto.FxR.Api;
 
 /// <summary>
 /// Turns server and Kakao error codes into popups. Every handler returns true once it has shown a
@@ -20,12 +21,12 @@ public static class ErrorHandleUtil
             return true;
         }
 
-        if (errorCode == -9 || errorCode == -30)
+        if (errorCode == ApiManager.STATUS_INVENTORY_FULL || errorCode == ApiManager.STATUS_INVENTORY_NEAR_FULL)
         {
             PopupUtil.ShowAlertPopupOKCancel("Error.InventoryFullErrorPopupIndex", OKaction);
             return true;
         }
-        else if (errorCode == -8)
+        else if (errorCode == ApiManager.STATUS_NOT_ENOUGH_ERROR)
         {
             // errorMsg must not be null here, or Contains throws.
             if (errorMsg.Contains("Not enough money"))
@@ -72,7 +73,7 @@ public static class ErrorHandleUtil
         {
             switch (errorCode)
             {
-                case -8:
+                case ApiManager.STATUS_NOT_ENOUGH_ERROR:
                     // MiniJSON decodes every number as double, so each value is unboxed as double
                     // before the int cast. A missing key or a non-numeric value throws here.
                     int need = (int)((double)param["need"]);
@@ -134,13 +135,13 @@ public static class ErrorHandleUtil
                     }
                     return true;
                 // The ban date and reason fill the popup text. This variant shows no user ID,
-                // unlike the generic -16 handler below.
-                case -16:
+                // unlike the generic STATUS_BANNED_USER handler below.
+                case ApiManager.STATUS_BANNED_USER:
                     string ban_date = param["ban_date"] as string;
                     string reason = param["reason"] as string;
                     PopupUtil.ShowAlertPopupTextKey("Error.BannedUserErrorPopup", new string[] { ban_date, reason }, action);
                     return true;
-                case -23:
+                case ApiManager.STATUS_TARGET_GAME_FRIEND_FULL:
                     string userId = param["user_id"] as string;
                     PopupUtil.ShowAlertPopupTextKey("Error.TargetGameFriendFull", new string[] { userId }, action);
                     return true;
@@ -171,17 +172,17 @@ public static class ErrorHandleUtil
 
         switch (errorCode)
         {
-            case -500:
+            case ApiManager.STATUS_MAINTENANCE:
                 // A platform or version mismatch cannot be recovered, so OK quits the app.
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.InvalidPlatformErrorPopup", UnityEngine.Application.Quit);
                 return true;
-            case -1:
+            case ApiManager.STATUS_VERSION_ERROR:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.VersionErrorPopup", UnityEngine.Application.Quit);
                 return true;
-            case -2:
+            case ApiManager.STATUS_DB_ERROR:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.DBErrorPopup", action);
                 return true;
-            case -3:
+            case ApiManager.STATUS_INVALID_AUTH:
                 // After an authentication failure, OK clears the login state and the API cache and
                 // returns to the intro scene. This makes sure the next login starts without stale
                 // cached responses.
@@ -195,79 +196,79 @@ public static class ErrorHandleUtil
                         SceneLoadManager.Instance.LoadIntroScene();
                     });
                 return true;
-            case -4:
+            case ApiManager.STATUS_INVALID_REQUEST:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.ReqErrorPopup", new string[] { errorMsg }, action);
                 return true;
-            case -5:
+            case ApiManager.STATUS_INVITED_USER:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.InvitedUserErrorPopup", action);
                 return true;
-            case -6:
+            case ApiManager.STATUS_REGISTERED_USER:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.JoinedUserErrorPopup", action);
                 return true;
-            case -7:
+            case ApiManager.STATUS_NO_USER:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.NoUserErrorPopup", action);
                 return true;
-            case -8:
+            case ApiManager.STATUS_NOT_ENOUGH_ERROR:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.NotEnoughErrorPopup.Default", action);
                 return true;
-            case -9:
+            case ApiManager.STATUS_INVENTORY_FULL:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.InventoryFullErrorPopup", action);
                 return true;
-            case -10:
+            case ApiManager.STATUS_INVALID_PLATFORM:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.InvalidPlatformErrorPopup", action);
                 return true;
-            case -11:
+            case ApiManager.STATUS_INVALID_USER:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.InvalidUserErrorPopup", action);
                 return true;
-            case -50:
+            case ApiManager.STATUS_DUPLICATE_PAYMENT:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.DuplicatePaymentErrorPopup", action);
                 return true;
-            case -25:
+            case ApiManager.STATUS_INVALID_COUPON:
                 PopupUtil.ShowAlertPopupTextKey("Error.InvalidCouponErrorPopup", action);
                 return true;
-            case -12:
+            case ApiManager.STATUS_MAILBOX_FULL:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.MailBoxFullErrorPopup", action);
                 return true;
-            case -15:
+            case ApiManager.STATUS_UNREGISTERED_USER:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.UnregisteredUserErrorPopup", action);
                 return true;
-            case -16:
+            case ApiManager.STATUS_BANNED_USER:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.BannedUserErrorPopup", action);
                 return true;
-            case -110:
+            case ApiManager.STATUS_RECEIVED_AWARD:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.ReceivedAwardErrorPopup", action);
                 return true;
-            case -120:
+            case ApiManager.STATUS_RECEIVED_TYPE_OF_COUPON:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.ReceivedTypeOfCouponErrorPopup", action);
                 return true;
-            case -1000:
+            case ApiManager.STATUS_UNKNOWN_ERROR:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.ServerUnknownErrorPopup", action);
                 return true;
-            case -20:
+            case ApiManager.STATUS_PRODUCT_MODIFIED:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.ServerProductModified", action);
                 return true;
-            case -17:
+            case ApiManager.STATUS_GAME_FRIEND_ALREADY_REQUEST:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.GameFriendAlreadyRequest", action);
                 return true;
-            case -18:
+            case ApiManager.STATUS_GAME_FRIEND_FULL:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.GameFriendFull", action);
                 return true;
-            case -19:
+            case ApiManager.STATUS_GAME_FRIEND_REQUEST_FULL:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.GameFriendRequestFull", action);
                 return true;
-            case -21:
+            case ApiManager.STATUS_GAME_FRIEND_REQUEST_UNKNOWN:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.GameFriendRequestUnknown", action);
                 return true;
-            case -22:
+            case ApiManager.STATUS_GAME_FRIEND_CANNOT_BE_ME:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.GameFriendCannotBeMe", action);
                 return true;
-            case -14:
+            case ApiManager.STATUS_MAILBOX_NEAR_FULL:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.MailBoxNearFull", action);
                 return true;
-            case -24:
+            case ApiManager.STATUS_STORY_DUE_OVER:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.StoryDueDateOver", action);
                 return true;
-            case -26:
+            case ApiManager.STATUS_GAME_FRIEND_REMOVE_OVER:
                 PopupUtil.ShowAlertPopupTextKeyWithUserID("Error.GameFriendRemoveOver", action);
                 return true;
             default:
