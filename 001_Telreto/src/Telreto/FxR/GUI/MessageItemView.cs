@@ -12,7 +12,6 @@ namespace Telreto.FxR.GUI
 	{
 		// 資源素材の用途によって若干表示方法が変わるので
 		// 表示対象物のコンポーネントに応じて用途をわけた。
-		// refs #2958
 		// 画像アイコン表示用のオブジェクト
 		private SpriteScaler presentIcon;
 		[SerializeField]
