@@ -377,7 +377,7 @@ namespace Telreto.FxR.GUI
                 var usingPara = new PopupEntityMetaData();
                 // Game mode 0 opens the shared ranking popup for global ranking;
                 // ShowHellRankingPopup uses 1 for hell ranking.
-                usingPara["game_mode"] = (long) 0;
+                usingPara["game_mode"] = GameMode.NORMAL;
                 usingPara.OkayAction = okayAction;
                 GUIController.Instance.OpenEntityPopup("Popup/GlobalRankingPopup/GlobalRankingPopupPanel", usingPara);
             }
@@ -395,7 +395,7 @@ namespace Telreto.FxR.GUI
             if (ModelManager.Instance.HellRankingStorage.HellRankingReward != null)
             {
                 var usingPara = new PopupEntityMetaData();
-                usingPara["game_mode"] = (long) 1;
+                usingPara["game_mode"] = GameMode.HELL;
                 usingPara.OkayAction = okayAction;
                 GUIController.Instance.OpenEntityPopup("Popup/GlobalRankingPopup/GlobalRankingPopupPanel", usingPara);
             }
