@@ -20,7 +20,7 @@ public class ToastVisualizationController : MonoBehaviour
         {
             if(instance == null)
 			{
-				GameObject responseObject = GameObject.Find(lookupName) as GameObject;
+				GameObject responseObject = GameObject.Find(lookupName);
 				if(responseObject == null)
 					return null;
 				

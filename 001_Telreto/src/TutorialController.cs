@@ -15,7 +15,7 @@ public class TutorialController : MonoBehaviour
         {
             if(instance == null)
 			{
-				GameObject responseObject = GameObject.Find(lookupName) as GameObject;
+				GameObject responseObject = GameObject.Find(lookupName);
 				if(responseObject == null)
 					return null;
 				

@@ -244,7 +244,7 @@ namespace Telreto.FxR
 
             for (int i=2; i<5; i++)
             {
-				ArrayList partyBonusList  = ModelManager.Instance.LocalDataStorage.GetPartyBonusInfo(i.ToString()) as ArrayList;
+				ArrayList partyBonusList  = ModelManager.Instance.LocalDataStorage.GetPartyBonusInfo(i.ToString());
                 ArrayList partynames = TextManager.Instance.GetValue<ArrayList>("PartyNames." + i.ToString());
 
                 if (partyBonusList != null && partyBonusList.Count > 0)

@@ -104,7 +104,7 @@ namespace Telreto.FxR
         /// </summary>
         void Awake()
         {
-            ((GameObject) gameObject).name = lookupName;
+            gameObject.name = lookupName;
         }
 
         void OnDestroy()

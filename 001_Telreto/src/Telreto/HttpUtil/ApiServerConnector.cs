@@ -104,7 +104,7 @@ namespace Telreto.HttpUtil
 
 				// A missing or non-numeric status counts as success. MiniJSON decodes numbers as
 				// double, hence the cast.
-				var status = (commonObj["status"] is double) ? (int)((double)commonObj["status"]) : (int)ApiCallSucceed;
+				var status = (commonObj["status"] is double) ? (int)((double)commonObj["status"]) : ApiCallSucceed;
 				if (status != ApiCallSucceed)
 				{
 					if (onFailed != null)

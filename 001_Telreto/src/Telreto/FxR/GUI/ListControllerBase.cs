@@ -161,7 +161,7 @@ namespace Telreto.FxR.GUI
             else
             {//누른 대상이 첫지점보다 더 앞이라면
                 int tmp = startList;
-                for (int i = (int)startList; i > pickedIndex; i -= addingAmount)
+                for (int i = startList; i > pickedIndex; i -= addingAmount)
                 {
                     AddItemToStart();
                 }
@@ -296,7 +296,7 @@ namespace Telreto.FxR.GUI
             }
 
             //0이하로 내려가지 않게 하기.. 버튼이 중복으로 눌릴 떄 가끔씩 발생함.
-            startList = ((0 > startList - addingAmount - pre) ? 0 : (int)startList - addingAmount - pre);
+            startList = ((0 > startList - addingAmount - pre) ? 0 : startList - addingAmount - pre);
 
             if (endList - startList >= MAX_COUNT)
                 endList = endList - addingAmount - pre;

@@ -712,10 +712,10 @@ namespace Telreto.FxR.GUI
                 PopupEntityMetaData popupData;
                 popupData = new PopupEntityMetaData()
                 {
-                    Title = textManager["Login.TermsPopup.Title"] as string,
-                    OkayButtonText = textManager["Login.TermsPopup.OkayButton"] as string,
-                    Message = nxnTerms[0] as string,
-                    SubMessage = nxnTerms[1] as string,
+                    Title = textManager["Login.TermsPopup.Title"],
+                    OkayButtonText = textManager["Login.TermsPopup.OkayButton"],
+                    Message = nxnTerms[0],
+                    SubMessage = nxnTerms[1],
                     CancelButtonEnabled = false,
                     StatusCheck = false,
                     OkayAction = OnTermApplied,

@@ -133,7 +133,7 @@ namespace Telreto.FxR.GUI
 						tarValue = 1;
 					}
 				}
-				float proCompleted = (float)proValue / (float)tarValue;
+				float proCompleted = (float)proValue / tarValue;
 				completed += proCompleted;
 			}	
 			questItemView.setProgressBarValue(completed / valuesCount);

@@ -76,7 +76,7 @@ namespace Telreto.FxR.GUI
 
       readyPopupView = view as ReadyPopupView;
       // Default mode. It stays NORMAL in story mode and when the other modes are off.
-      useGameMode = (long)Telreto.FxR.Api.GameMode.NORMAL;
+      useGameMode = Telreto.FxR.Api.GameMode.NORMAL;
 
       inventoryListController = GetComponentInChildren<InventoryListController>();
       if (inventoryListController != null) { inventoryListController.SelectedFriendChanged += OnListSelectedFriendChanged; }
@@ -135,21 +135,21 @@ namespace Telreto.FxR.GUI
           // mode button is left enabled.
           if (metadata["is_blitz_mode"] != null && (bool)metadata["is_blitz_mode"])
           {
-            useGameMode = (long)Telreto.FxR.Api.GameMode.BLITZ;
+            useGameMode = Telreto.FxR.Api.GameMode.BLITZ;
             readyPopupView.EnableNormalModeButton(false);
             readyPopupView.EnableHellModeButton(false);
             readyPopupView.EnableBlitzModeButton(true);
           }
           else if (metadata["is_hell_mode"] != null && (bool)metadata["is_hell_mode"])
           {
-            useGameMode = (long)Telreto.FxR.Api.GameMode.HELL;
+            useGameMode = Telreto.FxR.Api.GameMode.HELL;
             readyPopupView.EnableNormalModeButton(false);
             readyPopupView.EnableHellModeButton(true);
             readyPopupView.EnableBlitzModeButton(false);
           }
           else
           {
-            useGameMode = (long)Telreto.FxR.Api.GameMode.NORMAL;
+            useGameMode = Telreto.FxR.Api.GameMode.NORMAL;
             readyPopupView.EnableNormalModeButton(true);
             readyPopupView.EnableHellModeButton(false);
             readyPopupView.EnableBlitzModeButton(false);

@@ -467,8 +467,8 @@ namespace Telreto.FxR.GUI
 			
 			switch (settingStorage.GameModeCode)
 			{
-				case (long)GameMode.NORMAL_MODE: score = ModelManager.Instance.UserDataStorage.Score; break;
-				case (long)GameMode.HELL_MODE: score = ModelManager.Instance.UserDataStorage.HellScore; break;
+				case GameMode.NORMAL_MODE: score = ModelManager.Instance.UserDataStorage.Score; break;
+				case GameMode.HELL_MODE: score = ModelManager.Instance.UserDataStorage.HellScore; break;
 				default: score = ModelManager.Instance.UserDataStorage.Score; break;
 			}
 
@@ -512,8 +512,8 @@ namespace Telreto.FxR.GUI
 			long score = 0L;
 			switch (gameModeCode)
 			{
-				case (long)GameMode.NORMAL_MODE: score = friend.Score; break;
-				case (long)GameMode.HELL_MODE: score = friend.HellScore; break;
+				case GameMode.NORMAL_MODE: score = friend.Score; break;
+				case GameMode.HELL_MODE: score = friend.HellScore; break;
 				default: score = friend.Score; break;
 			}
 			return score;

@@ -122,7 +122,7 @@ namespace Telreto.FxR.GUI {
 			
 			// Products are shown in amount order, one per slot; extras beyond the slot count are
 			// dropped.
-			productList.Sort((Comparison<ShopStorage.ProductInfo>)Sorters.ShopProductSortByAmount);
+			productList.Sort(Sorters.ShopProductSortByAmount);
 
 
 			foreach (var item in productList) {

@@ -207,8 +207,8 @@ namespace Telreto.FxR.GUI
 					// This shows random numbers with the same digit count as the target. For
 					// target 5432 the range is 1000 to 9998, because Random.Range's int max is
 					// exclusive.
-					int randMax = (int)(Math.Pow(10.0, (double)this.target.ToString().Length) - 1.0);
-					int randMin = (int)Math.Pow(10.0, (double)(this.target.ToString().Length - 1));
+					int randMax = (int)(Math.Pow(10.0, this.target.ToString().Length) - 1.0);
+					int randMin = (int)Math.Pow(10.0, this.target.ToString().Length - 1);
 					this.animationTarget.animateText = this.prefix + UnityEngine.Random.Range(randMin, randMax).ToString() + this.suffix;
 					yield return new WaitForSeconds(this.frameSecond);
 					this.passed += this.frameSecond;
@@ -235,7 +235,7 @@ namespace Telreto.FxR.GUI
 				this.animationTarget.animateText = string.Concat(new object[]
 				{
 					this.prefix,
-					(long)(this.passed / duration * (float)(this.target - this.prev) + (float)this.prev),
+					(long)(this.passed / duration * (this.target - this.prev) + this.prev),
 					this.suffix
 				});
 				yield return new WaitForSeconds(this.frameSecond);

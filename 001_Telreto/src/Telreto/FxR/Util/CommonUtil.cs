@@ -113,7 +113,7 @@ namespace Telreto.FxR.Util
 		{
 			// Unknown or empty grade names fall back to Bronze, so the Bronze title is also used
 			// for bad data.
-			GlobalRankingStorage.LeagueMainGrade enumMainGrade = (GlobalRankingStorage.LeagueMainGrade)EnumParser.Parse(mainGrade, GlobalRankingStorage.LeagueMainGrade.Bronze);
+			GlobalRankingStorage.LeagueMainGrade enumMainGrade = EnumParser.Parse(mainGrade, GlobalRankingStorage.LeagueMainGrade.Bronze);
 				switch(enumMainGrade)
 				{
 					case (GlobalRankingStorage.LeagueMainGrade.Diamond):
