@@ -125,17 +125,17 @@ namespace Telreto.FxR
 
            
             // With anchor objects set, the arrow snaps to a world-space anchor and arrowPosition
-            // only shifts y; direction value 0 with x exactly 0 matches no branch and leaves the
+            // only shifts y; direction BOTTOM with x exactly 0 matches no branch and leaves the
             // arrow where it was.
             if (positionTarget.Count != 0)
             {
-                if((int)direction ==0 && arrowPosition.x < 0)
+                if(direction == TooltipEntityMetadata.ArrowDirection.BOTTOM && arrowPosition.x < 0)
                 {
                     this.arrow.transform.position = new Vector3(this.positionTarget[0].transform.position.x,
                         this.positionTarget[0].transform.position.y + arrowPosition.y,
                         this.positionTarget[0].transform.position.z);
                 }
-                else if ((int)direction == 0 && arrowPosition.x > 0)
+                else if (direction == TooltipEntityMetadata.ArrowDirection.BOTTOM && arrowPosition.x > 0)
                 {
                     this.arrow.transform.position = new Vector3(this.positionTarget[1].transform.position.x,
                         this.positionTarget[1].transform.position.y + arrowPosition.y,
