@@ -78,7 +78,7 @@ namespace Telreto.FxR.GUI
 		
 		public void SetItemInfo(FriendModel friendModel)
 		{
-			SetItemInfo(friendModel, 0);
+			SetItemInfo(friendModel, GAMEMODE.NORMAL);
 		}
 		
 		public void SetItemInfo(FriendModel friendModel, long mode)
@@ -88,8 +88,8 @@ namespace Telreto.FxR.GUI
 			
 			switch (mode)
 			{
-				// Mode 1 compares hell scores. Every other value uses the normal score.
-				case 0:
+				// HELL compares hell scores. Every other value uses the normal score.
+				case GAMEMODE.NORMAL:
 				default:
 				booster = friendModel.Score;
 				if (ModelManager.Instance.UserDataStorage != null)
@@ -97,7 +97,7 @@ namespace Telreto.FxR.GUI
 					userScore = ModelManager.Instance.UserDataStorage.Score;
 				}
 				break;
-				case 1:
+				case GAMEMODE.HELL:
 				booster = friendModel.HellScore;
 				if (ModelManager.Instance.UserDataStorage != null)
 				{
