@@ -83,7 +83,7 @@ namespace Telreto.FxR.GUI
 		
 		public void SetItemInfo(FriendModel friendModel, long mode)
 		{
-			long booster = 0;
+			long friendScore = 0;
 			long userScore = 0;
 			
 			switch (mode)
@@ -91,14 +91,14 @@ namespace Telreto.FxR.GUI
 				// HELL compares hell scores. Every other value uses the normal score.
 				case GAMEMODE.NORMAL:
 				default:
-				booster = friendModel.Score;
+				friendScore = friendModel.Score;
 				if (ModelManager.Instance.UserDataStorage != null)
 				{
 					userScore = ModelManager.Instance.UserDataStorage.Score;
 				}
 				break;
 				case GAMEMODE.HELL:
-				booster = friendModel.HellScore;
+				friendScore = friendModel.HellScore;
 				if (ModelManager.Instance.UserDataStorage != null)
 				{
 					userScore = ModelManager.Instance.UserDataStorage.HellScore;
@@ -124,7 +124,7 @@ namespace Telreto.FxR.GUI
 						int grade = 0;
 						// A friend below the user ranks one place lower, because the user takes a
 						// placing ahead of them. e.g. index 0 gives 2nd, otherwise 1st.
-						if (booster < userScore)
+						if (friendScore < userScore)
 						{
 							grade = ModelManager.Instance.FriendsStorage.GetIndexByFriendId(friendModel.UserId) + 2;
 						}
@@ -158,7 +158,7 @@ namespace Telreto.FxR.GUI
 					{
 						face.gameObject.SetActive(false);
 					}
-					score.text = string.Format(TextManager.Instance["Party.Score"], booster);
+					score.text = string.Format(TextManager.Instance["Party.Score"], friendScore);
 					score.enabled = true;
 				}
 			}
