@@ -656,10 +656,9 @@ namespace Telreto.FxR
         /// </summary>
         public int GetModelCount(ActorModel m)
         {
-            ActorModel model = m as ActorModel;
             for (int i = 0; i < this.actors.Count; i++)
             {
-                if (model.InventoryKey == this.actors[i].InventoryKey)
+                if (m.InventoryKey == this.actors[i].InventoryKey)
                 {
                     return i;
                 }
@@ -669,10 +668,9 @@ namespace Telreto.FxR
 
         public int GetModelCount(WeaponModel m)
         {
-            WeaponModel model = m as WeaponModel;
             for (int i = 0; i < this.weapons.Count; i++)
             {
-                if (model.InventoryKey == this.weapons[i].InventoryKey)
+                if (m.InventoryKey == this.weapons[i].InventoryKey)
                 {
                     return i;
                 }

@@ -268,11 +268,10 @@ namespace Telreto.FxR
             ArrayList arrayList = cache[stuff_type] as ArrayList;
             if (arrayList != null)
             {
-                var d2 = whereTo;
                 foreach (Hashtable item in arrayList)
                 {
                     ProductInfo productInfo = new ProductInfo(item);
-                    d2[productInfo.ProductId] = productInfo;
+                    whereTo[productInfo.ProductId] = productInfo;
                 }
 
                 if (changed != null) changed();

@@ -44,8 +44,7 @@ namespace Telreto.FxR
 			// file.
 			for (int i = jsonList.Count - 1; i >= 0; --i)
 			{
-				var item = jsonList[i];
-				var item_container = item as Hashtable;
+				var item_container = jsonList[i] as Hashtable;
 				tileNameList.Add(item_container["Name"] as string);
 			}
 		}

@@ -146,8 +146,7 @@ namespace Telreto.FxR.GUI
                             continue;
                         else
                         {
-                            var tropy = ingredient as TrophyModel;
-                            tropy.SelectedCount = 0;
+                            ingredient.SelectedCount = 0;
                         }
                     }
                 }

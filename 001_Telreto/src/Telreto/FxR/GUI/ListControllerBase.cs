@@ -160,7 +160,6 @@ namespace Telreto.FxR.GUI
             }
             else
             {//누른 대상이 첫지점보다 더 앞이라면
-                int tmp = startList;
                 for (int i = startList; i > pickedIndex; i -= addingAmount)
                 {
                     AddItemToStart();
