@@ -49,8 +49,8 @@ namespace Telreto.FxR
             string[] names = new string[] { "presents", "present_count", "mailbox_size" };
             cache.Register(new MemoryKeyValueCache.DataChanged(this.OnPresentDataChanged), names);
             MemoryKeyValueCache cache2 = ApiManager.Instance.Cache;
-            string[] textArray2 = new string[] { "event_win_13_vote_ticket" };
-            cache2.Register(new MemoryKeyValueCache.DataChanged(this.OnWinVoteDataChanged), textArray2);
+            string[] voteNames = new string[] { "event_win_13_vote_ticket" };
+            cache2.Register(new MemoryKeyValueCache.DataChanged(this.OnWinVoteDataChanged), voteNames);
             Debug.Log("PresentStorage => Init)");
         }
 
@@ -66,9 +66,9 @@ namespace Telreto.FxR
             {
                 // The cache holds numbers as double, hence the (int)(double) casts below; a
                 // non-double value throws an InvalidCastException.
-                foreach (object obj2 in cache["presents"] as ArrayList)
+                foreach (object entry in cache["presents"] as ArrayList)
                 {
-                    Hashtable presentHashtable = obj2 as Hashtable;
+                    Hashtable presentHashtable = entry as Hashtable;
                     PresentModel model = new GameObject("present-" + presentHashtable["id"]).AddComponent<PresentModel>();
                     model.transform.parent = this.presentsParent.transform;
                     model.Init(presentHashtable);
@@ -147,7 +147,7 @@ namespace Telreto.FxR
                 // is applied as one large step.
                 if (this._accTime > 1.0)
                 {
-                    bool flag = false;
+                    bool anyExpired = false;
                     foreach (PresentModel model in this.presents)
                     {
                         model.UpdateExpireTimer(this._accTime);
@@ -155,10 +155,10 @@ namespace Telreto.FxR
                         // then rebuilds the list through the cache callback.
                         if (model.ExpireTimer < 0.0)
                         {
-                            flag = true;
+                            anyExpired = true;
                         }
                     }
-                    if (flag)
+                    if (anyExpired)
                     {
                         this.RefreshMessage();
                     }
@@ -202,15 +202,15 @@ namespace Telreto.FxR
         {
             get
             {
-                int num = 0;
+                int count = 0;
                 for (int i = 0; i < this.presents.Count; i++)
                 {
                     if (((this.presents[i].AwardType != AwardTypeEnum.Image) && (this.presents[i].AwardType != AwardTypeEnum.Text)) && (this.presents[i].AwardType != AwardTypeEnum.yg_win_13_ticket))
                     {
-                        num++;
+                        count++;
                     }
                 }
-                return (num != 0);
+                return (count != 0);
             }
         }
 
@@ -221,15 +221,15 @@ namespace Telreto.FxR
         {
             get
             {
-                int num = 0;
+                int count = 0;
                 for (int i = 0; i < this.presents.Count; i++)
                 {
                     if ((((this.presents[i].AwardType != AwardTypeEnum.Image) && (this.presents[i].AwardType != AwardTypeEnum.Text)) && (this.presents[i].AwardType != AwardTypeEnum.yg_win_13_ticket)) && (this.presents[i].AwardType != AwardTypeEnum.Ap))
                     {
-                        num++;
+                        count++;
                     }
                 }
-                return (num != 0);
+                return (count != 0);
             }
         }
 

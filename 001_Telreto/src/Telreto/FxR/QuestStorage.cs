@@ -78,29 +78,29 @@ namespace Telreto.FxR
                 // yet sent to the server.
                 this.questStorage.Clear();
                 Hashtable hashtable = changed["quests"] as Hashtable;
-                foreach (object obj2 in hashtable.Keys)
+                foreach (object keyObject in hashtable.Keys)
                 {
-                    string key = obj2 as string;
+                    string key = keyObject as string;
                     if (this.questStorage.ContainsKey(key))
                     {
-                        this.questStorage[key] = new QuestContainer(hashtable[obj2] as Hashtable);
+                        this.questStorage[key] = new QuestContainer(hashtable[keyObject] as Hashtable);
                     }
                     else
                     {
-                        this.questStorage.Add(key, new QuestContainer(hashtable[obj2] as Hashtable));
+                        this.questStorage.Add(key, new QuestContainer(hashtable[keyObject] as Hashtable));
                     }
                 }
                 // Finds the earliest non-zero due date. If every due date is zero, the timer stays
                 // near double.MaxValue and the refresh never fires.
-                double num = 1.7976931348623157E+308;
+                double earliestDueDate = 1.7976931348623157E+308;
                 foreach (QuestContainer container in this.questStorage.Values)
                 {
-                    if ((num > container.timeStampDuedate) && (container.timeStampDuedate != 0.0))
+                    if ((earliestDueDate > container.timeStampDuedate) && (container.timeStampDuedate != 0.0))
                     {
-                        num = container.timeStampDuedate;
+                        earliestDueDate = container.timeStampDuedate;
                     }
                 }
-                this.questRefreshTimer = num;
+                this.questRefreshTimer = earliestDueDate;
                 // Turns the absolute due date into seconds left. Example: due 1000 at now 940
                 // gives 60.
                 this.questRefreshTimer -= TimeUtil.UnixTimeNow();
@@ -221,16 +221,16 @@ namespace Telreto.FxR
                 IEnumerable<QuestObjectiveType> source = questObject.Keys.Intersect<QuestObjectiveType>(this.questStorage[itemKey].QuestProgress.Keys);
                 if (((source != null) && (source.Count<QuestObjectiveType>() != 0)) && !this.questStorage[itemKey].QuestSucceed)
                 {
-                    bool flag = false;
+                    bool hasKeptObjective = false;
                     foreach (QuestContainer.QuestObjective objective in this.questStorage[itemKey].Objective.Values)
                     {
                         if (objective.DontResetAfterGameOver)
                         {
-                            flag = true;
+                            hasKeptObjective = true;
                             break;
                         }
                     }
-                    if (flag && !this.call_server.Contains(itemKey))
+                    if (hasKeptObjective && !this.call_server.Contains(itemKey))
                     {
                         this.call_server.Add(itemKey);
                     }
@@ -246,16 +246,16 @@ namespace Telreto.FxR
         {
             foreach (KeyValuePair<QuestObjectiveType, string> pair in questObject)
             {
-                int num = this.BoolCheck(pair.Value);
+                int progressValue = this.BoolCheck(pair.Value);
                 if (targetQuest.QuestProgress.ContainsKey(pair.Key) && !this.questStorage[itemKey].ProgressCompleted)
                 {
                     if (targetQuest.Objective[pair.Key].DontResetAfterGameOver)
                     {
-                        targetQuest.QuestProgress[pair.Key].Value = targetQuest.QuestProgress[pair.Key].Value + num;
+                        targetQuest.QuestProgress[pair.Key].Value = targetQuest.QuestProgress[pair.Key].Value + progressValue;
                     }
                     else
                     {
-                        targetQuest.QuestProgress[pair.Key].Value = num;
+                        targetQuest.QuestProgress[pair.Key].Value = progressValue;
                     }
                 }
             }
@@ -266,17 +266,17 @@ namespace Telreto.FxR
         /// </summary>
         private int BoolCheck(string value)
         {
-            bool flag;
-            int num;
-            if (bool.TryParse(value, out flag))
+            bool boolValue;
+            int result;
+            if (bool.TryParse(value, out boolValue))
             {
-                num = flag ? 1 : 0;
+                result = boolValue ? 1 : 0;
             }
-            else if (!int.TryParse(value, out num))
+            else if (!int.TryParse(value, out result))
             {
                 return 0;
             }
-            return num;
+            return result;
         }
 
         /// <summary>
@@ -305,7 +305,7 @@ namespace Telreto.FxR
             {
                 this._lastUpdatedTime = time;
             }
-            double num2 = time - this._lastUpdatedTime;
+            double elapsed = time - this._lastUpdatedTime;
             this._lastUpdatedTime = time;
             // Fires the refresh-time event only when the timer has moved by at least a second
             // since the last event, so listeners are not called every frame.
@@ -313,7 +313,7 @@ namespace Telreto.FxR
             {
                 this.OnQuestRefreshChanged();
             }
-            this.questRefreshTimer -= num2;
+            this.questRefreshTimer -= elapsed;
             // A forced reload happens only after expiry and only while the quest screen has focus;
             // onChangeQuest prevents repeat requests.
             if (((this.questRefreshTimer < 0.0) && (GUIController.Instance != null)) && ((GUIController.Instance.IsFocusing == GUIController.FocusTo.Quest) && !this.onChangeQuest))
@@ -409,15 +409,15 @@ namespace Telreto.FxR
         {
             get
             {
-                int num = 0;
+                int count = 0;
                 foreach (KeyValuePair<string, QuestContainer> pair in this.questStorage)
                 {
                     if (!pair.Value.QuestSucceed && pair.Value.CheckProgress(pair.Value.QuestProgress))
                     {
-                        num++;
+                        count++;
                     }
                 }
-                return num;
+                return count;
             }
         }
 
@@ -425,15 +425,15 @@ namespace Telreto.FxR
         {
             get
             {
-                int num = 0;
+                int count = 0;
                 foreach (KeyValuePair<string, QuestContainer> pair in this.questStorage)
                 {
                     if (pair.Value.QuestSucceed)
                     {
-                        num++;
+                        count++;
                     }
                 }
-                return num;
+                return count;
             }
         }
 
@@ -466,8 +466,8 @@ namespace Telreto.FxR
                     Hashtable hash = new Hashtable();
                     foreach (KeyValuePair<QuestObjectiveType, SecureInt> pair in this.questStorage[str].QuestProgress)
                     {
-                        int num = pair.Value.Value;
-                        hash[pair.Key.ToString().ToLower()] = num;
+                        int progress = pair.Value.Value;
+                        hash[pair.Key.ToString().ToLower()] = progress;
                     }
                     quest_progress[str2] = hash;
                 }
