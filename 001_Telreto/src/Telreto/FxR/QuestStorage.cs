@@ -92,7 +92,7 @@ namespace Telreto.FxR
                 }
                 // Finds the earliest non-zero due date. If every due date is zero, the timer stays
                 // near double.MaxValue and the refresh never fires.
-                double earliestDueDate = 1.7976931348623157E+308;
+                double earliestDueDate = double.MaxValue;
                 foreach (QuestContainer container in this.questStorage.Values)
                 {
                     if ((earliestDueDate > container.timeStampDuedate) && (container.timeStampDuedate != 0.0))
