@@ -48,9 +48,8 @@ namespace Telreto.FxR
             MemoryKeyValueCache cache = ApiManager.Instance.Cache;
             string[] names = new string[] { "presents", "present_count", "mailbox_size" };
             cache.Register(new MemoryKeyValueCache.DataChanged(this.OnPresentDataChanged), names);
-            MemoryKeyValueCache cache2 = ApiManager.Instance.Cache;
             string[] voteNames = new string[] { "event_win_13_vote_ticket" };
-            cache2.Register(new MemoryKeyValueCache.DataChanged(this.OnWinVoteDataChanged), voteNames);
+            cache.Register(new MemoryKeyValueCache.DataChanged(this.OnWinVoteDataChanged), voteNames);
             Debug.Log("PresentStorage => Init)");
         }
 

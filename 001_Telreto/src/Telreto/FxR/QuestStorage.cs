@@ -452,9 +452,8 @@ namespace Telreto.FxR
             if (this.call_server.Count > 0)
             {
                 Hashtable quest_progress = new Hashtable();
-                Hashtable hashtable2 = new Hashtable();
-                hashtable2.Add("quest_progress", quest_progress);
-                Hashtable req = hashtable2;
+                Hashtable req = new Hashtable();
+                req.Add("quest_progress", quest_progress);
                 foreach (string str in this.call_server)
                 {
                     if (!this.questStorage.ContainsKey(str))
@@ -493,8 +492,7 @@ namespace Telreto.FxR
             string str = string.Empty;
             foreach (KeyValuePair<QuestObjectiveType, SecureInt> pair in questProgress)
             {
-                string str2 = str;
-                str = str2 + pair.Key.ToString() + " " + pair.Value.Value + " ";
+                str = str + pair.Key.ToString() + " " + pair.Value.Value + " ";
             }
             return str;
         }
