@@ -158,10 +158,10 @@ namespace Telreto.FxR
             }
             // Keys are gathered first and processed afterwards, so questStorage is not touched
             // while it is being enumerated.
-            foreach (string str2 in list)
+            foreach (string questKey in list)
             {
-                this.StoreProgress(str2, this.questStorage[str2], dictionary);
-                this.MakeSendServerList(str2, this.questStorage[str2], dictionary);
+                this.StoreProgress(questKey, this.questStorage[questKey], dictionary);
+                this.MakeSendServerList(questKey, this.questStorage[questKey], dictionary);
             }
         }
 
@@ -181,10 +181,10 @@ namespace Telreto.FxR
                     }
                 }
             }
-            foreach (string str in list)
+            foreach (string questKey in list)
             {
-                this.StoreProgress(str, this.questStorage[str], questObject);
-                this.MakeSendServerList(str, this.questStorage[str], questObject);
+                this.StoreProgress(questKey, this.questStorage[questKey], questObject);
+                this.MakeSendServerList(questKey, this.questStorage[questKey], questObject);
             }
         }
 
@@ -454,21 +454,21 @@ namespace Telreto.FxR
                 Hashtable quest_progress = new Hashtable();
                 Hashtable req = new Hashtable();
                 req.Add("quest_progress", quest_progress);
-                foreach (string str in this.call_server)
+                foreach (string questKey in this.call_server)
                 {
-                    if (!this.questStorage.ContainsKey(str))
+                    if (!this.questStorage.ContainsKey(questKey))
                     {
                         continue;
                     }
                     // Quest keys and objective names are sent in lower case.
-                    string str2 = str.ToLower();
+                    string lowerQuestKey = questKey.ToLower();
                     Hashtable hash = new Hashtable();
-                    foreach (KeyValuePair<QuestObjectiveType, SecureInt> pair in this.questStorage[str].QuestProgress)
+                    foreach (KeyValuePair<QuestObjectiveType, SecureInt> pair in this.questStorage[questKey].QuestProgress)
                     {
                         int progress = pair.Value.Value;
                         hash[pair.Key.ToString().ToLower()] = progress;
                     }
-                    quest_progress[str2] = hash;
+                    quest_progress[lowerQuestKey] = hash;
                 }
                 Action callApi = null;
                 callApi = delegate {
@@ -489,12 +489,12 @@ namespace Telreto.FxR
 
         private string ProgressToString(Dictionary<QuestObjectiveType, SecureInt> questProgress)
         {
-            string str = string.Empty;
+            string text = string.Empty;
             foreach (KeyValuePair<QuestObjectiveType, SecureInt> pair in questProgress)
             {
-                str = str + pair.Key.ToString() + " " + pair.Value.Value + " ";
+                text = text + pair.Key.ToString() + " " + pair.Value.Value + " ";
             }
-            return str;
+            return text;
         }
 
         public enum QuestType
