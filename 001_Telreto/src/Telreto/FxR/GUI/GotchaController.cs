@@ -131,16 +131,16 @@ namespace Telreto.FxR.GUI
             // gotchaType records which path started the draw; result handling and quest counting
             // read it later.
             gotchaType = "gotcha";
-            GotchaSomething(gotchaType);
+            RequestGotcha(gotchaType);
         }
         
         void OnPremiumGotchaPressed()
         {
             gotchaType = "ticket_gotcha";
-            // The ticket type is set here even for a premium request; CashGotchaSomething may
+            // The ticket type is set here even for a premium request; RequestCashGotcha may
             // switch to a ticket draw, and anything other than "gotcha" counts as a paid draw
             // later on.
-            CashGotchaSomething("premium_gotcha");
+            RequestCashGotcha("premium_gotcha");
         }
 
         void OnGuidebookPressed()
@@ -219,11 +219,11 @@ namespace Telreto.FxR.GUI
             {
                 if (gotchaType == "gotcha")
                 {
-                    GotchaAction += GotchaSomething;
+                    GotchaAction += RequestGotcha;
                 }
                 else
                 {
-                    GotchaAction += CashGotchaSomething;
+                    GotchaAction += RequestCashGotcha;
                 }
             }
 
@@ -243,7 +243,7 @@ namespace Telreto.FxR.GUI
                         Popup = GotchaPopupType.GOTCHA_COMPOSE.ToString(),
                         Gotcha = savedResultGotcha,
                         GotchaType = gotchaType,
-                        GotchaSomething = GotchaAction,
+                        RequestGotcha = GotchaAction,
                         Slot = temSlot,
                         SoundType = SoundType.LEVEL_UP_POPUP.ToString(),
                         OkayAction = () =>
@@ -276,7 +276,7 @@ namespace Telreto.FxR.GUI
                         Popup = GotchaPopupType.GOTCHA_COMPOSE.ToString(),
                         Gotcha = savedResultGotcha,
                         GotchaType = gotchaType,
-                        GotchaSomething = GotchaAction,
+                        RequestGotcha = GotchaAction,
                         Weapon = tempWeapon,
                         SoundType = SoundType.LEVEL_UP_POPUP.ToString(),
                         OkayAction = () =>
@@ -360,11 +360,11 @@ namespace Telreto.FxR.GUI
             {
                 if (gotchaType == "gotcha")
                 {
-                    GotchaAction += GotchaSomething;
+                    GotchaAction += RequestGotcha;
                 }
                 else
                 {
-                    GotchaAction += CashGotchaSomething;
+                    GotchaAction += RequestCashGotcha;
                 }
             }
 
@@ -373,7 +373,7 @@ namespace Telreto.FxR.GUI
                 Popup = GotchaPopupType.GOTCHA.ToString(),
                 Gotcha = gotcha,
                 GotchaType = gotchaType,
-                GotchaSomething = GotchaAction,
+                RequestGotcha = GotchaAction,
                 SoundType = SoundType.GOOD_POPUP.ToString()
             };
 
@@ -435,7 +435,7 @@ namespace Telreto.FxR.GUI
             string price = ModelManager.Instance.ShopStorage.GotchaProducts["ticket_gotcha"].Price.ToString();
             PopupUtil.ShowAlertPopupOKCancel("Gotcha.TicketAlert", new string[] { EnumToText.AwardTypeToString(AwardTypeEnum.Gotcha_ticket), price }, "common_gotcha_ticket", () =>
             {
-                GotchaSomething("ticket_gotcha");
+                RequestGotcha("ticket_gotcha");
             });
         }
 
@@ -444,7 +444,7 @@ namespace Telreto.FxR.GUI
             string price = ModelManager.Instance.ShopStorage.GotchaProducts["premium_gotcha"].Price.ToString();
             PopupUtil.ShowAlertPopupOKCancel("Gotcha.CashAlert", new string[] { EnumToText.AwardTypeToString(AwardTypeEnum.Cash), price }, ModelManager.Instance.UserDataStorage.CrystalType, () =>
             {
-                GotchaSomething("premium_gotcha");
+                RequestGotcha("premium_gotcha");
             });
         }
 
@@ -454,7 +454,7 @@ namespace Telreto.FxR.GUI
         /// open, and a ticket count of zero shows an error. Where they are on, a held ticket is
         /// used before cash.
         /// </summary>
-        void CashGotchaSomething(string id)
+        void RequestCashGotcha(string id)
         {
             var userdatastorage = ModelManager.Instance.UserDataStorage;
             var shopstorage = ModelManager.Instance.ShopStorage;
@@ -504,7 +504,7 @@ namespace Telreto.FxR.GUI
             }
         }
 
-        void GotchaSomething(string id)
+        void RequestGotcha(string id)
         {
             // Guards against a premium draw being requested where the locale turns premium off.
             if (!LocalizationManager.Instance.UsePremiunGotcha() && id == "premium_gotcha")

@@ -23,7 +23,7 @@ namespace Telreto.FxR.GUI
 
 		string gotchaType;
 		string closeType;
-		private Action<string> GotchaSomething;
+		private Action<string> RequestGotcha;
 		private Action ActionInWorld;
 		private Action nonherited_okAction;
 		private Action Retrain;
@@ -99,7 +99,7 @@ namespace Telreto.FxR.GUI
 				{
 					gotchaPopupView.setCloseButtonLabel();
 				}
-				GotchaSomething += metaData.GotchaSomething;
+				RequestGotcha += metaData.RequestGotcha;
 
                 SetPopupType(targetGotcha, gotcha);
 			}
@@ -163,7 +163,7 @@ namespace Telreto.FxR.GUI
 			base.OnDestroy();
             // Subtracting a delegate from itself leaves it null, dropping every handler added in
             // Init.
-            GotchaSomething -= GotchaSomething;
+            RequestGotcha -= RequestGotcha;
             ActionInWorld -= ActionInWorld;
 		}
 
@@ -633,16 +633,16 @@ namespace Telreto.FxR.GUI
 		{
 			if(nonherited_okAction != null) nonherited_okAction();
 			GUIController.Instance.CloseEntityPopupExceptTooltip ();
-			if(GotchaSomething != null)
+			if(RequestGotcha != null)
 			{
 				// With no tickets left, a ticket summon falls back to a premium summon.
 				if (ModelManager.Instance.UserDataStorage.GotchaTicket == 0 && gotchaType == "ticket_gotcha") 
 				{
-					GotchaSomething("premium_gotcha");
+					RequestGotcha("premium_gotcha");
 				} 
 				else 
 				{
-					GotchaSomething(gotchaType);
+					RequestGotcha(gotchaType);
 				}
 			}
 		}

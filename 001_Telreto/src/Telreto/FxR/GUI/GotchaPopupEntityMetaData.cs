@@ -58,7 +58,7 @@ namespace Telreto.FxR.GUI
 			set{this["world_award"] = value;}
 		}
 
-		public Action<string> GotchaSomething
+		public Action<string> RequestGotcha
 		{
 			get{return this["gotcha_action"] as Action<string>;}
 			set{this["gotcha_action"] = value;}

@@ -84,16 +84,16 @@ namespace Telreto.FxR.GUI  {
         {
             if (ModelManager.Instance.UserDataStorage.GotchaTicket != 0)
             {
-                CashGotchaSomething("ticket_gotcha");
+                RequestCashGotcha("ticket_gotcha");
             }
             else
             {
-                CashGotchaSomething("premium_gotcha");
+                RequestCashGotcha("premium_gotcha");
             }
         }
 
         // 가챠 구매 api 콜백
-        public void SpecialGotchaSomething(string id)
+        public void RequestSpecialGotcha(string id)
         {
             // Loading
             PopupUtil.ShowLoadingOverlayPopupTextKey("Gotcha.GotchaInfoLoading");
@@ -161,7 +161,7 @@ namespace Telreto.FxR.GUI  {
         /// Records the product id, then asks for confirmation. The purchase runs only when OK is
         /// pressed.
         /// </summary>
-        void CashGotchaSomething(string id)
+        void RequestCashGotcha(string id)
         {
             gotchaType = id;
             if (id.Contains("ticket"))
@@ -171,7 +171,7 @@ namespace Telreto.FxR.GUI  {
                         new string[] {
                             EnumToText.AwardTypeToString(AwardTypeEnum.Gotcha_ticket),
                             "1"
-                        }, "common_gotcha_ticket", () => SpecialGotchaSomething(id));
+                        }, "common_gotcha_ticket", () => RequestSpecialGotcha(id));
             }
             else
             {
@@ -180,7 +180,7 @@ namespace Telreto.FxR.GUI  {
                             EnumToText.AwardTypeToString(AwardTypeEnum.Cash),
                             ModelManager.Instance.ShopStorage.GotchaProducts["premium_gotcha"].PriceText
                         },
-                        ModelManager.Instance.UserDataStorage.CrystalType, () => SpecialGotchaSomething(id));
+                        ModelManager.Instance.UserDataStorage.CrystalType, () => RequestSpecialGotcha(id));
             }
         }
 
@@ -214,7 +214,7 @@ namespace Telreto.FxR.GUI  {
             // This also closes the touch blocker opened in OnGotchaSuccess.
             GUIController.Instance.CloseEntityPopupExceptTooltip();
 			// The handler is cleared so that each result popup gets exactly one
-			// CashGotchaSomething subscription.
+			// RequestCashGotcha subscription.
 			if(GotchaAction != null) {
 				GotchaAction = null;
 			}
@@ -237,13 +237,13 @@ namespace Telreto.FxR.GUI  {
         public void ShowGotchaResult(GotchaModel gotcha)
         {
             // Adding with += is safe here only because GotchaEnd has already cleared the event.
-            GotchaAction += CashGotchaSomething;
+            GotchaAction += RequestCashGotcha;
             GotchaPopupEntityMetaData popupMetaData = new GotchaPopupEntityMetaData()
             {
                 Popup = GotchaPopupType.GOTCHA.ToString(),
                 Gotcha = gotcha,
                 GotchaType = gotchaType,
-                GotchaSomething = GotchaAction,
+                RequestGotcha = GotchaAction,
 				CloseType = closetype,
                 SoundType = SoundType.GOOD_POPUP.ToString()
             };
@@ -254,7 +254,7 @@ namespace Telreto.FxR.GUI  {
         {
             if (GotchaAction == null)
             {
-                GotchaAction += CashGotchaSomething;
+                GotchaAction += RequestCashGotcha;
             }
 
             switch (savedResultGotcha.GotchaType)
@@ -272,7 +272,7 @@ namespace Telreto.FxR.GUI  {
                         Popup = GotchaPopupType.GOTCHA_COMPOSE.ToString(),
                         Gotcha = savedResultGotcha,
                         GotchaType = gotchaType,
-                        GotchaSomething = GotchaAction,
+                        RequestGotcha = GotchaAction,
                         Slot = tempSlot,
 						CloseType = closetype,
                         SoundType = SoundType.LEVEL_UP_POPUP.ToString(),
@@ -297,7 +297,7 @@ namespace Telreto.FxR.GUI  {
                         Popup = GotchaPopupType.GOTCHA_COMPOSE.ToString(),
                         Gotcha = savedResultGotcha,
                         GotchaType = gotchaType,
-                        GotchaSomething = GotchaAction,
+                        RequestGotcha = GotchaAction,
                         Weapon = tempWeapon,
 						CloseType = closetype,
                         SoundType = SoundType.LEVEL_UP_POPUP.ToString(),
