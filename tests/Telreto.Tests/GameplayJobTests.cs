@@ -75,6 +75,18 @@ namespace Telreto.Tests
 		}
 
 		[Fact]
+		public void LockedMercenaries_AreStillSortedByScore()
+		{
+			PlayerRun run = new PlayerRun();
+			run.Answers["game_friends"] = File.ReadAllText(Path.Combine(PlayerRun.Repository, "stubs", "ApiServer", "data", "game_friends.json")).Replace("\"game_friends\": [", "\"friend_hiring_timer_table\": {\"1002\": 3600, \"1004\": 3600}, \"game_friends\": [{\"user_id\": \"1004\", \"nickname\": \"Aoi\", "
+				+ "\"last_game_time\": 1767225600, \"score\": 8000, \"message_allow\": true, \"leader\": {\"character\": {\"id\": \"Hero_003\", \"lv\": 1, \"rank\": \"C\"}, \"weapon\": {\"id\": \"Weapon_003\", \"lv\": 1, \"rank\": \"C\"}}},");
+			string shown = PlayerRun.LastScreen(run.PlayFromMainPage(ToReady[0], ToReady[1], "click SortPopup", "click Entry1", "show"));
+
+			// Both locked (their hiring timers run): Kuma (9100) before Aoi (8000), not by user id.
+			Assert.Matches("(?s)score \"スコア 9100\".*score \"スコア 8000\"", shown);
+		}
+
+		[Fact]
 		public void ALockedMercenary_IsUnlockedWithUnlockFriend_ThenGoesToGameStart()
 		{
 			PlayerRun run = new PlayerRun();

@@ -291,9 +291,7 @@ namespace Telreto.FxR
                 // Equal scores sort by name before applying any group weight.
                 if (b.Score == a.Score)
                     return SortByName(a, b);
-                // The float offset around 1.7e38 swamps the score, so members of a group compare
-                // equal here and fall to ifZero.
-                return ifZero(a, b, FloatCompare(GetVal((float)b.Score, b), GetVal((float)a.Score, a)));
+                return ifZero(a, b, GetVal(b.Score, b).CompareTo(GetVal(a.Score, a)));
             }
 
             /// <summary>
@@ -319,7 +317,7 @@ namespace Telreto.FxR
             {
                 // Both operands are string.Compare results, so this compares (b vs a) against (a
                 // vs b) under each friend's group weight.
-                return ifZero(a, b, FloatCompare(GetVal(string.Compare(b.Name, a.Name), b), GetVal(string.Compare(a.Name, b.Name), a)));
+                return ifZero(a, b, GetVal(string.Compare(b.Name, a.Name), b).CompareTo(GetVal(string.Compare(a.Name, b.Name), a)));
             }
 
             /// <summary>
