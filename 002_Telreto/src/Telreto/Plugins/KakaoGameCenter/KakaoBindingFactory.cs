@@ -7,8 +7,8 @@ namespace Telreto.Plugins.KakaoGameCenter
 	public class KakaoBindingFactory
 	{
 		/// <summary>
-		/// Looks only for a scene object named KakaoEditorBinding. If none is found it returns
-		/// null, and Kakao.Init then fails.
+		/// Looks for a scene object named KakaoEditorBinding; without one, an Android device gets
+		/// the native binding, and any other platform null, so Kakao.Init then fails.
 		/// </summary>
 		public static IKakaoBinding GetKakaoBinding ()
 		{
@@ -18,6 +18,8 @@ namespace Telreto.Plugins.KakaoGameCenter
 			var obj = GameObject.Find(EditorBinding.LookupName);
 			if( obj != null ){
 				binding = obj.GetComponent<EditorBinding>();
+			} else if( Application.platform == RuntimePlatform.Android ){
+				binding = new AndroidBinding();
 			}
 
 			return binding;
