@@ -147,14 +147,15 @@ public class SoundController : MonoBehaviour {
 			// The play is skipped when more than two durations are already queued; a duration of
 			// -1 marks an effect that is never stopped and restarted before playing.
 			if(after < target.duration*2 || target.duration==-1) {
+				// Each queued play pushes the next one back by one duration, counted from the
+				// request, so requests in the same frame queue behind it.
+				target.time += target.duration;
 				yield return new WaitForSeconds(after);
 			
 				if(target.duration != -1) {
 					target.source.Stop();
 				}
 				target.source.Play();
-				// Each queued play pushes the next one back by one duration.
-				target.time += target.duration;
 			}
 		}
 		
