@@ -11,13 +11,13 @@ namespace Telreto.FxR.GUI
         [SerializeField] UIAtlas commonAtlas;
         [SerializeField] UIAtlas mainAtlas;
         [SerializeField] UILabel2 buttonLabel;
+        [SerializeField] PresentGotchaView.ColorSet colorSet;
 
         public override void Init()
         {
             base.Init();
             buttonLabel.text = TextManager.Instance["PresentPoint.StableLabels.ConfirmButton"];
-            // Uses the two-atlas Init without a ColorSet, so every colour stays default(Color).
-            treasureBox.Init(commonAtlas, mainAtlas);
+            treasureBox.Init(commonAtlas, mainAtlas, colorSet);
         }
 
         protected override void OnDestroy()
