@@ -20,6 +20,13 @@ namespace Telreto.FxR.GUI
 
             ImagePopupView popupView = view as ImagePopupView;
 
+            if (metaData.Dictionary.ContainsKey ("okay_action"))
+            {
+                // The image button turns on whenever the key is present, whatever its value. Set
+                // first, as a texture is shown at once and sets the collider from it.
+                popupView.ImageButtonEnabled = true;
+            } 
+
             if (metaData.Dictionary.ContainsKey ("texture"))
             {
                 popupView.SetImageTexture(metaData["texture"] as Texture);
@@ -32,12 +39,6 @@ namespace Telreto.FxR.GUI
             {
                 imageListController.SetImageTexture(metaData["texture_list"] as List<Texture>);
             }
-
-            if (metaData.Dictionary.ContainsKey ("okay_action"))
-            {
-                // The image button turns on whenever the key is present, whatever its value.
-                popupView.ImageButtonEnabled = true;
-            } 
         }
 
         public void OnSkipButtonPressed()
