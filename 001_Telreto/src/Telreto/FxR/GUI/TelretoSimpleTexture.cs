@@ -118,11 +118,11 @@ namespace Telreto.FxR.GUI
 				}
 				if (anchor == Anchor.LowerLeft || anchor == Anchor.MiddleLeft || anchor == Anchor.UpperLeft) {
 					for (int i = 0; i < 4; ++i) {
-						positions[i].x -= 0.5f;
+						positions[i].x += 0.5f;
 					}
 				} else if (anchor == Anchor.LowerRight || anchor == Anchor.MiddleRight || anchor == Anchor.UpperRight) {
 					for (int i = 0; i < 4; ++i) {
-						positions[i].x += 0.5f;
+						positions[i].x -= 0.5f;
 					}
 				}
 			} else {
