@@ -324,6 +324,7 @@ public class VisualizationController : MonoBehaviour
         this.addTimeString = Telreto.FxR.TextManager.Instance["Ingame.Time"];
         this.attackRaiseString = Telreto.FxR.TextManager.Instance["Ingame.AttackRaise"];
         this.cooltimeDecreaseString = Telreto.FxR.TextManager.Instance["Ingame.CooltimeDecrease"];
+        this.invisibleString = Telreto.FxR.TextManager.Instance["Ingame.Invisible"];
         this.lightningString = Telreto.FxR.TextManager.Instance["Ingame.Lightning"];
         this.oneTurnKillString = Telreto.FxR.TextManager.Instance["Ingame.OneTurnKill"];
         this.evadeString = Telreto.FxR.TextManager.Instance["Ingame.Evade"];
